@@ -1,0 +1,18 @@
+using System;
+
+namespace SimpleJSON
+{
+	/// <summary>
+	/// Type tags for binary-serialised JSON nodes, numbered from 1.
+	/// </summary>
+	public enum JSONBinaryTag
+	{
+		Array = 1,
+		Class = 2,
+		Value = 3,
+		IntValue = 4,
+		DoubleValue = 5,
+		BoolValue = 6,
+		FloatValue = 7,
+	}
+}
