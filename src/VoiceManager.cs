@@ -49,7 +49,7 @@ public class VoiceManager : MonoBehaviour {
 		return false;
 	}
 	//播放指定index的播放器
-	public void PlayAudioClip(AudioClip clip,int index,bool loop=false) {
+	public void PlayAudioClip(AudioClip clip,int index=0,bool loop=false) {
 		// A null clip or a call before Start does nothing.
 		if (clip == null)
 			return;
