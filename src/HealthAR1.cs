@@ -211,10 +211,7 @@ public class HealthAR1 : ARLogicBase
             oldwoman_05_01.transform.DOLocalRotate(new Vector3(0, 270, 0), 2f).OnComplete(() =>
             {
                 aniOldwoman.Play("trip_01");
-                // WaitForTime takes an int, but the argument passed by name is a float (2f);
-                // Unity's string overload hands the boxed value to the coroutine, so the types
-                // must match for this to start.
-                StartCoroutine("WaitForTime", 2f);
+                StartCoroutine("WaitForTime", 2);
             });
         });
         

@@ -252,6 +252,7 @@ public class PhysicalMachine : ARLogicBase
             // before the steps restart.
             plane.SetAllLayer(transform.parent.GetChild(0).GetChild(0),"Hide");
             plane.isFinish = false;
+            plane.StartPlay();
         }
         else
         {

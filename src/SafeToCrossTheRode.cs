@@ -292,11 +292,8 @@ public class SafeToCrossTheRode : ARLogicBase
         if (hasMovie)
         {
             plane.gameObject.SetActive(true);
-            // The video is reopened and replayed here, while the other scenes call StartPlay;
-            // isFinish is not cleared in this scene.
             plane.SetAllLayer(transform.parent.GetChild(0), "Hide");
-            plane.videoPlay.Open();
-            plane.videoPlay.Play();
+            plane.StartPlay();
         }
         else
         {

@@ -76,10 +76,8 @@ public class YuanyuanAR : ARLogicBase {
                     }
                 break;
             case 2:
-                     // The check is on "fk15_dihuatng" but the clip played is
-                     // "fk15_dihuatongxunhuan"; the two names differ, so the play call runs on
-                     // every frame of state 2.
-                     if(!this.GetComponent<Animation>().IsPlaying("fk15_dihuatng"))
+                     // Once "fk15_dihuatong" has ended, "fk15_dihuatongxunhuan" loops.
+                     if(!this.GetComponent<Animation>().IsPlaying("fk15_dihuatong"))
                     {
                        this.GetComponent<Animation>().Play("fk15_dihuatongxunhuan");
                     }
