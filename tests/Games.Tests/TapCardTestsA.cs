@@ -9,14 +9,17 @@ using Xunit;
 /// </summary>
 public class TapCardTestsA
 {
+	// xunit makes a new instance for each test, so each starts on a freshly built host scene.
 	AppUI ui = HostScene.Build();
 	AudioSource voice = GameObject.Find("ARVoice").GetComponents<AudioSource>()[0];
 	AudioSource loop = GameObject.Find("ARVoice").GetComponents<AudioSource>()[1];
 	List<string> heard = new List<string>();
 
-	// Runs frames until the condition holds, noting each clip heard on the speech channel.
+	// Runs a frame, then frames until the condition holds, noting each clip heard on the speech
+	// channel.
 	void Wait(Func<bool> condition, float maxSeconds = 30)
 	{
+		Engine.Frame(1f / 30);
 		Assert.True(CardKit.RunUntil(() => { Hear(); return condition(); }, maxSeconds));
 	}
 
@@ -34,8 +37,8 @@ public class TapCardTestsA
 
 	bool Ended { get { return ui.messages.Contains("ReGame(true)"); } }
 
-	// Ends the story with the last step and checks the prompt came only then, with the closing
-	// clip on the speech channel and the background loop stopped.
+	// Ends the story with the last step and checks the prompt came only then, after the clips
+	// heard on the speech channel.
 	void End(Action lastStep, params string[] clips)
 	{
 		Assert.False(Ended);
@@ -43,7 +46,6 @@ public class TapCardTestsA
 		Wait(() => Ended);
 		Hear();
 		Assert.Equal(clips, heard);
-		Assert.False(loop.isPlaying);
 	}
 
 	[Fact]
@@ -77,7 +79,196 @@ public class TapCardTestsA
 		Tap(cup);
 		Tap(cup);
 		End(() => Tap(cup), "clips0", "clips1", "clips2", "clips3", "clips5");
+		Assert.False(loop.isPlaying);
 		Assert.True(story.cloud.activeSelf);
 		Assert.NotEqual(Color.white, cup.GetComponent<Renderer>().material.color);
+	}
+
+	[Fact]
+	public void DressClothDressesForEachOfTheFourSeasons()
+	{
+		GameObject card = HostScene.Card("DressCloth");
+		DressCloth story = card.AddComponent<DressCloth>();
+		string[] seasons = { "spring", "summer", "autumn", "winter" };
+		story.Button = new SphereCollider[16];
+		for (int i = 0; i < 16; i++)
+		{
+			story.Button[i] = new GameObject(seasons[i / 4]).AddComponent<SphereCollider>();
+			story.Button[i].transform.SetParent(card.transform);
+			story.Button[i].transform.localPosition = new Vector3(i / 4 * 2 - 3, i % 4 - 1.5f, 0);
+		}
+		CardKit.Fill(story, 7);
+		card.SetActive(true);
+
+		Wait(() => voice.isPlaying);
+		foreach (string season in new[] { "spring", "summer", "autumn" })
+			Tap(GameObject.Find(season));
+		float lastTap = Time.time;
+		End(() => Tap(GameObject.Find("winter")), "clips0", "clips2", "clips3", "clips4", "clips1", "clips5");
+		Assert.False(loop.isPlaying);
+		Assert.True(Time.time - lastTap > 4);
+		Assert.True(story.Snow.activeSelf && story.Players[3].activeSelf && !story.Players[0].activeSelf);
+		Assert.Same(story.planeMat[2], story.Plane.material);
+	}
+
+	[Fact]
+	public void ElevatorSecurityRaisesShakesAndDropsTheLift()
+	{
+		GameObject card = HostScene.Card("ElevatorSecurity");
+		GameObject door = HostScene.Tappable(card.transform, "door", Vector3.zero);
+		ElevatorSecurity story = CardKit.Fill(card.AddComponent<ElevatorSecurity>(), 4);
+		card.SetActive(true);
+
+		Tap(door);
+		Wait(() => story.rings.activeSelf);
+		Assert.Equal(0.8f, story.floors[0].localPosition.y, 3);
+		Tap(door);
+		Wait(() => story.rings.activeSelf);
+		End(() => Tap(door), "clips0", "clips1", "clips2");
+		Assert.True(story.anim[0].GetCurrentAnimatorStateInfo(0).IsName("hug"));
+		Wait(() => story.spring.activeSelf, 1);
+	}
+
+	[Fact]
+	public void EyeWalksTheSheepThroughTheMachineAndTakesOffItsGlasses()
+	{
+		GameObject card = HostScene.Card("Eye");
+		Transform t = card.transform;
+		GameObject sheep = HostScene.Child(t, "mesh/juanjuanyang_02");
+		sheep.AddComponent<Animator>();
+		sheep.transform.localPosition = new Vector3(1, 0, 0);
+		GameObject body = HostScene.Tappable(sheep.transform, "juanjuanyang_01", Vector3.zero);
+		GameObject machine = HostScene.Tappable(t, "machine", new Vector3(-3, 0, 0));
+		Eye story = CardKit.Fill(card.AddComponent<Eye>(), 5);
+		card.SetActive(true);
+
+		Wait(() => story.rings[0].activeSelf);
+		Tap(machine);
+		Wait(() => !story.glasses.activeSelf);
+		Assert.Equal(Color.green, story.lightMat[0].material.color);
+		Wait(() => story.rings[1].activeSelf);
+		End(() => Tap(body), "clips0", "clips1", "clips2", "clips3");
+		Assert.False(loop.isPlaying);
+	}
+
+	[Fact]
+	public void FireIsPutOutByTheFireEngine()
+	{
+		GameObject card = HostScene.Card("Fire");
+		Transform t = card.transform;
+		GameObject engine = HostScene.Child(t, "color mesh/ar10_xiaofangche");
+		engine.AddComponent<Animator>();
+		engine.transform.localPosition = new Vector3(3, 0, 0);
+		GameObject truck = HostScene.Tappable(engine.transform, "che", Vector3.zero);
+		HostScene.Child(t, "mesh/ar10_shapi").AddComponent<Animator>();
+		ParticleSystem flames = HostScene.Child(t, "fire").AddComponent<ParticleSystem>();
+		HostScene.Child(t, "fire/Smoke PS").AddComponent<ParticleSystem>();
+		GameObject house = HostScene.Tappable(t, "loufang", new Vector3(-3, 0, 0));
+		GameObject button = HostScene.Tappable(t, "anniu", new Vector3(0, -2, 0));
+		Fire story = CardKit.Fill(card.AddComponent<Fire>(), 6);
+		card.SetActive(true);
+
+		Tap(house);
+		Assert.True(flames.gameObject.activeSelf);
+		Wait(() => story.rings[1].activeSelf);
+		Tap(truck);
+		Wait(() => story.rings[2].activeSelf);
+		End(() => Tap(button), "clips0", "clips1", "clips2", "clips4");
+		Assert.False(loop.isPlaying);
+		Assert.True(story.Water.activeSelf);
+		Assert.Equal(0f, flames.sizeOverLifetime.size.constantMax);
+	}
+
+	[Fact]
+	public void KinderGartenFliesTheSchoolRoundTheEarthThreeTimes()
+	{
+		GameObject card = HostScene.Card("KinderGarten");
+		Animator school = HostScene.Child(card.transform, "color mesh/ar14_youeryuan").AddComponent<Animator>();
+		GameObject tap = HostScene.Tappable(card.transform, "ar14_01", Vector3.zero);
+		KinderGarten story = CardKit.Fill(card.AddComponent<KinderGarten>(), 6);
+		card.SetActive(true);
+
+		Wait(() => voice.isPlaying);
+		Tap(tap);
+		Assert.True(story.chibang.activeSelf && school.GetCurrentAnimatorStateInfo(0).IsName("fly"));
+		Wait(() => story.ring.activeSelf);
+		Tap(tap);
+		Wait(() => story.ring.activeSelf);
+		End(() => Tap(tap), "clips0", "clips1", "clips2", "clips3", "clips4");
+		Assert.False(loop.isPlaying);
+		Assert.False(story.chibang.activeSelf);
+		Assert.NotEqual(Quaternion.identity, story.Earth.transform.rotation);
+	}
+
+	[Fact]
+	public void NotBadFoodFreshensTheFoodWithTheDraggedLight()
+	{
+		GameObject card = HostScene.Card("NotBadFood");
+		Transform t = card.transform;
+		GameObject light = HostScene.Tappable(t, "mesh/freshLight", new Vector3(0, -2, 0));
+		light.AddComponent<ControllerCup>();
+		light.AddComponent<Light>();
+		HostScene.Child(t, "mesh/ar02_juanjuanyang_02").AddComponent<Animator>();
+		GameObject desk = HostScene.Tappable(t, "desk", new Vector3(-3, 0, 0));
+		GameObject fish = HostScene.Tappable(t, "fish", new Vector3(3, 0, 0));
+		NotBadFood story = CardKit.Fill(card.AddComponent<NotBadFood>(), 5);
+		card.SetActive(true);
+
+		Tap(desk);
+		Wait(() => story.rings[1].activeSelf);
+		Tap(fish);
+		Wait(() => story.rings[2].activeSelf);
+		Tap(light);
+		Assert.Equal(8f, light.GetComponent<Light>().intensity);
+		End(() => Drag(light, light.transform.position + new Vector3(1, 0, 0)), "clips0", "clips1", "clips2", "clips3");
+		Assert.False(loop.isPlaying);
+		Assert.True(story.newfoods[0].activeSelf && !story.colorFoods[0].activeSelf);
+	}
+
+	[Fact]
+	public void NotPiddleTurnsTheFoodOnThePlateIntoACake()
+	{
+		GameObject card = HostScene.Card("NotPiddle");
+		Transform t = card.transform;
+		GameObject dish = HostScene.Tappable(t, "teshupanzi", Vector3.zero);
+		dish.GetComponent<BoxCollider>().isTrigger = true;
+		for (int i = 0; i < 6; i++)
+			HostScene.Child(dish.transform, "part" + i);
+		GameObject food = HostScene.Tappable(t, "food", new Vector3(3, 0, 0));
+		food.AddComponent<ControllerCup>();
+		food.AddComponent<Rigidbody>();
+		HostScene.Child(t, "miaoxiaomei").AddComponent<Animator>();
+		GameObject fish = HostScene.Tappable(t, "ar03_yu01", new Vector3(-3, 0, 0));
+		GameObject jelly = HostScene.Tappable(t, "miaoxiaomei_01", new Vector3(-1.5f, 0, 0));
+		NotPiddle story = CardKit.Fill(card.AddComponent<NotPiddle>(), 5, 3);
+		card.SetActive(true);
+
+		Tap(fish);
+		Wait(() => story.rings[1].activeSelf);
+		Tap(jelly);
+		Engine.Run(1);
+		Drag(food, dish.transform.position);
+		Assert.Same(dish.transform, food.transform.parent);
+		Assert.True(story.rings[2].activeSelf);
+		End(() => Tap(dish), "clips0", "clips1", "clips2", "clips3");
+		Assert.False(loop.isPlaying);
+		Assert.True(story.cake.activeSelf);
+		Assert.False(food.activeSelf);
+	}
+
+	// The child presses on the item, moves it to the point in a few steps and lets go.
+	void Drag(GameObject item, Vector3 to)
+	{
+		Vector3 from = item.transform.position;
+		Engine.Press(Camera.main.WorldToScreenPoint(from));
+		Engine.Frame(1f / 30);
+		for (int i = 1; i <= 5; i++)
+		{
+			Engine.Move(Camera.main.WorldToScreenPoint(Vector3.Lerp(from, to, i / 5f)));
+			Engine.Frame(1f / 30);
+			Hear();
+		}
+		Engine.Release();
+		Engine.Frame(1f / 30);
 	}
 }
