@@ -136,6 +136,7 @@ public class TapCardTestsA
 		Transform t = card.transform;
 		GameObject sheep = HostScene.Child(t, "mesh/juanjuanyang_02");
 		sheep.AddComponent<Animator>();
+		// The walk into the machine ends where the sheep's local x drops below 0.3.
 		sheep.transform.localPosition = new Vector3(1, 0, 0);
 		GameObject body = HostScene.Tappable(sheep.transform, "juanjuanyang_01", Vector3.zero);
 		GameObject machine = HostScene.Tappable(t, "machine", new Vector3(-3, 0, 0));
@@ -158,6 +159,7 @@ public class TapCardTestsA
 		Transform t = card.transform;
 		GameObject engine = HostScene.Child(t, "color mesh/ar10_xiaofangche");
 		engine.AddComponent<Animator>();
+		// The engine drives in until its local x drops below 1.7.
 		engine.transform.localPosition = new Vector3(3, 0, 0);
 		GameObject truck = HostScene.Tappable(engine.transform, "che", Vector3.zero);
 		HostScene.Child(t, "mesh/ar10_shapi").AddComponent<Animator>();
@@ -232,6 +234,7 @@ public class TapCardTestsA
 		Transform t = card.transform;
 		GameObject dish = HostScene.Tappable(t, "teshupanzi", Vector3.zero);
 		dish.GetComponent<BoxCollider>().isTrigger = true;
+		// The card goes on when the dish has 7 children: its 6 parts and the dropped food.
 		for (int i = 0; i < 6; i++)
 			HostScene.Child(dish.transform, "part" + i);
 		GameObject food = HostScene.Tappable(t, "food", new Vector3(3, 0, 0));
