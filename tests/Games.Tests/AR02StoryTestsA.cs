@@ -96,4 +96,150 @@ public class AR02StoryTestsA
 		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips9", "clips5", "clips10", "clips6" }, heard);
 		Assert.True(card.transform.Find("fk02_01_shoubiao/map").gameObject.activeSelf);
 	}
+
+	[Fact]
+	public void UnHappy_ThePigsTapBringsTheCakeTheRainbowAndTheRabbit()
+	{
+		GameObject pig = null;
+		AR02_02UnHappy card = Open<AR02_02UnHappy>(out AppUI ui, t =>
+		{
+			Children(HostScene.Child(t, "fk01").AddComponent<Animation>().transform, 8);
+			HostScene.Child(t, "dangao").AddComponent<Animator>();
+			HostScene.Child(t, "caihong");
+			HostScene.Child(t, "moshushi/fk02_02_tuzi");
+			t.Find("moshushi").gameObject.AddComponent<Animator>();
+			pig = HostScene.Tappable(t, "zhuxiaopang_01", X(0));
+		});
+		Answer(ui, card, card.Ring);
+		LastTap(ui, pig, 40);
+		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips6" }, heard);
+		Assert.True(card.cake0.activeSelf);
+		Assert.True(card.transform.Find("moshushi/fk02_02_tuzi").gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void LovelyFeces_TheCatsTapRunsTheMealToTheToilet()
+	{
+		GameObject cat = null;
+		AR02_03LovelyFeces card = Open<AR02_03LovelyFeces>(out AppUI ui, t =>
+		{
+			GameObject mao = HostScene.Child(t, "tianxinmao");
+			mao.AddComponent<Animator>();
+			foreach (string n in new[] { "dangao", "matong", "shuibei", "shuiguo_00", "shuiguo_01", "shuiguo_02", "suannai", "zhuozi" })
+				HostScene.Child(mao.transform, "fk02_03_" + n);
+			HostScene.Child(t, "tianxinmaochuchang").AddComponent<Animator>();
+			HostScene.Child(t, "pic");
+			HostScene.Child(t, "xijun").AddComponent<Animator>();
+			cat = HostScene.Tappable(t, "miaoxiaomei_01", X(0));
+		});
+		Answer(ui, card, card.Ring);
+		LastTap(ui, cat, 55);
+		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips9", "clips7" }, heard);
+		Assert.True(card.transform.Find("tianxinmao/fk02_03_matong").gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void WhatIsLove_TheWallIsDrawnThenTheTapShowsThreePictures()
+	{
+		GameObject boy = null;
+		AR02_04WhatIsLove card = Open<AR02_04WhatIsLove>(out AppUI ui, t =>
+		{
+			HostScene.Child(t, "fk02_01/effect");
+			t.Find("fk02_01").gameObject.AddComponent<Animation>();
+			new GameObject("effectPos").transform.position = new Vector3(3, 0, 10);
+			HostScene.Child(t, "pic").AddComponent<MeshRenderer>();
+			boy = HostScene.Tappable(t, "shaxiaopi_01", X(0));
+		});
+		bool wall = false;
+		Assert.True(Until(() => wall |= card.TheGreatWall.activeSelf, 10));
+		Answer(ui, card, card.Ring);
+		LastTap(ui, boy, 25);
+		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips7" }, heard);
+		Assert.Same(card.mat[2], card.transform.Find("pic").GetComponent<Renderer>().material);
+	}
+
+	[Fact]
+	public void Moon_TheWolfsTapShowsTheTreeAndTheBabiesGrowingUp()
+	{
+		GameObject wolf = null;
+		AR02_05Moon card = Open<AR02_05Moon>(out AppUI ui, t =>
+		{
+			HostScene.Child(t, "pic");
+			Children(HostScene.Child(t, "fk12_01").AddComponent<Animation>().transform, 3);
+			foreach (string n in new[] { "bady01", "bady01_paxin", "bady02", "boy01" })
+				HostScene.Child(t, "fk02_05_" + n).AddComponent<Animator>();
+			HostScene.Child(t, "Tree_01").AddComponent<MeshRenderer>().materials = new[] { new Material(), new Material() };
+			HostScene.Child(t, "leaf_05_01");
+			wolf = HostScene.Tappable(t, "daweilang_01", X(0));
+		});
+		Answer(ui, card, card.Ring);
+		LastTap(ui, wolf, 25);
+		Assert.Equal(new[] { "clips1", "clips2", "clips4", "clips5", "clips6", "clips7" }, heard);
+		Assert.True(card.transform.Find("fk02_05_boy01").gameObject.activeSelf);
+		Assert.NotEqual(Color.white, card.transform.Find("Tree_01").GetComponent<Renderer>().materials[1].color);
+	}
+
+	[Fact]
+	public void MysteryGift_ThreeLooksThroughTheTelescopeShowThreePictures()
+	{
+		GameObject sheep = null, scope = null;
+		AR02_06MysteryGift card = Open<AR02_06MysteryGift>(out AppUI ui, t =>
+		{
+			Children(HostScene.Child(t, "fk07_01").AddComponent<Animation>().transform, 14);
+			HostScene.Child(t, "pic").AddComponent<MeshRenderer>();
+			sheep = HostScene.Tappable(t, "juanjuanyang_01", X(0));
+			scope = HostScene.Tappable(t, "fk02_06_wangyuanjing", X(2));
+		});
+		Answer(ui, card, card.Rings[0]);
+		HostScene.Tap(sheep);
+		for (int i = 0; i < 2; i++)
+		{
+			Assert.True(Until(() => card.Rings[1].activeSelf, 12));
+			HostScene.Tap(scope);
+		}
+		Assert.True(Until(() => card.Rings[1].activeSelf, 12));
+		LastTap(ui, scope, 3);
+		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips9" }, heard);
+		Assert.Same(card.mats[2], card.transform.Find("pic").GetComponent<Renderer>().material);
+	}
+
+	[Fact]
+	public void IFindYou_TheWolfsTapFindsTheOldMansClothes()
+	{
+		GameObject wolf = null;
+		AR02_07IFindYou card = Open<AR02_07IFindYou>(out AppUI ui, t =>
+		{
+			Children(HostScene.Child(t, "fk12_01").AddComponent<Animation>().transform, 3);
+			HostScene.Child(t, "fk02_07/fk02_07_oldman");
+			t.Find("fk02_07").gameObject.AddComponent<Animator>();
+			HostScene.Child(t, "pic");
+			wolf = HostScene.Tappable(t, "daweilang_01", X(0));
+		});
+		Answer(ui, card, card.Ring);
+		LastTap(ui, wolf, 20);
+		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips6" }, heard);
+		Assert.True(card.transform.Find("fk02_07/fk02_07_oldman").gameObject.activeInHierarchy);
+		Assert.False(card.toys[0].activeSelf);
+	}
+
+	[Fact]
+	public void AntKingdom_TheBoxsTapShowsTheCarTheMedicineAndTheSun()
+	{
+		GameObject box = null;
+		AR02_08AntKingdom card = Open<AR02_08AntKingdom>(out AppUI ui, t =>
+		{
+			HostScene.Child(t, "fk02_08_maikehou/huabi_01");
+			HostScene.Child(t, "fk02_08_maikehou/clound_02");
+			t.Find("fk02_08_maikehou").gameObject.AddComponent<Animator>();
+			HostScene.Child(t, "car");
+			HostScene.Child(t, "sun").AddComponent<ParticleSystem>().startSize = 2;
+			HostScene.Child(t, "medicine");
+			box = HostScene.Tappable(t, "Box001", X(0));
+		});
+		Answer(ui, card, card.Ring);
+		LastTap(ui, box, 30);
+		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips6" }, heard);
+		Assert.Equal(1, card.transform.Find("sun").GetComponent<ParticleSystem>().startSize);
+		Assert.True(card.transform.Find("sun").gameObject.activeSelf);
+	}
 }
