@@ -56,7 +56,7 @@ public class AR02StoryTestsA
 	}
 
 	/// <summary>The last tap: nothing has ended before it, ReGame(true) comes within max s after.</summary>
-	static void LastTap(AppUI ui, GameObject target, float max)
+	internal static void LastTap(AppUI ui, GameObject target, float max)
 	{
 		Assert.DoesNotContain("ReGame(true)", ui.messages);
 		HostScene.Tap(target);
@@ -203,18 +203,26 @@ public class AR02StoryTestsA
 		Assert.Same(card.mats[2], card.transform.Find("pic").GetComponent<Renderer>().material);
 	}
 
-	[Fact]
-	public void IFindYou_TheWolfsTapFindsTheOldMansClothes()
+	/// <summary>AR02_07's scene; the recording pattern's cases run on it too.</summary>
+	internal static AR02_07IFindYou FindYou(out AppUI ui, out GameObject wolf)
 	{
-		GameObject wolf = null;
-		AR02_07IFindYou card = Open<AR02_07IFindYou>(out AppUI ui, t =>
+		GameObject tap = null;
+		AR02_07IFindYou card = Open<AR02_07IFindYou>(out ui, t =>
 		{
 			Children(HostScene.Child(t, "fk12_01").AddComponent<Animation>().transform, 3);
 			HostScene.Child(t, "fk02_07/fk02_07_oldman");
 			t.Find("fk02_07").gameObject.AddComponent<Animator>();
 			HostScene.Child(t, "pic");
-			wolf = HostScene.Tappable(t, "daweilang_01", X(0));
+			tap = HostScene.Tappable(t, "daweilang_01", X(0));
 		});
+		wolf = tap;
+		return card;
+	}
+
+	[Fact]
+	public void IFindYou_TheWolfsTapFindsTheOldMansClothes()
+	{
+		AR02_07IFindYou card = FindYou(out AppUI ui, out GameObject wolf);
 		Answer(ui, card, card.Ring);
 		LastTap(ui, wolf, 20);
 		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips6" }, heard);
