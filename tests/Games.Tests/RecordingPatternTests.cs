@@ -12,7 +12,7 @@ public class RecordingPatternTests
 	[Fact]
 	public void WithNothingHeardTheWindowPromptsAt30sAndClosesItselfAt60s()
 	{
-		AR02_07IFindYou card = AR02StoryTestsA.FindYou(out AppUI ui, out GameObject wolf);
+		AR02_07IFindYou card = AR02StoryTestsA.FindYou(out AppUI ui, out _);
 		Assert.True(AR02StoryTestsA.Until(() => Sent(ui, "ProgressBar(true)"), 30));
 		float start = Time.time;
 		Assert.True(AR02StoryTestsA.Until(() => Sent(ui, "Skill2(true)"), 31));
