@@ -1,0 +1,129 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Cards that play their story on AudioSources of their own, run as the app runs them.</summary>
+public class OwnSoundCardTestsA
+{
+	AppUI ui = HostScene.Build();
+
+	/// <summary>Builds the card on its page: scene objects, fields set here, the rest filled; then loads it.</summary>
+	static T Load<T>(string name, Action<Transform> scene, Action<T> fields = null) where T : MonoBehaviour
+	{
+		GameObject go = HostScene.Card(name);
+		scene(go.transform);
+		T card = go.AddComponent<T>();
+		fields?.Invoke(card);
+		CardKit.Fill(card);
+		go.SetActive(true);
+		return card;
+	}
+
+	static GameObject With<C>(Transform t, string path) where C : Component
+	{
+		GameObject go = HostScene.Child(t, path);
+		go.AddComponent<C>();
+		return go;
+	}
+
+	static string Heard(MonoBehaviour card, int source = 0)
+	{
+		AudioSource s = card.GetComponents<AudioSource>()[source];
+		return s.isPlaying ? s.clip.name : null;
+	}
+
+	void LastTapEnds(GameObject last, float seconds)
+	{
+		Assert.DoesNotContain("ReGame(true)", ui.messages);
+		HostScene.Tap(last);
+		Assert.True(CardKit.RunUntil(() => ui.messages.Contains("ReGame(true)"), seconds));
+	}
+
+	[Fact]
+	public void DangerAR_TheWolfTrippedByTheRopeEndsTheStory()
+	{
+		GameObject wolf = null, place = null;
+		DangerAR card = Load<DangerAR>("DangerAR", t =>
+		{
+			With<Animator>(t, "tumeimei");
+			wolf = HostScene.Tappable(t, "daweilang_01", new Vector3(0, -2, 0));
+			wolf.AddComponent<Animator>();
+			HostScene.Child(wolf.transform, "zhishi_01");
+			place = HostScene.Tappable(t, "ClickPosition", new Vector3(0, 2, 0));
+			HostScene.Child(place.transform, "zhishi_01");
+		}, c => c.daweilang = wolf);
+		Engine.Run(6.2f);
+		Assert.Equal("clickClip", Heard(card));
+		HostScene.Tap(place);
+		Assert.True(wolf.activeSelf);
+		Assert.Equal("danger03", Heard(card));
+		LastTapEnds(wolf, 17);
+		Assert.False(card.rope.activeSelf);
+		Assert.Equal("againClip", Heard(card));
+	}
+
+	[Fact]
+	public void DryAR_ThreeTapsOnTheMachineEndTheStory()
+	{
+		GameObject machine = null;
+		DryAR card = Load<DryAR>("DryAR", t =>
+		{
+			With<Animator>(t, "shapi");
+			machine = HostScene.Tappable(t, "machine", Vector3.zero);
+		});
+		Engine.Run(5.1f);
+		Assert.True(card.zhishi.activeSelf);
+		HostScene.Tap(machine);
+		Assert.Equal("machineclip", Heard(card));
+		Engine.Run(5.1f);
+		HostScene.Tap(machine);
+		Engine.Run(5.1f);
+		LastTapEnds(machine, 11);
+		Assert.False(card.water1.activeSelf);
+		Assert.Equal("againClip", Heard(card, 1));
+	}
+
+	[Fact]
+	public void EarthQuakeAR_TappingTheHouseBringsTheQuakeAndTheEnd()
+	{
+		GameObject house = null;
+		EarthQuakeAR card = Load<EarthQuakeAR>("EarthQuakeAR", t =>
+		{
+			for (int i = 1; i <= 3; i++)
+				With<Animator>(t, "oldWoman" + i);
+			house = HostScene.Tappable(t, "house_10_02", Vector3.zero);
+		}, c => c.house2 = house);
+		Engine.Run(2.1f);
+		Assert.True(card.zhishi.activeSelf);
+		Assert.Equal("background", Heard(card, 1));
+		LastTapEnds(house, 14);
+		Assert.False(house.activeSelf);
+		Assert.True(card.ruins2.activeSelf);
+		Assert.Equal("againClip", Heard(card, 2));
+	}
+
+	[Fact]
+	public void ElectricityAR_TappingTheLampBlacksOutTheRoomAndEnds()
+	{
+		GameObject lamp = null;
+		ElectricityAR card = Load<ElectricityAR>("ElectricityAR", t =>
+		{
+			foreach (string r in new[] { "room", "sofa1", "sofa2", "sofa2_1", "footcloth", "toy1", "toy2", "table", "basketfall" })
+				With<MeshRenderer>(t, r);
+			for (int i = 0; i < 3; i++)
+			{
+				With<MeshRenderer>(t, "car/part" + i);
+				With<MeshRenderer>(t, "juanjuanyang/part" + i);
+			}
+			With<Animator>(t, "car");
+			With<Animator>(t, "juanjuanyang");
+			lamp = HostScene.Tappable(t, "light_08_01", Vector3.zero);
+		}, c => c.light = lamp);
+		Engine.Run(7.1f);
+		Assert.True(card.zhishi.activeSelf);
+		LastTapEnds(lamp, 23);
+		Assert.False(lamp.activeSelf);
+		Assert.True(card.tear.activeSelf);
+		Assert.Equal("audClip3", Heard(card));
+	}
+}
