@@ -126,4 +126,35 @@ public class OwnSoundCardTestsA
 		Assert.True(card.tear.activeSelf);
 		Assert.Equal("audClip3", Heard(card));
 	}
+
+	[Fact]
+	public void EatSnacksAR_TheBowlThenSixSnacksEndInTears()
+	{
+		GameObject[] snacks = new GameObject[7];
+		EatSnacksAR card = Load<EatSnacksAR>("EatSnacksAR", t =>
+		{
+			With<Animator>(t, "zhuxiaopang");
+			for (int i = 0; i < 7; i++)
+			{
+				snacks[i] = HostScene.Tappable(t, "snacks_09_0" + (i + 1), new Vector3(i * 1.5f - 4.5f, 0, 0));
+				HostScene.Child(snacks[i].transform, "zhishi");
+			}
+		}, c =>
+		{
+			c.snacks1 = snacks[0]; c.snacks2 = snacks[1]; c.snacks3 = snacks[2];
+			c.snacks4 = snacks[3]; c.snacks5 = snacks[4]; c.snacks6 = snacks[5]; c.snacks7 = snacks[6];
+		});
+		Engine.Frame(1f / 30);
+		Assert.Equal("eatClip1", Heard(card));
+		Assert.True(CardKit.RunUntil(() => Heard(card) == null, 3));
+		Assert.True(snacks[6].transform.GetChild(0).gameObject.activeSelf);
+		HostScene.Tap(snacks[6]);
+		Assert.False(snacks[6].activeSelf);
+		Assert.Equal("goodClip", Heard(card, 1));
+		for (int i = 0; i < 5; i++)
+			HostScene.Tap(snacks[i]);
+		LastTapEnds(snacks[5], 12);
+		Assert.True(card.yanlei.activeSelf);
+		Assert.Equal("againClip", Heard(card, 1));
+	}
 }
