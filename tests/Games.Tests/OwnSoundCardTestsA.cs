@@ -157,4 +157,39 @@ public class OwnSoundCardTestsA
 		Assert.True(card.yanlei.activeSelf);
 		Assert.Equal("againClip", Heard(card, 1));
 	}
+
+	[Fact]
+	public void DumpAR1_SortingTheGarbageIntoThreeBinsEndsTheStory()
+	{
+		new GameObject("Canvas");
+		GameObject[] g = new GameObject[10];
+		DumpAR1 card = Load<DumpAR1>("DumpAR1", t =>
+		{
+			for (int i = 1; i <= 9; i++)
+			{
+				g[i] = HostScene.Tappable(t, "garbage" + i, new Vector3(i - 5, 0, 0));
+				HostScene.Child(g[i].transform, "model");
+				HostScene.Child(g[i].transform, "marker");
+			}
+			for (int i = 1; i <= 3; i++)
+				With<MeshRenderer>(t, "garbagecan" + i);
+		});
+		Engine.Frame(1f / 30);
+		Assert.Equal("dumpAR01", Heard(card));
+		Assert.True(CardKit.RunUntil(() => g[7].transform.GetChild(1).gameObject.activeSelf, 3));
+		HostScene.Tap(g[7]);
+		Assert.Equal("rightClip", Heard(card));
+		Assert.True(CardKit.RunUntil(() => Heard(card) == "dumpClip1", 6));
+		foreach (int i in new[] { 6, 2, 3, 4, 8 })
+			HostScene.Tap(g[i]);
+		Assert.Equal("otherClip", Heard(card));
+		Assert.True(CardKit.RunUntil(() => Heard(card) == "dumpClip2", 8));
+		HostScene.Tap(g[5]);
+		Assert.True(CardKit.RunUntil(() => Heard(card) == "dumpClip3", 8));
+		HostScene.Tap(g[1]);
+		LastTapEnds(g[9], 10);
+		Assert.False(g[9].activeSelf);
+		Assert.Equal("againPlay", Heard(card));
+		Assert.NotNull(GameObject.Find("Canvas").transform.Find("dumpImageRight").GetComponent<UnityEngine.UI.Image>());
+	}
 }
