@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using EasyAR;
 using UnityEngine;
 using Xunit;
 
@@ -191,5 +193,47 @@ public class OwnSoundCardTestsA
 		Assert.False(g[9].activeSelf);
 		Assert.Equal("againPlay", Heard(card));
 		Assert.NotNull(GameObject.Find("Canvas").transform.Find("dumpImageRight").GetComponent<UnityEngine.UI.Image>());
+	}
+
+	/// <summary>The movie file the card opens, as the app keeps it, and its segments (ms).</summary>
+	static void Movie(string file, params string[] segments)
+	{
+		Directory.CreateDirectory(Application.persistentDataPath + "/AR");
+		File.WriteAllText(Application.persistentDataPath + "/AR/" + file, "");
+		GetMovieData.Jsoncontent = "{\"" + file + "\":[" + string.Join(",", Array.ConvertAll(segments,
+			n => "{\"name\":\"" + n + "\",\"start\":\"0\",\"duration\":\"1000\"}")) + "]}";
+	}
+
+	[Fact]
+	public void CampAR_EachOfTheFourFriendsTellsTheirPartThenTheEnd()
+	{
+		Movie("BS0112MK2016BIKL.mp4", "zhuxiaopang", "shapi", "tumeimei", "miaoxiaomei");
+		string[] names = { "zhuxiaopang", "shaxiaopi", "tumeimei", "miaoxiaomei" };
+		GameObject[] friends = new GameObject[4];
+		GameObject plane = null;
+		CampAR card = Load<CampAR>("CampAR", t =>
+		{
+			for (int i = 0; i < 4; i++)
+				(friends[i] = HostScene.Tappable(t, names[i] + "_01", new Vector3(i * 2 - 3, 0, 0))).AddComponent<Animator>();
+			plane = With<VideoPlayerBaseBehaviour>(t, "CommonPlane");
+		}, c =>
+		{
+			c.zhuxiaopang = friends[0]; c.shaxiaopi = friends[1]; c.tumeimei = friends[2]; c.miaoxiaomei = friends[3];
+		});
+		Engine.Run(2.1f);
+		Assert.Equal("clickClip", Heard(card));
+		Engine.Run(3);
+		for (int i = 0; i < 3; i++)
+		{
+			HostScene.Tap(friends[i]);
+			Assert.True(plane.activeSelf);
+			Assert.Same(friends[i].transform, plane.transform.parent);
+			Assert.True(friends[i].GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("talk_01"));
+			Assert.True(CardKit.RunUntil(() => !plane.activeSelf, 3));
+		}
+		LastTapEnds(friends[3], 7);
+		Assert.False(plane.activeSelf);
+		Assert.Equal("againplay", Heard(card));
+		Assert.Equal("bgClip", Heard(card, 1));
 	}
 }
