@@ -5,9 +5,11 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Cards that play their story on AudioSources of their own, run as the app runs them.</summary>
-public class OwnSoundCardTestsA
+public class OwnSoundCardTestsA : IDisposable
 {
 	AppUI ui = HostScene.Build();
+
+	public void Dispose() { GetMovieData.Jsoncontent = null; }
 
 	/// <summary>Builds the card on its page: scene objects, fields set here, the rest filled; then loads it.</summary>
 	static T Load<T>(string name, Action<Transform> scene, Action<T> fields = null) where T : MonoBehaviour
@@ -235,5 +237,52 @@ public class OwnSoundCardTestsA
 		Assert.False(plane.activeSelf);
 		Assert.Equal("againplay", Heard(card));
 		Assert.Equal("bgClip", Heard(card, 1));
+	}
+
+	[Fact]
+	public void AR_5_TwoStoriesThenTwoRightChoicesTransformTheCat()
+	{
+		Movie("AR_5_movie.mp4", "arin", "arout");
+		Light sun = new GameObject("Directional light").AddComponent<Light>();
+		GameObject[] sel = new GameObject[5];
+		AR_5 card = Load<AR_5>("AR_5", t =>
+		{
+			With<VideoPlayerBaseBehaviour>(t, "CommonPlane");
+			HostScene.Tappable(t, "Story1", new Vector3(-2, 2, 0));
+			HostScene.Tappable(t, "Story2", new Vector3(2, 2, 0));
+			for (int i = 1; i <= 4; i++)
+				HostScene.Child((sel[i] = HostScene.Tappable(t, "Sel" + i, new Vector3(i * 2 - 5, -2, 0))).transform, "Check");
+			CardKit.Anim(HostScene.Child(t, "Cat_Obj"), 1, "talk_01", "idel_01", "tuoju_01", "bianshen_01");
+			CardKit.Anim(HostScene.Child(t, "Cat_Obj2"), 1, "bianshen_01", "bianshen_idel01");
+		}, c =>
+		{
+			c.ImageTarget = c.transform.parent.parent.gameObject;
+			c.ImageTarget.name = "AR_5_movie_target";
+			c.RightSel1 = sel[1]; c.RightSel2 = sel[3];
+			c.Wrong1 = HostScene.Child(c.transform, "Line1/Wrong1");
+			c.Wrong2 = HostScene.Child(c.transform, "Line2/Wrong2");
+		});
+		card.OnGameShow();
+		Assert.False(sun.enabled);
+		AudioSource voice = GameObject.Find("ARVoice").GetComponent<AudioSource>();
+		Engine.Frame(1f / 30);
+		Assert.Equal("clips0", voice.clip.name);
+		Assert.True(CardKit.RunUntil(() => card.StoryClick1.activeSelf, 3));
+		foreach (GameObject story in new[] { card.Story1, card.Story2 })
+		{
+			HostScene.Tap(story);
+			Assert.True(card.CommonPlane.activeSelf);
+			Assert.True(CardKit.RunUntil(() => !card.CommonPlane.activeSelf, 2));
+		}
+		Assert.True(card.QiaoSiPlane.activeSelf);
+		Assert.Equal("clips1", voice.clip.name);
+		HostScene.Tap(sel[1]);
+		Engine.Run(0.6f);
+		Assert.True(sel[1].transform.Find("Check").gameObject.activeSelf);
+		LastTapEnds(sel[3], 20);
+		Assert.False(card.Cat_Obj.activeSelf);
+		Assert.True(card.Cat_Obj2.activeSelf);
+		Assert.Equal(Vector3.zero, card.Wrong1.transform.parent.localScale);
+		Assert.Equal("clips11", voice.clip.name);
 	}
 }
