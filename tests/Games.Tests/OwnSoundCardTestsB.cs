@@ -1,0 +1,101 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class OwnSoundCardTestsB
+{
+	static GameObject Actor(Transform card, string name, float x)
+	{
+		GameObject go = HostScene.Tappable(card, name, new Vector3(x, 0, 0));
+		go.AddComponent<Animator>();
+		return go;
+	}
+
+	static bool Hears(Component card, AudioClip clip)
+	{
+		return card.GetComponents<AudioSource>().Any(s => s.isPlaying && s.clip == clip);
+	}
+
+	static HealthAR1 Health(out AppUI ui)
+	{
+		ui = HostScene.Build();
+		GameObject go = HostScene.Card("HealthAR1");
+		HealthAR1 card = go.AddComponent<HealthAR1>();
+		card.oldman_05_01 = Actor(go.transform, "oldman_05_01", -3);
+		card.oldman_05_02 = Actor(go.transform, "oldman_05_02", -2);
+		card.oldwoman_05_01 = Actor(go.transform, "oldwoman_05_01", 2);
+		card.car_05_01 = Actor(go.transform, "car_05_01", 4);
+		CardKit.Fill(card);
+		card.rings.SetActive(false);
+		go.SetActive(true);
+		return card;
+	}
+
+	[Fact]
+	public void HealthAR1_TheCarComesOnlyAfterTheTapOnTheFallenOldWoman()
+	{
+		AppUI ui;
+		HealthAR1 card = Health(out ui);
+		Assert.True(CardKit.RunUntil(() => card.rings.activeSelf, 40));
+		Assert.True(Hears(card, card.auiClip5));
+		Engine.Run(20);
+		Assert.DoesNotContain("ReGame(true)", ui.messages);
+
+		HostScene.Tap(card.oldwoman_05_01);
+		Assert.False(card.rings.activeSelf);
+		Assert.True(Hears(card, card.auiClip3));
+		Assert.True(CardKit.RunUntil(() => ui.messages.Contains("ReGame(true)"), 20));
+		Assert.False(card.oldwoman_05_01.activeSelf);
+		Assert.True(Hears(card, card.againClip));
+	}
+
+	[Fact]
+	public void HealthAR1_ResetAllAfterTheEndTellsTheStoryAgain()
+	{
+		AppUI ui;
+		HealthAR1 card = Health(out ui);
+		CardKit.RunUntil(() => card.rings.activeSelf, 40);
+		HostScene.Tap(card.oldwoman_05_01);
+		CardKit.RunUntil(() => ui.messages.Contains("ReGame(true)"), 20);
+
+		card.ResetAll();
+		Assert.Equal("ReGame(false)", ui.messages.Last());
+		Assert.True(card.oldwoman_05_01.activeSelf);
+		Assert.True(Hears(card, card.auiClip1));
+		Assert.True(CardKit.RunUntil(() => card.rings.activeSelf, 40));
+	}
+
+	[Fact]
+	public void RecycleAR_EachJunkTappedTurnsIntoSomethingNewThenTheRoundEnds()
+	{
+		AppUI ui = HostScene.Build();
+		GameObject go = HostScene.Card("RecycleAR");
+		RecycleAR card = go.AddComponent<RecycleAR>();
+		string[] junk = { "vase_07_02", "badminton_07_01", "candelabrum_07_01", "vase_07_01", "house_07_01", "carriage_07_01", "robot_07_01" };
+		for (int i = 0; i < junk.Length; i++)
+		{
+			GameObject j = HostScene.Tappable(go.transform, junk[i], new Vector3(i - 3, 0, 0));
+			HostScene.Child(j.transform, "zhishi_01");
+			typeof(RecycleAR).GetField(junk[i]).SetValue(card, j);
+		}
+		CardKit.Fill(card);
+		go.SetActive(true);
+
+		Engine.Frame(1f / 30);
+		HostScene.Tap(card.vase_07_02);
+		Assert.True(card.vase_07_02.activeSelf, "no tap counts during the intro");
+		Assert.True(CardKit.RunUntil(() => card.robot_07_01.transform.Find("zhishi_01").gameObject.activeSelf, 5));
+
+		foreach (string name in junk.Reverse())
+		{
+			Assert.DoesNotContain("ReGame(true)", ui.messages);
+			HostScene.Tap(go.transform.Find(name).gameObject);
+			Assert.False(go.transform.Find(name).gameObject.activeSelf);
+		}
+		Engine.Run(1.1f);
+		Assert.True(card.bulb_07_01.activeSelf && card.toy_07_01.activeSelf && card.box_07_02.activeSelf);
+		Assert.False(card.bulkGrey1.activeSelf);
+		Assert.True(CardKit.RunUntil(() => ui.messages.Contains("ReGame(true)"), 5));
+		Assert.True(Hears(card, card.againPlay));
+	}
+}
