@@ -98,4 +98,44 @@ public class OwnSoundCardTestsB
 		Assert.True(CardKit.RunUntil(() => ui.messages.Contains("ReGame(true)"), 5));
 		Assert.True(Hears(card, card.againPlay));
 	}
+
+	[Fact]
+	public void TravelAR_ThePeopleGoOutFromTheSeaAndHomeAtNightfall()
+	{
+		AppUI ui = HostScene.Build();
+		new GameObject("Directional light").AddComponent<Light>();
+		GameObject go = HostScene.Card("TravelAR");
+		TravelAR card = go.AddComponent<TravelAR>();
+		GameObject sea = HostScene.Tappable(go.transform, "Sea", new Vector3(-3, 0, 0));
+		card.house1 = Actor(go.transform, "house_16_01", 3);
+		card.peopleSea = new[] { Actor(go.transform, "seaman", -1) };
+		card.peopleHouse = new[] { Actor(go.transform, "houseman", 1) };
+		foreach (GameObject man in card.peopleSea.Concat(card.peopleHouse))
+		{
+			PeopleMove walk = man.AddComponent<PeopleMove>();
+			walk.time1 = walk.time2 = 2;
+			walk.firstPosition = new Vector3(0, 0, -1);
+		}
+		card.house2 = Actor(go.transform, "house2", 0);
+		card.house3 = Actor(go.transform, "house3", 0);
+		foreach (string field in new[] { "sun", "yun", "yun1", "NightMask" })
+			HostScene.Child(go.transform, field).AddComponent<MeshRenderer>();
+		CardKit.Fill(card);
+		go.SetActive(true);
+
+		Engine.Run(10);
+		Assert.False(card.zhishiSea.activeSelf);
+		Assert.True(CardKit.RunUntil(() => card.zhishiSea.activeSelf, 2));
+		HostScene.Tap(sea);
+		Assert.True(card.peopleHouse[0].activeSelf);
+		Assert.True(CardKit.RunUntil(() => card.zhishiHouse.activeSelf, 12));
+		HostScene.Tap(card.house1);
+		Assert.True(Hears(card, card.travel2Clip));
+		Engine.Run(24);
+		Assert.DoesNotContain("ReGame(true)", ui.messages);
+		Assert.True(card.house1.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("inflation_01"));
+		Assert.False(card.peopleHouse[0].activeSelf);
+		Assert.True(CardKit.RunUntil(() => ui.messages.Contains("ReGame(true)"), 2));
+		Assert.True(Hears(card, card.againClip));
+	}
 }
