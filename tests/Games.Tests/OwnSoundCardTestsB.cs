@@ -138,4 +138,37 @@ public class OwnSoundCardTestsB
 		Assert.True(CardKit.RunUntil(() => ui.messages.Contains("ReGame(true)"), 2));
 		Assert.True(Hears(card, card.againClip));
 	}
+
+	[Fact]
+	public void WorryAR_TheBuildingWorkAndThePassingCarsAngerTumeimei()
+	{
+		AppUI ui = HostScene.Build();
+		GameObject go = HostScene.Card("WorryAR");
+		WorryAR card = go.AddComponent<WorryAR>();
+		GameObject first = HostScene.Tappable(go.transform, "ClickPosition", new Vector3(-2, 0, 0));
+		GameObject second = HostScene.Tappable(go.transform, "ClickPosition1 ", new Vector3(2, 0, 0));
+		card.zhishi = HostScene.Child(first.transform, "zhishi");
+		card.zhishi1 = HostScene.Child(second.transform, "zhishi1");
+		card.tumeimei = Actor(go.transform, "tumeimei", 0);
+		card.car1 = Actor(go.transform, "car1", 5);
+		card.car2 = Actor(go.transform, "car2", 5);
+		card.car3 = Actor(go.transform, "car3", 5);
+		CardKit.Fill(card);
+		go.SetActive(true);
+
+		Engine.Run(3);
+		HostScene.Tap(first);
+		Assert.True(card.zhishi.activeSelf, "the pointer's collider is off at first");
+		Engine.Run(2.5f);
+		HostScene.Tap(first);
+		Assert.True(Hears(card, card.decorateClip) && card.drill.activeSelf);
+		Assert.True(CardKit.RunUntil(() => card.zhishi1.activeSelf, 5.1f));
+		HostScene.Tap(second);
+		Assert.True(card.car3.activeSelf && card.anger.activeSelf);
+		Engine.Run(21.5f);
+		Assert.DoesNotContain("ReGame(true)", ui.messages);
+		Assert.False(card.car3.activeSelf || card.anger.activeSelf);
+		Assert.True(CardKit.RunUntil(() => ui.messages.Contains("ReGame(true)"), 1));
+		Assert.True(Hears(card, card.againClip));
+	}
 }
