@@ -173,4 +173,167 @@ public class RecordingCardTestsB : IDisposable
 		Assert.True(anim.IsPlaying("fk15_dihuatongxunhuan"));
 		Assert.Empty(errors);
 	}
+
+	[Fact]
+	public void ChuangKeARDrawsTheWallThenEndsMeasuringWithDad()
+	{
+		GameObject card = HostScene.Card("ChuangKeAR");
+		Animation anim = CardKit.Anim(card, 2, "fk02_huahua", "fk02_talk", "fk02_give", "fk02_walk", "fk02_look", "fk02_weishi", "fk02_eat", "fk02_jump", "fk02_bishengao");
+		CardKit.Anim(HostScene.Child(card.transform, "baba"), 2, "fk02_idel");
+		HostScene.Child(card.transform, "EffectPos").transform.localPosition = new Vector3(2, 0, 0);
+		GameObject tap = HostScene.Tappable(card.transform, "shaxiaopi_01", Vector3.zero);
+		ChuangKeAR chuangKe = CardKit.Fill(card.AddComponent<ChuangKeAR>());
+		chuangKe.playVoice = Voices();
+		card.SetActive(true);
+
+		Run(1);
+		Assert.True(Run(() => chuangKe.Changcheng.activeSelf, 6));
+		Assert.True(Run(() => heard.Contains("playVoice0"), 4));
+		SkipAndTap(chuangKe, chuangKe.Click, tap);
+		Assert.True(Run(() => chuangKe.lou.activeSelf && chuangKe.birdfly.activeSelf, 2));
+		Assert.True(Run(() => chuangKe.star.activeSelf, 12));
+		Assert.False(chuangKe.birdfly.activeSelf);
+		Assert.True(Run(() => chuangKe.shuye.activeSelf, 8));
+		Assert.True(anim.IsPlaying("fk02_weishi"));
+		Assert.True(Run(() => anim.IsPlaying("fk02_jump"), 9));
+		Assert.True(Run(() => chuangKe.baba.activeSelf, 3));
+		Assert.True(Run(() => anim.IsPlaying("fk02_bishengao"), 9));
+		AssertEnds(15, 5, 13, 6, 12, 7);
+	}
+
+	[Fact]
+	public void LoneWolfARRainsOnTheFishGrowsTheTreeAndEnds()
+	{
+		GameObject card = HostScene.Card("LoneWolfAR");
+		Animation anim = CardKit.Anim(card, 2, "fk12_eat01", "fk12_eat02", "fk12_dihuatong01", "fk12_dihuatong02", "fk12_fachou");
+		Animation fish = CardKit.Anim(HostScene.Child(card.transform, "yu"), 2, "fk12_zhengzha", "Take 001");
+		Effect(card.transform, "Star");
+		Effect(card.transform, "yantree");
+		GameObject tap = HostScene.Tappable(card.transform, "daweilang_01", Vector3.zero);
+		LoneWolfAR wolf = CardKit.Fill(card.AddComponent<LoneWolfAR>());
+		wolf.playVoice = Voices();
+		card.SetActive(true);
+
+		SkipAndTap(wolf, wolf.Click, tap);
+		Assert.True(Run(() => wolf.tudi.activeSelf, 3));
+		Assert.True(wolf.Rain.activeSelf);
+		// The ground rises for 1 s; only when it stands does the water swell and the fish swim.
+		Run(0.9f);
+		Assert.Equal(0, wolf.shui.transform.localScale.x);
+		Assert.True(Run(() => wolf.shui.transform.localScale.x > 0, 0.3f));
+		Assert.Equal(1, wolf.tudi.transform.localScale.y);
+		Assert.True(fish.IsPlaying("fk12_zhengzha"));
+		Assert.True(Run(() => fish.IsPlaying("Take 001"), 2.2f));
+		Assert.True(Run(() => wolf.tree.activeSelf, 12));
+		Assert.False(wolf.tudi.activeSelf);
+		Assert.True(Run(() => wolf.wuzi.activeSelf, 9));
+		Assert.True(wolf.Pen.activeSelf);
+		Assert.True(Run(() => anim.IsPlaying("fk12_fachou"), 1.5f));
+		AssertEnds(11, 5, 6, 7);
+	}
+
+	[Fact]
+	public void VaseARShootsWaterThenRainsAndEnds()
+	{
+		GameObject card = HostScene.Card("VaseAR");
+		CardKit.Anim(card, 2, "fk11_talk01", "fk11_give01", "fk11_give02");
+		Animation boy = CardKit.Anim(HostScene.Child(card.transform, "shaxiaopi"), 2, "fk11_run", "fk11_talk", "fk11_idel01");
+		Animation pig = CardKit.Anim(HostScene.Child(card.transform, "zhuxiaopang"), 2, "ar11_sheji");
+		Effect(card.transform, "StarEffect");
+		GameObject tap = HostScene.Tappable(card.transform, "tumeimei_01", Vector3.zero);
+		VaseAR vase = CardKit.Fill(card.AddComponent<VaseAR>());
+		vase.playVoice = Voices();
+		card.SetActive(true);
+
+		SkipAndTap(vase, vase.Click, tap);
+		Assert.True(Run(() => boy.IsPlaying("fk11_run"), 3.5f));
+		Assert.True(Run(() => vase.zhuxiaopang.activeSelf, 11));
+		Assert.True(Run(() => vase.water.activeSelf, 1.5f));
+		Assert.True(pig.IsPlaying("ar11_sheji"));
+		Assert.True(vase.gunG.activeSelf);
+		Assert.True(Run(() => !vase.zhuxiaopang.activeSelf, 3.5f));
+		Assert.False(vase.water.activeSelf);
+		Assert.True(Run(() => vase.Rain.activeSelf, 6));
+		Assert.True(boy.IsPlaying("fk11_talk"));
+		AssertEnds(8, 5, 6, 12, 8, 7, 10);
+		Assert.False(vase.Rain.activeSelf);
+	}
+
+	[Fact]
+	public void FriendsAROpensTheBoxPlaysFootballAndEndsWithAHug()
+	{
+		GameObject card = HostScene.Card("FriendsAR");
+		CardKit.Anim(card, 2, "talk_01", "talk_02", "talk_03", "gave_01", "fa04_talk01");
+		Animation scene = CardKit.Anim(HostScene.Child(card.transform, "Scene"), 2, "fk11_tumeimei_run", "fk11_tumeimei_football", "fk11_yongbao");
+		Effect(card.transform, "Star");
+		GameObject box = HostScene.Tappable(card.transform, "Box001", Vector3.zero);
+		HostScene.Child(card.transform, "POS1").transform.localPosition = new Vector3(1, 1, -2);
+		HostScene.Child(card.transform, "POS2").transform.localPosition = new Vector3(-1, 1, -2);
+		FriendsAR friends = CardKit.Fill(card.AddComponent<FriendsAR>());
+		friends.playVoice = Voices();
+		card.SetActive(true);
+
+		SkipAndTap(friends, friends.Click, box);
+		Assert.False(box.activeSelf);
+		Assert.True(Run(() => friends.tumeimei.activeSelf && friends.ball.activeSelf, 2.2f));
+		Assert.True(Run(() => scene.IsPlaying("fk11_tumeimei_football"), 2));
+		Assert.True(Run(() => friends.StarEffect.activeSelf, 5));
+		Assert.False(friends.ball.activeSelf);
+		Assert.True(Run(() => friends.zhuxiaopang.activeSelf && friends.floor.activeSelf, 13));
+		Assert.True(Run(() => scene.IsPlaying("fk11_yongbao"), 2.5f));
+		AssertEnds(6, 5, 6, 7);
+	}
+
+	[Fact]
+	public void TriangleARThrowsTheToysFliesThePlaneAndEnds()
+	{
+		GameObject card = HostScene.Card("TriangleAR");
+		Animation anim = CardKit.Anim(card, 2, "fk04_wudao01", "fk04_xuanzhuan01", "fk04_chuchang01", "fk04_dajian01", "fk04_tian01", "fa04_talk01", "fa04_dihuatong01", "fa04_idel01", "fa04_idel02");
+		Animation plane = CardKit.Anim(HostScene.Child(card.transform, "Toy_3"), 2, "fk04_piao01");
+		GameObject tap = HostScene.Tappable(card.transform, "miaoxiaomei_01", Vector3.zero);
+		TriangleAR triangle = CardKit.Fill(card.AddComponent<TriangleAR>());
+		triangle.playVoice = Voices();
+		card.SetActive(true);
+
+		SkipAndTap(triangle, triangle.Click, tap);
+		Assert.True(Run(() => triangle.Toy_1.activeSelf && triangle.Toy_2.activeSelf, 1.2f));
+		Assert.True(Run(() => anim.IsPlaying("fk04_dajian01"), 5.5f));
+		Assert.True(Run(() => triangle.Toy_3.activeSelf, 4));
+		Assert.False(triangle.Toy_1.activeSelf);
+		Run(1);
+		Assert.True(plane.IsPlaying("fk04_piao01"));
+		Assert.True(Run(() => triangle.Toy_4.activeSelf, 4));
+		Assert.False(triangle.Toy_3.activeSelf);
+		Assert.True(Run(() => anim.IsPlaying("fk04_tian01"), 3.5f));
+		Assert.True(Run(() => !triangle.Toy_4.activeSelf, 3.5f));
+		AssertEnds(10, 5, 6, 7, 10, 8);
+	}
+
+	[Fact]
+	public void WatermeionPeelARPicksUpTheRubbishThenRainsAndEnds()
+	{
+		GameObject card = HostScene.Card("WatermeionPeelAR");
+		Animation anim = CardKit.Anim(card, 2, "fk09_eat01", "fk09_sit01", "fk09_give01", "fk09_look01", "fk09_jianqi", "fk09_dingzainaodaishang", "fk09_run01", "fk09_jizaiyiqi01");
+		Animation cat = CardKit.Anim(HostScene.Child(card.transform, "tianxinmao"), 2, "fk09_jianlaji");
+		Effect(card.transform, "Star2");
+		Effect(card.transform, "yan");
+		GameObject tap = HostScene.Tappable(card.transform, "zhuxiaopang_01", Vector3.zero);
+		WatermeionPeelAR watermelon = CardKit.Fill(card.AddComponent<WatermeionPeelAR>());
+		watermelon.playVoice = Voices();
+		card.SetActive(true);
+
+		Assert.True(Run(() => heard.Contains("playVoice0"), 5));
+		Assert.True(watermelon.xiguapi.activeSelf);
+		SkipAndTap(watermelon, watermelon.Click, tap);
+		Assert.True(Run(() => watermelon.tianxinmao.activeSelf, 4.5f));
+		Assert.False(cat.IsPlaying("fk09_jianlaji"));
+		Assert.True(Run(() => cat.IsPlaying("fk09_jianlaji"), 1.2f));
+		Assert.True(Run(() => !watermelon.tianxinmao.activeSelf, 5.5f));
+		Assert.True(Run(() => watermelon.rain.activeSelf, 4.5f));
+		Assert.True(Run(() => watermelon.suliaodai.activeSelf && anim.IsPlaying("fk09_jianqi"), 2.5f));
+		Assert.True(Run(() => anim.IsPlaying("fk09_run01"), 5));
+		Assert.True(Run(() => watermelon.lubiao1.activeSelf, 14));
+		Assert.False(watermelon.rain.activeSelf);
+		AssertEnds(9, 5, 6, 11, 7);
+	}
 }
