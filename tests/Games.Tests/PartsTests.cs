@@ -11,11 +11,14 @@ public class PartsTests
 		o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, value);
 	}
 
-	static List<string> Logs()
+	/// <summary>What the console gets while run runs, as "Type message".</summary>
+	static List<string> Logs(System.Action run)
 	{
 		List<string> logs = new List<string>();
 		Application.LogCallback log = (m, s, k) => logs.Add(k + " " + m);
 		Application.logMessageReceived += log;
+		try { run(); }
+		finally { Application.logMessageReceived -= log; }
 		return logs;
 	}
 
@@ -153,8 +156,7 @@ public class PartsTests
 		Assert.True(drink.length > 0);
 		HostScene.Build();
 		Assert.Same(drink, SoundPreloadMgr.GetInstance().GetSoundPrefabs(SoundPreloadMgr.SoundType.Dryearth, SoundPreloadMgr.SoundName.Drink));
-		List<string> logs = Logs();
-		Assert.Null(sounds.GetSoundPrefabs(SoundPreloadMgr.SoundType.FoodSafety, SoundPreloadMgr.SoundName.fallDown_15));
+		List<string> logs = Logs(() => Assert.Null(sounds.GetSoundPrefabs(SoundPreloadMgr.SoundType.FoodSafety, SoundPreloadMgr.SoundName.fallDown_15)));
 		Assert.Contains(logs, l => l.StartsWith("Error "));
 		sounds.AllClear();
 	}
@@ -263,18 +265,14 @@ public class PartsTests
 	public void ObjInCameraLogsNearTheCentreAndWhenItComesAndGoes()
 	{
 		HostScene.Build();
-		List<string> logs = Logs();
 		GameObject thing = new GameObject("thing");
 		thing.transform.position = new Vector3(0, 0, 10);
 		thing.AddComponent<ObjInCamera>();
-		Engine.Frame(1f / 30);
-		Assert.Equal(new[] { "Log -------------In Camera-----------------", "Log OnBecameVisible" }, logs.ToArray());
+		Assert.Equal(new[] { "Log -------------In Camera-----------------", "Log OnBecameVisible" }, Logs(() => Engine.Frame(1f / 30)));
 		thing.transform.position = new Vector3(5, 0, 10);
-		Engine.Frame(1f / 30);
-		Assert.Equal(2, logs.Count);
+		Assert.Empty(Logs(() => Engine.Frame(1f / 30)));
 		thing.transform.position = new Vector3(5, 0, -10);
-		Engine.Frame(1f / 30);
-		Assert.Equal(new[] { "Log OnBecameInvisible" }, logs.GetRange(2, logs.Count - 2).ToArray());
+		Assert.Equal(new[] { "Log OnBecameInvisible" }, Logs(() => Engine.Frame(1f / 30)));
 	}
 
 	[Fact]
