@@ -11,7 +11,7 @@ public static class CardKit
 	/// <summary>
 	/// Every unset Inspector field (public or [SerializeField]) of the card gets a bare child of the
 	/// card named after the field (with the field's component where it names one), a clip of
-	/// clipSeconds, or a material; arrays get arrayLength of them.
+	/// clipSeconds, or a material; empty arrays get arrayLength of them.
 	/// </summary>
 	public static T Fill<T>(T card, int arrayLength = 20, float clipSeconds = 2) where T : MonoBehaviour
 	{
@@ -21,13 +21,15 @@ public static class CardKit
 				if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)
 					continue;
 				object value = f.GetValue(card);
-				if (f.FieldType.IsArray && (value == null || ((Array)value).Length == 0))
+				if (f.FieldType.IsArray)
 				{
+					// An array the card makes itself comes with empty slots; those are filled too.
 					Type element = f.FieldType.GetElementType();
-					Array items = Array.CreateInstance(element, arrayLength);
-					for (int i = 0; i < arrayLength; i++)
-						items.SetValue(Make(card, element, f.Name + i, clipSeconds), i);
-					if (items.GetValue(0) != null)
+					Array items = value == null || ((Array)value).Length == 0 ? Array.CreateInstance(element, arrayLength) : (Array)value;
+					for (int i = 0; i < items.Length; i++)
+						if (items.GetValue(i) == null)
+							items.SetValue(Make(card, element, f.Name + i, clipSeconds), i);
+					if (items.Length > 0 && items.GetValue(0) != null)
 						f.SetValue(card, items);
 				}
 				else if (value == null || (value is UnityEngine.Object && !(UnityEngine.Object)value))

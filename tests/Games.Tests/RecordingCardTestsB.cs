@@ -79,15 +79,6 @@ public class RecordingCardTestsB : IDisposable
 		Assert.Empty(errors);
 	}
 
-	/// <summary>The card's 20 voice clips (its array comes made, with no clips in it).</summary>
-	static AudioClip[] Voices()
-	{
-		AudioClip[] clips = new AudioClip[20];
-		for (int i = 0; i < clips.Length; i++)
-			clips[i] = HostScene.Clip("playVoice" + i, 2);
-		return clips;
-	}
-
 	static GameObject Effect(Transform card, string name)
 	{
 		GameObject go = HostScene.Child(card, name);
@@ -103,7 +94,6 @@ public class RecordingCardTestsB : IDisposable
 		Effect(card.transform, "Star");
 		GameObject box = HostScene.Tappable(card.transform, "Box001", Vector3.zero);
 		WindAR wind = CardKit.Fill(card.AddComponent<WindAR>());
-		wind.playVoice = Voices();
 		card.SetActive(true);
 
 		SkipAndTap(wind, wind.Click, box);
@@ -128,7 +118,6 @@ public class RecordingCardTestsB : IDisposable
 		HostScene.Child(card.transform, "EffectPos").transform.localPosition = new Vector3(2, 0, 0);
 		tap = HostScene.Tappable(card.transform, "shaxiaopi_01", Vector3.zero);
 		YuanyuanAR yuanyuan = CardKit.Fill(card.AddComponent<YuanyuanAR>());
-		yuanyuan.playVoice = Voices();
 		card.SetActive(true);
 		return yuanyuan;
 	}
@@ -183,7 +172,6 @@ public class RecordingCardTestsB : IDisposable
 		HostScene.Child(card.transform, "EffectPos").transform.localPosition = new Vector3(2, 0, 0);
 		GameObject tap = HostScene.Tappable(card.transform, "shaxiaopi_01", Vector3.zero);
 		ChuangKeAR chuangKe = CardKit.Fill(card.AddComponent<ChuangKeAR>());
-		chuangKe.playVoice = Voices();
 		card.SetActive(true);
 
 		Run(1);
@@ -211,7 +199,6 @@ public class RecordingCardTestsB : IDisposable
 		Effect(card.transform, "yantree");
 		GameObject tap = HostScene.Tappable(card.transform, "daweilang_01", Vector3.zero);
 		LoneWolfAR wolf = CardKit.Fill(card.AddComponent<LoneWolfAR>());
-		wolf.playVoice = Voices();
 		card.SetActive(true);
 
 		SkipAndTap(wolf, wolf.Click, tap);
@@ -242,7 +229,6 @@ public class RecordingCardTestsB : IDisposable
 		Effect(card.transform, "StarEffect");
 		GameObject tap = HostScene.Tappable(card.transform, "tumeimei_01", Vector3.zero);
 		VaseAR vase = CardKit.Fill(card.AddComponent<VaseAR>());
-		vase.playVoice = Voices();
 		card.SetActive(true);
 
 		SkipAndTap(vase, vase.Click, tap);
@@ -270,7 +256,6 @@ public class RecordingCardTestsB : IDisposable
 		HostScene.Child(card.transform, "POS1").transform.localPosition = new Vector3(1, 1, -2);
 		HostScene.Child(card.transform, "POS2").transform.localPosition = new Vector3(-1, 1, -2);
 		FriendsAR friends = CardKit.Fill(card.AddComponent<FriendsAR>());
-		friends.playVoice = Voices();
 		card.SetActive(true);
 
 		SkipAndTap(friends, friends.Click, box);
@@ -292,7 +277,6 @@ public class RecordingCardTestsB : IDisposable
 		Animation plane = CardKit.Anim(HostScene.Child(card.transform, "Toy_3"), 2, "fk04_piao01");
 		GameObject tap = HostScene.Tappable(card.transform, "miaoxiaomei_01", Vector3.zero);
 		TriangleAR triangle = CardKit.Fill(card.AddComponent<TriangleAR>());
-		triangle.playVoice = Voices();
 		card.SetActive(true);
 
 		SkipAndTap(triangle, triangle.Click, tap);
@@ -319,7 +303,6 @@ public class RecordingCardTestsB : IDisposable
 		Effect(card.transform, "yan");
 		GameObject tap = HostScene.Tappable(card.transform, "zhuxiaopang_01", Vector3.zero);
 		WatermeionPeelAR watermelon = CardKit.Fill(card.AddComponent<WatermeionPeelAR>());
-		watermelon.playVoice = Voices();
 		card.SetActive(true);
 
 		Assert.True(Run(() => heard.Contains("playVoice0"), 5));
