@@ -108,11 +108,11 @@ namespace UnityEngine
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { props["_MainTex"] = value; } }
 		public Texture GetTexture(string property) { object v; props.TryGetValue(property, out v); return v as Texture; }
 		public void SetFloat(string property, float value) { props[property] = value; }
-		public float GetFloat(string property) { object v; return props.TryGetValue(property, out v) && v is float ? (float)v : 0; }
+		internal float GetFloat(string property) { object v; return props.TryGetValue(property, out v) && v is float ? (float)v : 0; }
 		public void SetVector(string property, Vector4 value) { props[property] = value; }
 		public Vector4 GetVector(string property) { object v; return props.TryGetValue(property, out v) && v is Vector4 ? (Vector4)v : new Vector4(0, 0, 0, 0); }
 		public void SetColor(string property, Color value) { props[property] = value; }
-		public Color GetColor(string property) { object v; return props.TryGetValue(property, out v) && v is Color ? (Color)v : new Color(0, 0, 0, 0); }
+		internal Color GetColor(string property) { object v; return props.TryGetValue(property, out v) && v is Color ? (Color)v : new Color(0, 0, 0, 0); }
 	}
 
 	public class Texture : Object
@@ -132,8 +132,7 @@ namespace UnityEngine
 	public class RenderTexture : Texture
 	{
 		public static RenderTexture active;
-		public int depthBuffer;
-		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; depthBuffer = depth; }
+		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
 	}
 
 	public class Light : Behaviour
@@ -168,8 +167,8 @@ namespace UnityEngine
 
 	public class Gradient
 	{
-		public GradientColorKey[] colorKeys = new GradientColorKey[0];
-		public GradientAlphaKey[] alphaKeys = new GradientAlphaKey[0];
+		internal GradientColorKey[] colorKeys = new GradientColorKey[0];
+		internal GradientAlphaKey[] alphaKeys = new GradientAlphaKey[0];
 		public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) { this.colorKeys = colorKeys; this.alphaKeys = alphaKeys; }
 	}
 
