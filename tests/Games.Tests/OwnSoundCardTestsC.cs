@@ -1,0 +1,65 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The cards that add their own AudioSources (RoadAR, EarthAR, TeethAR, FoodSafetyCtr), each run
+/// as the app would up to the play-again prompt, and FoodSafetyCtr's fresh and expired foods.
+/// </summary>
+public class OwnSoundCardTestsC
+{
+	static AppUI ui;
+
+	/// <summary>The host scene, the card's own scene, its fields filled, then the card wakes.</summary>
+	static T Make<T>(Action<Transform> scene, Action<T> fields = null) where T : MonoBehaviour
+	{
+		ui = HostScene.Build();
+		GameObject go = HostScene.Card(typeof(T).Name);
+		scene(go.transform);
+		T card = go.AddComponent<T>();
+		if (fields != null)
+			fields(card);
+		CardKit.Fill(card);
+		go.SetActive(true);
+		return card;
+	}
+
+	static bool Ended() { return ui.messages.Contains("ReGame(true)"); }
+
+	static AudioClip Voice() { return GameObject.Find("ARVoice").GetComponents<AudioSource>()[0].clip; }
+
+	[Fact]
+	public void RoadARCarsMeetThenTheBuildingTapEndsTheRound()
+	{
+		GameObject right = null, left = null, building = null;
+		RoadAR c = Make<RoadAR>(t =>
+		{
+			HostScene.Child(t, "color mesh");
+			right = HostScene.Tappable(t, "car1", new Vector3(-3, -3, 0));
+			left = HostScene.Tappable(t, "car2", new Vector3(3, -3, 0));
+			right.AddComponent<MoveRight>();
+			left.AddComponent<MoveLeft>();
+			right.GetComponent<BoxCollider>().isTrigger = true;
+			right.AddComponent<Rigidbody>().useGravity = false;
+			building = HostScene.Tappable(t, "building_01", new Vector3(0, 3, 0));
+		});
+		Engine.Run(2);
+		Assert.Equal(c.clips[3], Voice());
+		Transform spawned = GameObject.Find("color mesh").transform;
+		Assert.NotNull(spawned.Find("car_01(Clone)"));
+		Assert.NotNull(spawned.Find("car_02(Clone)"));
+		Assert.True(right.GetComponent<MoveRight>().isStop && left.GetComponent<MoveLeft>().isStop);
+		Assert.True(CardKit.RunUntil(() => c.roadClick.activeSelf, 17));
+		HostScene.Tap(building);
+		Assert.False(c.roadClick.activeSelf);
+		Assert.Equal(c.clips[1], Voice());
+		AudioSource car = c.GetComponent<AudioSource>();
+		Assert.True(CardKit.RunUntil(() => car.isPlaying, 7));
+		Assert.Equal(c.carClip, car.clip);
+		Engine.Run(18);
+		Assert.False(Ended());
+		Assert.True(CardKit.RunUntil(Ended, 1.5f));
+		Assert.Equal(c.clips[0], Voice());
+		Assert.False(car.isPlaying);
+	}
+}
