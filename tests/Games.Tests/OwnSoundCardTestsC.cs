@@ -62,4 +62,44 @@ public class OwnSoundCardTestsC
 		Assert.Equal(c.clips[0], Voice());
 		Assert.False(car.isPlaying);
 	}
+
+	[Fact]
+	public void EarthARThreeAreasTappedThenTheIdlePromptEndsTheRound()
+	{
+		GameObject land = null, grass = null, farm = null;
+		EarthAR c = Make<EarthAR>(t =>
+		{
+			new GameObject("Earth_Effect");
+			new GameObject("smoke_grass").AddComponent<ParticleSystem>();
+			new GameObject("smoke_fram").AddComponent<ParticleSystem>();
+			land = HostScene.Tappable(t, "land_di", new Vector3(-3, 0, 0));
+			grass = HostScene.Tappable(t, "grass", Vector3.zero);
+			farm = HostScene.Tappable(t, "color_farm", new Vector3(3, 0, 0));
+			foreach (string animal in new[] { "elepahnt", "lion", "impala" })
+				CardKit.Anim(HostScene.Child(t, animal), 1, "run", "idle");
+			foreach (string house in new[] { "houce_ocean", "houce_grass", "houce_farm" })
+				HostScene.Child(t, house).SetActive(false);
+		});
+		Engine.Run(1);
+		c.SetLockCamera(true);
+		AudioSource own = c.GetComponent<AudioSource>();
+		Assert.True(own.isPlaying);
+		Assert.Equal(c.clips[7], own.clip);
+		Assert.Equal(c.clips[0], Voice());
+		Assert.True(c.xuanqu1.activeSelf && GameObject.Find("Earth_Effect") != null);
+		HostScene.Tap(land);
+		Assert.Equal(c.clips[4], Voice());
+		HostScene.Tap(grass);
+		Assert.Equal(c.clips[1], Voice());
+		Assert.True(c.elepahnt.GetComponent<Animation>().IsPlaying("run"));
+		Assert.True(GameObject.Find("smoke_grass").GetComponent<ParticleSystem>().isPlaying);
+		HostScene.Tap(farm);
+		Assert.Equal(c.clips[2], Voice());
+		Assert.True(c.houce_ocean.activeSelf && c.houce_grass.activeSelf && c.houce_farm.activeSelf);
+		Assert.False(c.xuanqu1.activeSelf || c.xuanqu2.activeSelf || c.xuanqu3.activeSelf);
+		Engine.Run(14.5f);
+		Assert.False(Ended());
+		Assert.True(CardKit.RunUntil(Ended, 1));
+		Assert.Equal(c.clips[6], Voice());
+	}
 }
