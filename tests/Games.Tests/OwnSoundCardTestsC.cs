@@ -102,4 +102,47 @@ public class OwnSoundCardTestsC
 		Assert.True(CardKit.RunUntil(Ended, 1));
 		Assert.Equal(c.clips[6], Voice());
 	}
+
+	[Fact]
+	public void TeethARVideoThenTheBrushWipesTheSixGerms()
+	{
+		GameObject brush = null, tooth = null;
+		GameObject[] germs = new GameObject[6];
+		TeethAR c = Make<TeethAR>(t =>
+		{
+			HostScene.Child(t.parent.parent, "Plane").AddComponent<EasyAR.VideoPlayerBaseBehaviour>();
+			brush = HostScene.Child(t, "toothbrush1_02_01");
+			brush.AddComponent<TeethMove>();
+			tooth = HostScene.Child(t, "Tooth");
+			HostScene.Child(tooth.transform, "tooth1_02_01").AddComponent<MeshRenderer>();
+			for (int i = 0; i < 6; i++)
+				germs[i] = HostScene.Tappable(tooth.transform, "bacteria_02_0" + (i + 1), new Vector3(i - 2.5f, 0, 0));
+		});
+		TeethMove.count = 0;
+		Engine.Run(1);
+		c.OnGameShow();
+		AudioSource own = c.GetComponent<AudioSource>();
+		Assert.Equal(LayerMask.NameToLayer("Hide"), tooth.layer);
+		Assert.True(CardKit.RunUntil(() => own.isPlaying, 31));
+		Assert.Equal(c.teethClip3, own.clip);
+		Assert.False(c.plane.activeSelf);
+		Assert.Equal(LayerMask.NameToLayer("AR"), tooth.layer);
+		Engine.Press(Camera.main.WorldToScreenPoint(brush.transform.position));
+		Engine.Frame(1f / 30);
+		foreach (GameObject germ in germs)
+		{
+			Assert.True(germ.activeSelf);
+			Engine.Move(Camera.main.WorldToScreenPoint(germ.transform.position));
+			Engine.Run(0.1f);
+		}
+		Engine.Release();
+		Engine.Frame(1f / 30);
+		Assert.DoesNotContain(germs, g => g.activeSelf);
+		Assert.Equal(c.teethClip2, own.clip);
+		Assert.Equal(0.59f, GameObject.Find("tooth1_02_01").GetComponent<Renderer>().material.color.b, 2);
+		Engine.Run(14.5f);
+		Assert.False(Ended());
+		Assert.True(CardKit.RunUntil(Ended, 1));
+		Assert.Equal(c.teethClip4, own.clip);
+	}
 }
