@@ -96,16 +96,12 @@ namespace UnityEngine
 
 	public class Animator : Behaviour
 	{
-		string state = "";
+		string state = "", next;
 		float seconds;
 		Dictionary<string, bool> bools = new Dictionary<string, bool>();
 
-		public void Play(string stateName)
-		{
-			if (state == stateName) return;
-			state = stateName;
-			seconds = 0;
-		}
+		// As in Unity, the state played takes effect at the animator's next update (the last Play wins).
+		public void Play(string stateName) { next = stateName; }
 		public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
 		public void SetBool(string name, bool value) { bools[name] = value; }
 		public bool GetBool(string name) { bool v; return bools.TryGetValue(name, out v) && v; }
@@ -116,7 +112,16 @@ namespace UnityEngine
 			return info;
 		}
 		public void Stop() { }
-		internal override void Tick(float dt) { if (enabled) seconds += dt; }
+		internal override void Tick(float dt)
+		{
+			if (next != null && next != state)
+			{
+				state = next;
+				seconds = 0;
+			}
+			next = null;
+			if (enabled) seconds += dt;
+		}
 		internal override void AfterCopy() { bools = new Dictionary<string, bool>(bools); }
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -144,5 +145,60 @@ public class OwnSoundCardTestsC
 		Assert.False(Ended());
 		Assert.True(CardKit.RunUntil(Ended, 1));
 		Assert.Equal(c.teethClip4, own.clip);
+	}
+
+	/// <summary>FoodSafetyCtr with three foods; its own AudioSource (the required one) and the scene's "Camera".</summary>
+	static FoodSafetyCtr Food(out AudioSource own)
+	{
+		FoodSafetyCtr c = Make<FoodSafetyCtr>(t => new GameObject("Camera").AddComponent<Camera>(), f =>
+		{
+			typeof(FoodSafetyCtr).GetField("adu", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(f, f.GetComponent<AudioSource>());
+			f.foods = new GameObject[3];
+			for (int i = 0; i < 3; i++)
+				f.foods[i] = HostScene.Tappable(f.transform, "food_15_0" + (i * 2 + 1), new Vector3(i * 2 - 2, 0, 0));
+		});
+		AudioSource source = own = c.GetComponent<AudioSource>();
+		Engine.Frame(1f / 30);
+		Assert.Equal(c.watchfoodClip, source.clip);
+		Assert.True(CardKit.RunUntil(() => source.clip.name == "dianyixia", 2.1f));
+		return c;
+	}
+
+	static Animator Ani(FoodSafetyCtr c) { return c.transform.Find("ani").GetComponent<Animator>(); }
+
+	[Fact]
+	public void FoodSafetyCtrTheExpiredFoodMakesHimUnwell()
+	{
+		AudioSource own;
+		FoodSafetyCtr c = Food(out own);
+		HostScene.Tap(c.foods[1]);
+		Assert.False(c.foods[1].activeSelf);
+		Assert.True(Ani(c).GetCurrentAnimatorStateInfo(0).IsName("eating_15_01"));
+		Assert.Equal("eat_15", own.clip.name);
+		Assert.True(CardKit.RunUntil(() => Ani(c).GetCurrentAnimatorStateInfo(0).IsName("hungry_15_01"), 1.2f));
+		Assert.Equal("unWell_15", own.clip.name);
+		Engine.Run(10.5f);
+		Assert.False(Ended());
+		Assert.True(CardKit.RunUntil(Ended, 1));
+		Assert.Equal(c.againClip, own.clip);
+	}
+
+	[Fact]
+	public void FoodSafetyCtrAFreshFoodIsEatenAndOnlyAnExpiredOneEndsTheRound()
+	{
+		AudioSource own;
+		FoodSafetyCtr c = Food(out own);
+		HostScene.Tap(c.foods[0]);
+		Assert.False(c.foods[0].activeSelf);
+		Assert.Equal("eat_15", own.clip.name);
+		Engine.Run(13);
+		Assert.True(Ani(c).GetCurrentAnimatorStateInfo(0).IsName("New State"));
+		Assert.False(Ended());
+		HostScene.Tap(c.foods[2]);
+		Assert.False(c.foods[2].activeSelf);
+		Assert.True(CardKit.RunUntil(() => Ani(c).GetCurrentAnimatorStateInfo(0).IsName("hungry_15_01"), 1.2f));
+		Assert.Equal("unWell_15", own.clip.name);
+		Assert.True(CardKit.RunUntil(Ended, 12));
+		Assert.Equal(c.againClip, own.clip);
 	}
 }
