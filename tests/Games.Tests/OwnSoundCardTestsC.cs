@@ -57,6 +57,7 @@ public class OwnSoundCardTestsC
 		AudioSource car = c.GetComponent<AudioSource>();
 		Assert.True(CardKit.RunUntil(() => car.isPlaying, 7));
 		Assert.Equal(c.carClip, car.clip);
+		Assert.Equal(c.clips[2], Voice());
 		Engine.Run(18);
 		Assert.False(Ended());
 		Assert.True(CardKit.RunUntil(Ended, 1.5f));
