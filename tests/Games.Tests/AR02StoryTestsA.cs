@@ -87,6 +87,9 @@ public class AR02StoryTestsA
 			phone = HostScene.Tappable(t, "fk02_01_dianhua/fk02_01_dianhua_00", X(-2));
 			watch = HostScene.Tappable(t, "fk02_01_shoubiao/fk02_01_shoubiao_00", X(2));
 		});
+		Engine.Run(1.1f);
+		Assert.Equal(0, card.transform.localPosition.y, 4);
+		Assert.Equal(1, card.transform.localScale.y, 4);
 		Answer(ui, card, card.Rings[0]);
 		HostScene.Tap(sheep);
 		Assert.True(Until(() => card.Rings[1].activeSelf, 20));
