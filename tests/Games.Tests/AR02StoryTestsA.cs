@@ -9,23 +9,11 @@ using Xunit;
 /// </summary>
 public class AR02StoryTestsA
 {
-	// Clips started on the speech channel (0), in order; errors logged by card code.
-	internal static readonly List<string> heard = new List<string>();
-	internal static readonly List<string> errors = new List<string>();
-	static AudioClip last;
-
-	static AR02StoryTestsA()
-	{
-		Application.logMessageReceived += (m, s, t) => { if (t == LogType.Error) errors.Add(m); };
-	}
-
 	/// <summary>The host scene, then the card with the children build makes and the rest filled.</summary>
 	internal static T Open<T>(out AppUI ui, Action<Transform> build) where T : ARLogicBase
 	{
 		ui = HostScene.Build();
-		heard.Clear();
-		errors.Clear();
-		last = null;
+		CardKit.Listen();
 		GameObject go = HostScene.Card(typeof(T).Name);
 		build(go.transform);
 		T card = CardKit.Fill(go.AddComponent<T>());
@@ -33,26 +21,12 @@ public class AR02StoryTestsA
 		return card;
 	}
 
-	/// <summary>Runs frames until cond holds (at most max s), noting the clips the child hears.</summary>
-	internal static bool Until(Func<bool> cond, float max)
-	{
-		AudioSource speech = GameObject.Find("ARVoice").GetComponent<AudioSource>();
-		return CardKit.RunUntil(() =>
-		{
-			AudioClip now = speech.isPlaying ? speech.clip : null;
-			if (now != null && now != last)
-				heard.Add(now.name);
-			last = now;
-			return cond();
-		}, max);
-	}
-
 	/// <summary>Waits for the recording bar, presses skip, and waits for the reply to end (ring shown).</summary>
 	internal static void Answer(AppUI ui, ARLogicBase card, GameObject ring)
 	{
-		Assert.True(Until(() => ui.messages.Contains("ProgressBar(true)"), 30));
+		Assert.True(CardKit.RunUntil(() => ui.messages.Contains("ProgressBar(true)"), 30));
 		card.Skill();
-		Assert.True(Until(() => ring.activeSelf, 10));
+		Assert.True(CardKit.RunUntil(() => ring.activeSelf, 10));
 	}
 
 	/// <summary>The last tap: nothing has ended before it, ReGame(true) comes within max s after.</summary>
@@ -60,9 +34,9 @@ public class AR02StoryTestsA
 	{
 		Assert.DoesNotContain("ReGame(true)", ui.messages);
 		HostScene.Tap(target);
-		Assert.True(Until(() => ui.messages.Contains("ReGame(true)"), max));
+		Assert.True(CardKit.RunUntil(() => ui.messages.Contains("ReGame(true)"), max));
 		Assert.Equal("ReGame(true)", ui.messages[ui.messages.Count - 1]);
-		Assert.Empty(errors);
+		Assert.Empty(CardKit.errors);
 	}
 
 	static void Children(Transform parent, int n)
@@ -92,11 +66,11 @@ public class AR02StoryTestsA
 		Assert.Equal(1, card.transform.localScale.y, 4);
 		Answer(ui, card, card.Rings[0]);
 		HostScene.Tap(sheep);
-		Assert.True(Until(() => card.Rings[1].activeSelf, 20));
+		Assert.True(CardKit.RunUntil(() => card.Rings[1].activeSelf, 20));
 		HostScene.Tap(phone);
-		Assert.True(Until(() => card.Rings[2].activeSelf, 20));
+		Assert.True(CardKit.RunUntil(() => card.Rings[2].activeSelf, 20));
 		LastTap(ui, watch, 6);
-		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips9", "clips5", "clips10", "clips6" }, heard);
+		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips9", "clips5", "clips10", "clips6" }, CardKit.heard);
 		Assert.True(card.transform.Find("fk02_01_shoubiao/map").gameObject.activeSelf);
 	}
 
@@ -115,7 +89,7 @@ public class AR02StoryTestsA
 		});
 		Answer(ui, card, card.Ring);
 		LastTap(ui, pig, 40);
-		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips6" }, heard);
+		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips6" }, CardKit.heard);
 		Assert.True(card.cake0.activeSelf);
 		Assert.True(card.transform.Find("moshushi/fk02_02_tuzi").gameObject.activeInHierarchy);
 	}
@@ -137,7 +111,7 @@ public class AR02StoryTestsA
 		});
 		Answer(ui, card, card.Ring);
 		LastTap(ui, cat, 55);
-		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips9", "clips7" }, heard);
+		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips9", "clips7" }, CardKit.heard);
 		Assert.True(card.transform.Find("tianxinmao/fk02_03_matong").gameObject.activeInHierarchy);
 	}
 
@@ -154,10 +128,10 @@ public class AR02StoryTestsA
 			boy = HostScene.Tappable(t, "shaxiaopi_01", X(0));
 		});
 		bool wall = false;
-		Assert.True(Until(() => wall |= card.TheGreatWall.activeSelf, 10));
+		Assert.True(CardKit.RunUntil(() => wall |= card.TheGreatWall.activeSelf, 10));
 		Answer(ui, card, card.Ring);
 		LastTap(ui, boy, 25);
-		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips7" }, heard);
+		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips7" }, CardKit.heard);
 		Assert.Same(card.mat[2], card.transform.Find("pic").GetComponent<Renderer>().material);
 	}
 
@@ -177,7 +151,7 @@ public class AR02StoryTestsA
 		});
 		Answer(ui, card, card.Ring);
 		LastTap(ui, wolf, 25);
-		Assert.Equal(new[] { "clips1", "clips2", "clips4", "clips5", "clips6", "clips7" }, heard);
+		Assert.Equal(new[] { "clips1", "clips2", "clips4", "clips5", "clips6", "clips7" }, CardKit.heard);
 		Assert.True(card.transform.Find("fk02_05_boy01").gameObject.activeSelf);
 		Assert.NotEqual(Color.white, card.transform.Find("Tree_01").GetComponent<Renderer>().materials[1].color);
 	}
@@ -197,12 +171,12 @@ public class AR02StoryTestsA
 		HostScene.Tap(sheep);
 		for (int i = 0; i < 2; i++)
 		{
-			Assert.True(Until(() => card.Rings[1].activeSelf, 12));
+			Assert.True(CardKit.RunUntil(() => card.Rings[1].activeSelf, 12));
 			HostScene.Tap(scope);
 		}
-		Assert.True(Until(() => card.Rings[1].activeSelf, 12));
+		Assert.True(CardKit.RunUntil(() => card.Rings[1].activeSelf, 12));
 		LastTap(ui, scope, 3);
-		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips9" }, heard);
+		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips9" }, CardKit.heard);
 		Assert.Same(card.mats[2], card.transform.Find("pic").GetComponent<Renderer>().material);
 	}
 
@@ -228,7 +202,7 @@ public class AR02StoryTestsA
 		AR02_07IFindYou card = FindYou(out AppUI ui, out GameObject wolf);
 		Answer(ui, card, card.Ring);
 		LastTap(ui, wolf, 20);
-		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips6" }, heard);
+		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips6" }, CardKit.heard);
 		Assert.True(card.transform.Find("fk02_07/fk02_07_oldman").gameObject.activeInHierarchy);
 		Assert.False(card.toys[0].activeSelf);
 	}
@@ -249,7 +223,7 @@ public class AR02StoryTestsA
 		});
 		Answer(ui, card, card.Ring);
 		LastTap(ui, box, 30);
-		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips6" }, heard);
+		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips6" }, CardKit.heard);
 		Assert.Equal(1, card.transform.Find("sun").GetComponent<ParticleSystem>().startSize);
 		Assert.True(card.transform.Find("sun").gameObject.activeSelf);
 	}

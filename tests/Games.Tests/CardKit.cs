@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
@@ -74,16 +75,41 @@ public static class CardKit
 		return anim;
 	}
 
-	/// <summary>Runs frames until the condition holds or maxSeconds pass; says whether it held.</summary>
+	/// <summary>The clips started on ARVoice's speech channel (0) in order, as RunUntil notes them, and the errors logged.</summary>
+	public static readonly List<string> heard = new List<string>();
+	public static readonly List<string> errors = new List<string>();
+	static AudioClip last;
+
+	static CardKit()
+	{
+		Application.logMessageReceived += (m, s, t) => { if (t == LogType.Error) errors.Add(m); };
+	}
+
+	/// <summary>Starts heard and errors afresh.</summary>
+	public static void Listen()
+	{
+		heard.Clear();
+		errors.Clear();
+		last = null;
+	}
+
+	/// <summary>Runs frames until the condition holds or maxSeconds pass, noting the clips heard; says whether it held.</summary>
 	public static bool RunUntil(Func<bool> condition, float maxSeconds)
 	{
 		float end = Time.time + maxSeconds;
-		while (!condition())
+		GameObject voice = GameObject.Find("ARVoice");
+		AudioSource speech = voice ? voice.GetComponent<AudioSource>() : null;
+		while (true)
 		{
+			AudioClip now = speech && speech.isPlaying ? speech.clip : null;
+			if (now != null && now != last)
+				heard.Add(now.name);
+			last = now;
+			if (condition())
+				return true;
 			if (Time.time >= end)
 				return false;
 			Engine.Frame(1f / 30);
 		}
-		return true;
 	}
 }

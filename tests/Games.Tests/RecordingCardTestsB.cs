@@ -7,48 +7,19 @@ using Xunit;
 /// Recording cards run as the app runs them: intro, question, recording skipped by the app's
 /// button, a tap on the character, the three story parts, ReGame(true).
 /// </summary>
-public class RecordingCardTestsB : IDisposable
+public class RecordingCardTestsB
 {
 	AppUI ui;
-	// Clips started on the speech channel (0), in order; errors the engine logged.
-	List<string> heard = new List<string>();
-	List<string> errors = new List<string>();
-	AudioClip last;
 
 	public RecordingCardTestsB()
 	{
-		Application.logMessageReceived += Logged;
 		ui = HostScene.Build();
-	}
-
-	public void Dispose()
-	{
-		Application.logMessageReceived -= Logged;
-	}
-
-	void Logged(string message, string stack, LogType type)
-	{
-		if (type == LogType.Error)
-			errors.Add(message);
-	}
-
-	/// <summary>Frames until the condition holds, noting each clip the child hears on channel 0.</summary>
-	bool Run(Func<bool> until, float maxSeconds)
-	{
-		AudioSource voice = GameObject.Find("ARVoice").GetComponent<AudioSource>();
-		return CardKit.RunUntil(() =>
-		{
-			AudioClip now = voice.isPlaying ? voice.clip : null;
-			if (now != null && now != last)
-				heard.Add(now.name);
-			last = now;
-			return until();
-		}, maxSeconds);
+		CardKit.Listen();
 	}
 
 	void Run(float seconds)
 	{
-		Run(() => false, seconds);
+		CardKit.RunUntil(() => false, seconds);
 	}
 
 	/// <summary>
@@ -57,12 +28,12 @@ public class RecordingCardTestsB : IDisposable
 	/// </summary>
 	void SkipAndTap(ARLogicBase card, GameObject click, GameObject character)
 	{
-		Assert.True(Run(() => ui.messages.Contains("ProgressBar(true)"), 40));
+		Assert.True(CardKit.RunUntil(() => ui.messages.Contains("ProgressBar(true)"), 40));
 		card.Skill();
 		Assert.Equal("ProgressBar(false)", ui.messages[ui.messages.Count - 1]);
-		Assert.True(Run(() => click.activeSelf, 6));
+		Assert.True(CardKit.RunUntil(() => click.activeSelf, 6));
 		Assert.DoesNotContain("ReGame(true)", ui.messages);
-		heard.Clear();
+		CardKit.heard.Clear();
 		HostScene.Tap(character);
 		Assert.False(click.activeSelf);
 	}
@@ -70,13 +41,13 @@ public class RecordingCardTestsB : IDisposable
 	/// <summary>The end: ReGame(true) reaches the UI with the end clip, after the story's clips.</summary>
 	void AssertEnds(float maxSeconds, params int[] story)
 	{
-		Assert.True(Run(() => ui.messages.Contains("ReGame(true)"), maxSeconds));
+		Assert.True(CardKit.RunUntil(() => ui.messages.Contains("ReGame(true)"), maxSeconds));
 		List<string> expected = new List<string>();
 		foreach (int i in story)
 			expected.Add("playVoice" + i);
 		expected.Add("playVoice9");
-		Assert.Equal(expected, heard);
-		Assert.Empty(errors);
+		Assert.Equal(expected, CardKit.heard);
+		Assert.Empty(CardKit.errors);
 	}
 
 	static GameObject Effect(Transform card, string name)
@@ -97,13 +68,13 @@ public class RecordingCardTestsB : IDisposable
 		card.SetActive(true);
 
 		SkipAndTap(wind, wind.Click, box);
-		Assert.True(Run(() => wind.Toy_1.activeSelf, 2));
-		Assert.True(Run(() => wind.yu.activeSelf, 12));
+		Assert.True(CardKit.RunUntil(() => wind.Toy_1.activeSelf, 2));
+		Assert.True(CardKit.RunUntil(() => wind.yu.activeSelf, 12));
 		Assert.True(anim.IsPlaying("swimming_01"));
-		Assert.True(Run(() => !wind.yu.activeSelf, 6));
-		Assert.True(Run(() => wind.shuidi.activeSelf, 6));
+		Assert.True(CardKit.RunUntil(() => !wind.yu.activeSelf, 6));
+		Assert.True(CardKit.RunUntil(() => wind.shuidi.activeSelf, 6));
 		Assert.True(anim.IsPlaying("rian_01"));
-		Assert.True(Run(() => anim.IsPlaying("san_01") && !wind.shuidi.activeSelf, 3));
+		Assert.True(CardKit.RunUntil(() => anim.IsPlaying("san_01") && !wind.shuidi.activeSelf, 3));
 		AssertEnds(12, 5, 6, 7);
 	}
 
@@ -130,15 +101,15 @@ public class RecordingCardTestsB : IDisposable
 		YuanyuanAR yuanyuan = Yuanyuan(out anim, out tap);
 
 		Run(1);
-		Assert.True(Run(() => yuanyuan.Changcheng.activeSelf, 6));
-		Assert.True(Run(() => heard.Contains("playVoice0"), 4));
+		Assert.True(CardKit.RunUntil(() => yuanyuan.Changcheng.activeSelf, 6));
+		Assert.True(CardKit.RunUntil(() => CardKit.heard.Contains("playVoice0"), 4));
 		Assert.False(yuanyuan.Changcheng.activeSelf);
 		SkipAndTap(yuanyuan, yuanyuan.Click, tap);
-		Assert.True(Run(() => yuanyuan.XingXing.activeSelf, 2));
-		Assert.True(Run(() => anim.IsPlaying("fk15_kanxingxing"), 4));
-		Assert.True(Run(() => yuanyuan.chuang.activeSelf, 5));
+		Assert.True(CardKit.RunUntil(() => yuanyuan.XingXing.activeSelf, 2));
+		Assert.True(CardKit.RunUntil(() => anim.IsPlaying("fk15_kanxingxing"), 4));
+		Assert.True(CardKit.RunUntil(() => yuanyuan.chuang.activeSelf, 5));
 		Assert.True(anim.IsPlaying("fk15_shuijiao"));
-		Assert.True(Run(() => !yuanyuan.shaxiaopi.activeSelf, 13));
+		Assert.True(CardKit.RunUntil(() => !yuanyuan.shaxiaopi.activeSelf, 13));
 		Assert.True(yuanyuan.feichuan.GetComponent<Animation>().IsPlaying("fk14_fly"));
 		AssertEnds(6, 5, 6, 7);
 	}
@@ -150,7 +121,7 @@ public class RecordingCardTestsB : IDisposable
 		GameObject tap;
 		Yuanyuan(out anim, out tap);
 
-		Assert.True(Run(() => ui.messages.Contains("ProgressBar(true)"), 40));
+		Assert.True(CardKit.RunUntil(() => ui.messages.Contains("ProgressBar(true)"), 40));
 		float start = Time.time;
 		while (Time.time < start + 2.9f)
 		{
@@ -160,7 +131,7 @@ public class RecordingCardTestsB : IDisposable
 		}
 		Run(0.2f);
 		Assert.True(anim.IsPlaying("fk15_dihuatongxunhuan"));
-		Assert.Empty(errors);
+		Assert.Empty(CardKit.errors);
 	}
 
 	[Fact]
@@ -175,17 +146,17 @@ public class RecordingCardTestsB : IDisposable
 		card.SetActive(true);
 
 		Run(1);
-		Assert.True(Run(() => chuangKe.Changcheng.activeSelf, 6));
-		Assert.True(Run(() => heard.Contains("playVoice0"), 4));
+		Assert.True(CardKit.RunUntil(() => chuangKe.Changcheng.activeSelf, 6));
+		Assert.True(CardKit.RunUntil(() => CardKit.heard.Contains("playVoice0"), 4));
 		SkipAndTap(chuangKe, chuangKe.Click, tap);
-		Assert.True(Run(() => chuangKe.lou.activeSelf && chuangKe.birdfly.activeSelf, 2));
-		Assert.True(Run(() => chuangKe.star.activeSelf, 12));
+		Assert.True(CardKit.RunUntil(() => chuangKe.lou.activeSelf && chuangKe.birdfly.activeSelf, 2));
+		Assert.True(CardKit.RunUntil(() => chuangKe.star.activeSelf, 12));
 		Assert.False(chuangKe.birdfly.activeSelf);
-		Assert.True(Run(() => chuangKe.shuye.activeSelf, 8));
+		Assert.True(CardKit.RunUntil(() => chuangKe.shuye.activeSelf, 8));
 		Assert.True(anim.IsPlaying("fk02_weishi"));
-		Assert.True(Run(() => anim.IsPlaying("fk02_jump"), 9));
-		Assert.True(Run(() => chuangKe.baba.activeSelf, 3));
-		Assert.True(Run(() => anim.IsPlaying("fk02_bishengao"), 9));
+		Assert.True(CardKit.RunUntil(() => anim.IsPlaying("fk02_jump"), 9));
+		Assert.True(CardKit.RunUntil(() => chuangKe.baba.activeSelf, 3));
+		Assert.True(CardKit.RunUntil(() => anim.IsPlaying("fk02_bishengao"), 9));
 		AssertEnds(15, 5, 13, 6, 12, 7);
 	}
 
@@ -202,20 +173,20 @@ public class RecordingCardTestsB : IDisposable
 		card.SetActive(true);
 
 		SkipAndTap(wolf, wolf.Click, tap);
-		Assert.True(Run(() => wolf.tudi.activeSelf, 3));
+		Assert.True(CardKit.RunUntil(() => wolf.tudi.activeSelf, 3));
 		Assert.True(wolf.Rain.activeSelf);
 		// The ground rises for 1 s; only when it stands does the water swell and the fish swim.
 		Run(0.9f);
 		Assert.Equal(0, wolf.shui.transform.localScale.x);
-		Assert.True(Run(() => wolf.shui.transform.localScale.x > 0, 0.3f));
+		Assert.True(CardKit.RunUntil(() => wolf.shui.transform.localScale.x > 0, 0.3f));
 		Assert.Equal(1, wolf.tudi.transform.localScale.y);
 		Assert.True(fish.IsPlaying("fk12_zhengzha"));
-		Assert.True(Run(() => fish.IsPlaying("Take 001"), 2.2f));
-		Assert.True(Run(() => wolf.tree.activeSelf, 12));
+		Assert.True(CardKit.RunUntil(() => fish.IsPlaying("Take 001"), 2.2f));
+		Assert.True(CardKit.RunUntil(() => wolf.tree.activeSelf, 12));
 		Assert.False(wolf.tudi.activeSelf);
-		Assert.True(Run(() => wolf.wuzi.activeSelf, 9));
+		Assert.True(CardKit.RunUntil(() => wolf.wuzi.activeSelf, 9));
 		Assert.True(wolf.Pen.activeSelf);
-		Assert.True(Run(() => anim.IsPlaying("fk12_fachou"), 1.5f));
+		Assert.True(CardKit.RunUntil(() => anim.IsPlaying("fk12_fachou"), 1.5f));
 		AssertEnds(11, 5, 6, 7);
 	}
 
@@ -232,14 +203,14 @@ public class RecordingCardTestsB : IDisposable
 		card.SetActive(true);
 
 		SkipAndTap(vase, vase.Click, tap);
-		Assert.True(Run(() => boy.IsPlaying("fk11_run"), 3.5f));
-		Assert.True(Run(() => vase.zhuxiaopang.activeSelf, 11));
-		Assert.True(Run(() => vase.water.activeSelf, 1.5f));
+		Assert.True(CardKit.RunUntil(() => boy.IsPlaying("fk11_run"), 3.5f));
+		Assert.True(CardKit.RunUntil(() => vase.zhuxiaopang.activeSelf, 11));
+		Assert.True(CardKit.RunUntil(() => vase.water.activeSelf, 1.5f));
 		Assert.True(pig.IsPlaying("ar11_sheji"));
 		Assert.True(vase.gunG.activeSelf);
-		Assert.True(Run(() => !vase.zhuxiaopang.activeSelf, 3.5f));
+		Assert.True(CardKit.RunUntil(() => !vase.zhuxiaopang.activeSelf, 3.5f));
 		Assert.False(vase.water.activeSelf);
-		Assert.True(Run(() => vase.Rain.activeSelf, 6));
+		Assert.True(CardKit.RunUntil(() => vase.Rain.activeSelf, 6));
 		Assert.True(boy.IsPlaying("fk11_talk"));
 		AssertEnds(8, 5, 6, 12, 8, 7, 10);
 		Assert.False(vase.Rain.activeSelf);
@@ -260,12 +231,12 @@ public class RecordingCardTestsB : IDisposable
 
 		SkipAndTap(friends, friends.Click, box);
 		Assert.False(box.activeSelf);
-		Assert.True(Run(() => friends.tumeimei.activeSelf && friends.ball.activeSelf, 2.2f));
-		Assert.True(Run(() => scene.IsPlaying("fk11_tumeimei_football"), 2));
-		Assert.True(Run(() => friends.StarEffect.activeSelf, 5));
+		Assert.True(CardKit.RunUntil(() => friends.tumeimei.activeSelf && friends.ball.activeSelf, 2.2f));
+		Assert.True(CardKit.RunUntil(() => scene.IsPlaying("fk11_tumeimei_football"), 2));
+		Assert.True(CardKit.RunUntil(() => friends.StarEffect.activeSelf, 5));
 		Assert.False(friends.ball.activeSelf);
-		Assert.True(Run(() => friends.zhuxiaopang.activeSelf && friends.floor.activeSelf, 13));
-		Assert.True(Run(() => scene.IsPlaying("fk11_yongbao"), 2.5f));
+		Assert.True(CardKit.RunUntil(() => friends.zhuxiaopang.activeSelf && friends.floor.activeSelf, 13));
+		Assert.True(CardKit.RunUntil(() => scene.IsPlaying("fk11_yongbao"), 2.5f));
 		AssertEnds(6, 5, 6, 7);
 	}
 
@@ -280,16 +251,16 @@ public class RecordingCardTestsB : IDisposable
 		card.SetActive(true);
 
 		SkipAndTap(triangle, triangle.Click, tap);
-		Assert.True(Run(() => triangle.Toy_1.activeSelf && triangle.Toy_2.activeSelf, 1.2f));
-		Assert.True(Run(() => anim.IsPlaying("fk04_dajian01"), 5.5f));
-		Assert.True(Run(() => triangle.Toy_3.activeSelf, 4));
+		Assert.True(CardKit.RunUntil(() => triangle.Toy_1.activeSelf && triangle.Toy_2.activeSelf, 1.2f));
+		Assert.True(CardKit.RunUntil(() => anim.IsPlaying("fk04_dajian01"), 5.5f));
+		Assert.True(CardKit.RunUntil(() => triangle.Toy_3.activeSelf, 4));
 		Assert.False(triangle.Toy_1.activeSelf);
 		Run(1);
 		Assert.True(plane.IsPlaying("fk04_piao01"));
-		Assert.True(Run(() => triangle.Toy_4.activeSelf, 4));
+		Assert.True(CardKit.RunUntil(() => triangle.Toy_4.activeSelf, 4));
 		Assert.False(triangle.Toy_3.activeSelf);
-		Assert.True(Run(() => anim.IsPlaying("fk04_tian01"), 3.5f));
-		Assert.True(Run(() => !triangle.Toy_4.activeSelf, 3.5f));
+		Assert.True(CardKit.RunUntil(() => anim.IsPlaying("fk04_tian01"), 3.5f));
+		Assert.True(CardKit.RunUntil(() => !triangle.Toy_4.activeSelf, 3.5f));
 		AssertEnds(10, 5, 6, 7, 10, 8);
 	}
 
@@ -305,17 +276,17 @@ public class RecordingCardTestsB : IDisposable
 		WatermeionPeelAR watermelon = CardKit.Fill(card.AddComponent<WatermeionPeelAR>());
 		card.SetActive(true);
 
-		Assert.True(Run(() => heard.Contains("playVoice0"), 5));
+		Assert.True(CardKit.RunUntil(() => CardKit.heard.Contains("playVoice0"), 5));
 		Assert.True(watermelon.xiguapi.activeSelf);
 		SkipAndTap(watermelon, watermelon.Click, tap);
-		Assert.True(Run(() => watermelon.tianxinmao.activeSelf, 4.5f));
+		Assert.True(CardKit.RunUntil(() => watermelon.tianxinmao.activeSelf, 4.5f));
 		Assert.False(cat.IsPlaying("fk09_jianlaji"));
-		Assert.True(Run(() => cat.IsPlaying("fk09_jianlaji"), 1.2f));
-		Assert.True(Run(() => !watermelon.tianxinmao.activeSelf, 5.5f));
-		Assert.True(Run(() => watermelon.rain.activeSelf, 4.5f));
-		Assert.True(Run(() => watermelon.suliaodai.activeSelf && anim.IsPlaying("fk09_jianqi"), 2.5f));
-		Assert.True(Run(() => anim.IsPlaying("fk09_run01"), 5));
-		Assert.True(Run(() => watermelon.lubiao1.activeSelf, 14));
+		Assert.True(CardKit.RunUntil(() => cat.IsPlaying("fk09_jianlaji"), 1.2f));
+		Assert.True(CardKit.RunUntil(() => !watermelon.tianxinmao.activeSelf, 5.5f));
+		Assert.True(CardKit.RunUntil(() => watermelon.rain.activeSelf, 4.5f));
+		Assert.True(CardKit.RunUntil(() => watermelon.suliaodai.activeSelf && anim.IsPlaying("fk09_jianqi"), 2.5f));
+		Assert.True(CardKit.RunUntil(() => anim.IsPlaying("fk09_run01"), 5));
+		Assert.True(CardKit.RunUntil(() => watermelon.lubiao1.activeSelf, 14));
 		Assert.False(watermelon.rain.activeSelf);
 		AssertEnds(9, 5, 6, 11, 7);
 	}
