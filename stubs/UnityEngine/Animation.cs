@@ -10,7 +10,6 @@ namespace UnityEngine
 	{
 		public float length = 1;
 		public WrapMode wrapMode;
-		internal AnimationState Copy() { return (AnimationState)MemberwiseClone(); }
 	}
 
 	public class AnimationState

@@ -69,24 +69,14 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		Material[] mats;
-		public Material material
+		// A renderer with no materials gets one of its own when first asked, as in Unity.
+		Material[] Materials()
 		{
-			get
-			{
-				if (mats == null || mats.Length == 0) mats = new Material[] { new Material() };
-				return mats[0];
-			}
-			set
-			{
-				if (mats == null || mats.Length == 0) mats = new Material[1];
-				mats[0] = value;
-			}
+			if (mats == null || mats.Length == 0) mats = new Material[] { new Material() };
+			return mats;
 		}
-		public Material[] materials
-		{
-			get { if (mats == null) material.ToString(); return mats; }
-			set { mats = value; }
-		}
+		public Material material { get { return Materials()[0]; } set { Materials()[0] = value; } }
+		public Material[] materials { get { return Materials(); } set { mats = value; } }
 		// An instantiated renderer gets its own material instances.
 		internal override void AfterCopy()
 		{
