@@ -251,6 +251,7 @@ public class Energy : ARLogicBase
         {
             script.PlayAudioClip(clips[6], 0,false);
             script.Stop(1);
+            canFillerPlay = false;
             canMove = false;
             anim.Play("idle");
             bus.localPosition = new Vector3(3.4f, bus.localPosition.y, bus.localPosition.z);

@@ -103,7 +103,7 @@ public class LongAndLongAR : ARLogicBase {
             case 4: if (Toy_3.GetComponent<Animation>().IsPlaying("fk03_xizao") == false) Toy_3.GetComponent<Animation>().Play("fk03_xizao"); break;
             case 5:
                 break;
-            case 6: if (this.GetComponent<Animation>().IsPlaying("fk03_tiaowang") == false) this.GetComponent<Animation>().Play("fk03_tiaowang"); break;
+            case 6: if (this.GetComponent<Animation>().IsPlaying("fk03_eat") == false) this.GetComponent<Animation>().Play("fk03_eat"); break;
         }
         // Idle fallback: any time no clip is playing, the character plays fk03_look.
         if (!this.GetComponent<Animation>().isPlaying)

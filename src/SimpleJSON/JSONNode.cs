@@ -45,13 +45,13 @@ namespace SimpleJSON
 			if (members != null)
 			{
 				foreach (KeyValuePair<string, JSONNode> m in members)
-					sb.Append(sb.Length == 0 ? "{" : ",").Append('"').Append(m.Key).Append("\":").Append(m.Value);
+					sb.Append(sb.Length == 0 ? "{" : ",").Append('"').Append(m.Key).Append("\":").Append(m.Value.ToString());
 				return sb.Length == 0 ? "{}" : sb.Append('}').ToString();
 			}
 			if (items != null)
 			{
 				foreach (JSONNode i in items)
-					sb.Append(sb.Length == 0 ? "[" : ",").Append(i);
+					sb.Append(sb.Length == 0 ? "[" : ",").Append(i.ToString());
 				return sb.Length == 0 ? "[]" : sb.Append(']').ToString();
 			}
 			return "";

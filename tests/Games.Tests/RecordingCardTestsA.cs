@@ -142,7 +142,21 @@ public class RecordingCardTestsA
 			spot.transform.position = new Vector3(0, 2, 5);
 		});
 		GameObject hero = HostScene.Tappable(c.transform, "juanjuanyang_01", Vector3.zero);
-		Assert.True(Story(c, c.playVoice, c.Click, hero, () => c.Water.activeSelf));
+		Animation anim = c.GetComponent<Animation>();
+		int eating = 0, otherClip = 0;
+		Assert.True(Story(c, c.playVoice, c.Click, hero, () =>
+		{
+			// While the eating voice plays, the eat clip plays, not the jump.
+			if (TapCardTestsB.Heard(0) == "playVoice12")
+			{
+				eating++;
+				if (!anim.IsPlaying("fk03_eat") || anim.IsPlaying("fk03_tiaowang"))
+					otherClip++;
+			}
+			return c.Water.activeSelf;
+		}));
+		Assert.True(eating > 10);
+		Assert.Equal(0, otherClip);
 		Assert.Equal(spot.transform.position, c.FixdedPosition.transform.position);
 	}
 

@@ -268,6 +268,9 @@ public class TapCardTestsB
 		Assert.True(CardKit.RunUntil(() => Ends(ui) == 1, 1));
 		Assert.Equal("clips6", Heard(0));
 		Assert.Null(Heard(1));
+		// Once the end clip is over, the filler prompt stays silent.
+		Assert.True(CardKit.RunUntil(() => Heard(0) == null, 3));
+		Assert.False(CardKit.RunUntil(() => Heard(0) != null, 10));
 	}
 
 	/// <summary>Cars, walkers, the light box and the floor with their rings; the card stays inactive.</summary>
