@@ -95,32 +95,55 @@ namespace UnityEngine
 
 	public class Animator : Behaviour
 	{
-		string state = "", next;
-		float seconds;
+		// Each layer has its own current state and clock.
+		class Layer
+		{
+			internal string state = "", next;
+			internal float seconds;
+			internal Layer Copy() { return (Layer)MemberwiseClone(); }
+		}
+		Dictionary<int, Layer> layers = new Dictionary<int, Layer>();
 		Dictionary<string, bool> bools = new Dictionary<string, bool>();
 
-		// As in Unity, the state played takes effect at the animator's next update (the last Play wins).
-		public void Play(string stateName) { next = stateName; }
+		Layer At(int layer)
+		{
+			Layer l;
+			if (!layers.TryGetValue(layer, out l)) layers[layer] = l = new Layer();
+			return l;
+		}
+		// As in Unity, the state played takes effect at the animator's next update (the last Play
+		// wins); layer -1 is the base layer here.
+		public void Play(string stateName, int layer = -1) { At(layer < 0 ? 0 : layer).next = stateName; }
 		public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
 		public void SetBool(string name, bool value) { bools[name] = value; }
 		public bool GetBool(string name) { bool v; return bools.TryGetValue(name, out v) && v; }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
+			Layer l = At(layerIndex);
 			AnimatorStateInfo info = new AnimatorStateInfo();
-			info.state = state; info.seconds = seconds;
+			info.state = l.state; info.seconds = l.seconds;
 			return info;
 		}
 		public void Stop() { }
 		internal override void Tick(float dt)
 		{
-			if (next != null && next != state)
+			foreach (Layer l in layers.Values)
 			{
-				state = next;
-				seconds = 0;
+				if (l.next != null && l.next != l.state)
+				{
+					l.state = l.next;
+					l.seconds = 0;
+				}
+				l.next = null;
+				if (enabled) l.seconds += dt;
 			}
-			next = null;
-			if (enabled) seconds += dt;
 		}
-		internal override void AfterCopy() { bools = new Dictionary<string, bool>(bools); }
+		internal override void AfterCopy()
+		{
+			bools = new Dictionary<string, bool>(bools);
+			Dictionary<int, Layer> copy = new Dictionary<int, Layer>();
+			foreach (KeyValuePair<int, Layer> l in layers) copy[l.Key] = l.Value.Copy();
+			layers = copy;
+		}
 	}
 }

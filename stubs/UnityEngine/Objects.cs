@@ -107,7 +107,8 @@ namespace UnityEngine
 				if (c is T && !c.destroyed) list.Add((T)(object)c);
 			return list.ToArray();
 		}
-		public T GetComponentInChildren<T>() { T[] all = GetComponentsInChildren<T>(); return all.Length > 0 ? all[0] : default(T); }
+		// As in Unity, the object itself is searched whether it is active or not; its children only when active.
+		public T GetComponentInChildren<T>() { T[] all = activeInHierarchy ? GetComponentsInChildren<T>() : GetComponents<T>(); return all.Length > 0 ? all[0] : default(T); }
 		public T[] GetComponentsInChildren<T>()
 		{
 			List<T> list = new List<T>();

@@ -225,6 +225,15 @@ public class TapCardTestsA
 		End(() => Drag(light, light.transform.position + new Vector3(1, 0, 0)), "clips0", "clips1", "clips2", "clips3");
 		Assert.False(loop.isPlaying);
 		Assert.True(story.newfoods[0].activeSelf && !story.colorFoods[0].activeSelf);
+
+		// Play again: the light goes back to 1, the foods back, and the desk starts the story again.
+		story.ResetAll();
+		Assert.Equal("ReGame(false)", ui.messages[ui.messages.Count - 1]);
+		Assert.Equal(1f, light.GetComponent<Light>().intensity);
+		Assert.True(!story.newfoods[0].activeSelf && story.colorFoods[0].activeSelf);
+		Tap(desk);
+		Assert.False(story.rings[0].activeSelf);
+		Assert.True(voice.isPlaying && voice.clip.name == "clips0");
 	}
 
 	[Fact]

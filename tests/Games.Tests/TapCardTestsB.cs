@@ -100,10 +100,15 @@ public class TapCardTestsB
 	}
 
 	[Fact]
-	public void PhysicalMachineDropsLeavesAndEndsWhenTheTruckHasCrossed()
+	public void PhysicalMachineDropsLeavesCleansThemUpAndEndsWhenTheTruckHasCrossed()
 	{
 		AppUI ui = HostScene.Build();
 		PhysicalMachine machine = Machine(HostScene.Card("PhysicalMachine"));
+		Transform truck = machine.transform.Find("color mesh/AR08_che_00");
+		// The truck starts at x -4, so it crosses x 6 after 20 s.
+		truck.localPosition = new Vector3(-4, 0, 0);
+		GameObject button = HostScene.Tappable(machine.transform, "rubbishButton", new Vector3(3, 2, 0));
+		GameObject container = HostScene.Tappable(machine.transform, "container", new Vector3(0, -2, 0));
 		machine.gameObject.SetActive(true);
 		Engine.Frame(1f / 30);
 		Assert.Equal("clips0", Heard(0));
@@ -112,9 +117,25 @@ public class TapCardTestsB
 		HostScene.Tap(GameObject.Find("ar08_shu"));
 		Assert.Equal("clips1", Heard(0));
 		Assert.Equal(parts + 3, machine.transform.childCount);
-		Assert.False(CardKit.RunUntil(() => Ends(ui) > 0, 11));
-		Assert.True(CardKit.RunUntil(() => Ends(ui) == 1, 2));
-		Assert.True(GameObject.Find("AR08_che_00").transform.localPosition.x > 6);
+		Assert.True(CardKit.RunUntil(() => machine.rings[1].activeSelf, 6.1f));
+		HostScene.Tap(button);
+		Assert.Equal("clips2", Heard(0));
+		Animator anim = truck.GetComponent<Animator>();
+		Assert.True(anim.GetBool("ToClean"));
+		// The controller asset's ToClean transition takes layer 1 to "clean"; the truck drives on
+		// with "move" on the base layer.
+		anim.Play("clean", 1);
+		Assert.True(CardKit.RunUntil(() => machine.leaves[0].transform.parent == machine.targetPos, 2.5f));
+		Assert.All(machine.leaves, l => Assert.Same(machine.targetPos, l.transform.parent));
+		Assert.True(anim.GetCurrentAnimatorStateInfo(0).IsName("move"));
+		Assert.False(anim.GetBool("ToClean"));
+		Assert.True(CardKit.RunUntil(() => machine.rings[2].activeSelf, 6.5f));
+		HostScene.Tap(container);
+		Assert.Equal("clips3", Heard(0));
+		Assert.All(machine.manures, m => Assert.True(m.activeSelf));
+		Assert.False(CardKit.RunUntil(() => Ends(ui) > 0, 19.5f - Time.time));
+		Assert.True(CardKit.RunUntil(() => Ends(ui) == 1, 1));
+		Assert.True(truck.localPosition.x > 6);
 		Assert.Equal("clips4", Heard(0));
 		Assert.Null(Heard(1));
 	}
