@@ -265,6 +265,8 @@ public class RoadAR : ARLogicBase {
 	
 	public override void ResetAll()
 	{
+		StopAllCoroutines();
+		audCar.Stop();
 		
 		PlayVoice(clips[3]);
 	

@@ -191,6 +191,8 @@ public class WorryAR : ARLogicBase {
         // same spot.
         drill.transform.localPosition = drillPosition;
         drill.SetActive(false);
+        brick.SetActive(false);
+        wood.SetActive(false);
         zhishi.SetActive(false);
         audBg.clip = bgClip;
         audBg.Play();

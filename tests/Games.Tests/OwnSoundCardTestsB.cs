@@ -170,5 +170,7 @@ public class OwnSoundCardTestsB
 		Assert.False(card.car3.activeSelf || card.anger.activeSelf);
 		Assert.True(CardKit.RunUntil(() => ui.messages.Contains("ReGame(true)"), 1));
 		Assert.True(Hears(card, card.againClip));
+		card.ResetAll();
+		Assert.False(card.drill.activeSelf || card.brick.activeSelf || card.wood.activeSelf);
 	}
 }

@@ -66,6 +66,31 @@ public class OwnSoundCardTestsC
 	}
 
 	[Fact]
+	public void RoadARResetSoonAfterTheBuildingTapDropsThatRoundsCarSoundAndEnd()
+	{
+		GameObject building = null;
+		RoadAR c = Make<RoadAR>(t =>
+		{
+			HostScene.Child(t, "car1").AddComponent<MoveRight>();
+			HostScene.Child(t, "car4").AddComponent<MoveRight>();
+			HostScene.Child(t, "car2").AddComponent<MoveLeft>();
+			HostScene.Child(t, "car3").AddComponent<MoveLeft>();
+			building = HostScene.Tappable(t, "building_01", new Vector3(0, 3, 0));
+		});
+		Engine.Run(18.5f);
+		HostScene.Tap(building);
+		Assert.Equal(1, c.state);
+		Engine.Run(3);
+		c.ResetAll();
+		Engine.Run(4);
+		Assert.False(c.GetComponent<AudioSource>().isPlaying);
+		Assert.Equal(c.clips[3], Voice());
+		Engine.Run(20);
+		Assert.False(Ended());
+		Assert.True(c.roadClick.activeSelf);
+	}
+
+	[Fact]
 	public void EarthARThreeAreasTappedThenTheIdlePromptEndsTheRound()
 	{
 		GameObject land = null, grass = null, farm = null;
