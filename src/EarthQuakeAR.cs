@@ -226,6 +226,7 @@ public class EarthQuakeAR : ARLogicBase {
 		tree06.transform.localEulerAngles = tree06Roate;
 		tree07.transform.localEulerAngles = tree07Roate;
 		audBg.clip = background;
+		audBg.volume = 1f;
 		audBg.Play ();
 		// Replays the two-second prompt, just as Start does.
 		StartCoroutine ("TwoSecond");
@@ -236,6 +237,8 @@ public class EarthQuakeAR : ARLogicBase {
 		house2.GetComponent<Collider> ().enabled = true;
 		// Lets EarthQuake keep rescheduling itself again on the next quake.
 		isPlay = true;
+		time1 = 0.03f;
+		time2 = 0.06f;
 	}
 	public override void SetObjFix(bool fix)
 	{

@@ -166,9 +166,9 @@ public class FoodSafetyCtr : ARLogicBase
 
 
     /// <summary>
-    /// Polls every frame and never exits by itself; each tap starts another copy, and only
-    /// StopAllCoroutines in PlayAgain ends them. Any running copy replays its branch whenever the
-    /// eating state has passed its end.
+    /// Polls every frame until the eating state has passed its end, plays its branch once and
+    /// stops; each tap starts its own copy, and StopAllCoroutines in PlayAgain ends any copy still
+    /// waiting.
     /// </summary>
     IEnumerator ResetAnimator(bool isOver)
     {
@@ -192,6 +192,7 @@ public class FoodSafetyCtr : ARLogicBase
                     
                     ani.Play("New State");
                 }
+                yield break;
             }
             yield return new WaitForEndOfFrame();
         }

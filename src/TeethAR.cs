@@ -125,8 +125,9 @@ public class TeethAR : ARLogicBase
     /// </summary>
     public override void ResetAll()
     {
-        // Started by name so it can be stopped by name; a second call before 31 seconds runs two
-        // overlapping resets.
+        // An earlier reset or the pending closing clip is stopped first; started by name so it can
+        // be stopped by name.
+        StopAllCoroutines();
         StartCoroutine("WaitPlayVideoAgain");
     }
 

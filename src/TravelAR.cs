@@ -270,8 +270,7 @@ public class TravelAR : ARLogicBase
         yun.GetComponent<Renderer>().material.SetColor("_TintColor", new Color(128f/255f, 128f / 255f, 128f/255f));
         yun1.GetComponent<Renderer>().material.SetColor("_TintColor", new Color(128f / 255f, 128f / 255f, 128f / 255f));
 
-        // House people are not hidden again here, so after a replay they stay active where their
-        // positions were reset.
+        HousePeopleDisappear();
         SeaPeoPleIdle();
         starts.SetActive(false);
         audTravel.clip = travel1Clip;
