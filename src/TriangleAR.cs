@@ -378,6 +378,9 @@ public class TriangleAR : ARLogicBase
         Click.SetActive(false);
         huatong.SetActive(false);
         stareffect.SetActive(false);
+        FixdedPosition.transform.localPosition=CameraPos;
+        CancelInvoke();
+        StopAllCoroutines();
         state=0;
         canClick=false;
         this.GetComponent<Animation>().Play("fk04_wudao01");

@@ -421,6 +421,9 @@ public class WatermeionPeelAR : ARLogicBase {
         rain.SetActive(false);
         xiguapi.SetActive(false);
         tianxinmao.SetActive(false);
+        FixdedPosition.transform.localPosition = CameraPos;
+        CancelInvoke();
+        StopAllCoroutines();
         // Goes back to the intro state, and Question is rescheduled below. The animation and clip
         // match Start, but there are no grow-in tweens.
         state = 0;

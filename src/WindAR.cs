@@ -381,6 +381,8 @@ public class WindAR : ARLogicBase
         // Puts the fish back at their start point, since ShowAnimation2 tweens them to x = -1 and
         // the next run tweens from here.
         yu.transform.localPosition=new Vector3(1,0.56f,-0.67f);
+        CancelInvoke();
+        StopAllCoroutines();
         state=0;
         canClick=false;
         this.GetComponent<Animation>().Play("talk_02");

@@ -375,17 +375,21 @@ public class YuanyuanAR : ARLogicBase {
         XingXing.SetActive(false);
         chuang.SetActive(false);
         shaxiaopi.SetActive(true);
+        tiaosepan.SetActive(true);
         huabi.SetActive(true);
         huaban.SetActive(true);
         star.SetActive(false);
         huatong.SetActive(false);
-        // Puts back position and rotation but not the scale or camera rotation set elsewhere; the
-        // camera position comes from the value saved in Awake.
-        this.transform.position = Vector3.zero;
+        // Puts back position and rotation but not the scale set elsewhere; the camera pose comes
+        // from the values saved in Awake.
+        this.transform.localPosition = Vector3.zero;
         this.transform.eulerAngles = new Vector3(0,-60,0);
         Effect.transform.position = Click.transform.position;
         Changcheng.SetActive(false);
         FixedPostion.localPosition = FixedPos;
+        FixedPostion.localEulerAngles = CameraRot;
+        CancelInvoke();
+        StopAllCoroutines();
         this.GetComponent<Animation>().Play("fk15_huahua");
         Invoke("Drawing", 3f);
         // Cleared so that NoVoice prompts again in the next run's recording step.

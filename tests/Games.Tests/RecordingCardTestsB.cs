@@ -57,15 +57,31 @@ public class RecordingCardTestsB
 		return go;
 	}
 
+	/// <summary>Play again in the middle of the story: nothing of the old run comes back or ends the new one.</summary>
+	void PlayAgainMidStory(ARLogicBase card, Transform camera, Func<bool> oldRun)
+	{
+		card.ResetAll();
+		Assert.Equal(Vector3.zero, camera.localPosition);
+		Assert.False(CardKit.RunUntil(() => oldRun() || ui.messages.Contains("ReGame(true)"), 20));
+	}
+
+	static WindAR Wind(out Animation anim, out GameObject box)
+	{
+		GameObject card = HostScene.Card("WindAR");
+		anim = CardKit.Anim(card, 2, "talk_02", "talk_01", "gave_01", "talk_03", "swimming_01", "rian_01", "san_01");
+		Effect(card.transform, "Star");
+		box = HostScene.Tappable(card.transform, "Box001", Vector3.zero);
+		WindAR wind = CardKit.Fill(card.AddComponent<WindAR>());
+		card.SetActive(true);
+		return wind;
+	}
+
 	[Fact]
 	public void WindARShowsTheToyTheFishAndTheRainToTheEnd()
 	{
-		GameObject card = HostScene.Card("WindAR");
-		Animation anim = CardKit.Anim(card, 2, "talk_02", "talk_01", "gave_01", "talk_03", "swimming_01", "rian_01", "san_01");
-		Effect(card.transform, "Star");
-		GameObject box = HostScene.Tappable(card.transform, "Box001", Vector3.zero);
-		WindAR wind = CardKit.Fill(card.AddComponent<WindAR>());
-		card.SetActive(true);
+		Animation anim;
+		GameObject box;
+		WindAR wind = Wind(out anim, out box);
 
 		SkipAndTap(wind, wind.Click, box);
 		Assert.True(CardKit.RunUntil(() => wind.Toy_1.activeSelf, 2));
@@ -76,6 +92,18 @@ public class RecordingCardTestsB
 		Assert.True(anim.IsPlaying("rian_01"));
 		Assert.True(CardKit.RunUntil(() => anim.IsPlaying("san_01") && !wind.shuidi.activeSelf, 3));
 		AssertEnds(12, 5, 6, 7);
+	}
+
+	[Fact]
+	public void WindARPlayAgainMidStoryStopsTheToyStory()
+	{
+		Animation anim;
+		GameObject box;
+		WindAR wind = Wind(out anim, out box);
+
+		SkipAndTap(wind, wind.Click, box);
+		Assert.True(CardKit.RunUntil(() => wind.Toy_1.activeSelf, 2));
+		PlayAgainMidStory(wind, wind.FixdedPosition.transform, () => wind.yu.activeSelf);
 	}
 
 	static YuanyuanAR Yuanyuan(out Animation anim, out GameObject tap)
@@ -112,6 +140,23 @@ public class RecordingCardTestsB
 		Assert.True(CardKit.RunUntil(() => !yuanyuan.shaxiaopi.activeSelf, 13));
 		Assert.True(yuanyuan.feichuan.GetComponent<Animation>().IsPlaying("fk14_fly"));
 		AssertEnds(6, 5, 6, 7);
+		yuanyuan.ResetAll();
+		Assert.True(yuanyuan.tiaosepan.activeSelf);
+		Assert.Equal(Vector3.zero, yuanyuan.transform.localPosition);
+	}
+
+	[Fact]
+	public void YuanyuanARPlayAgainDuringTheRecordingTurnsTheCameraBackAndDropsItsTimers()
+	{
+		Animation anim;
+		GameObject tap;
+		YuanyuanAR yuanyuan = Yuanyuan(out anim, out tap);
+
+		Assert.True(CardKit.RunUntil(() => ui.messages.Contains("ProgressBar(true)"), 40));
+		yuanyuan.ResetAll();
+		Assert.Equal(Vector3.zero, yuanyuan.FixedPostion.localEulerAngles);
+		Run(35);
+		Assert.DoesNotContain("Skill2(true)", ui.messages);
 	}
 
 	[Fact]
@@ -240,15 +285,24 @@ public class RecordingCardTestsB
 		AssertEnds(6, 5, 6, 7);
 	}
 
+	static TriangleAR Triangle(out Animation anim, out GameObject tap)
+	{
+		GameObject card = HostScene.Card("TriangleAR");
+		anim = CardKit.Anim(card, 2, "fk04_wudao01", "fk04_xuanzhuan01", "fk04_chuchang01", "fk04_dajian01", "fk04_tian01", "fa04_talk01", "fa04_dihuatong01", "fa04_idel01", "fa04_idel02");
+		CardKit.Anim(HostScene.Child(card.transform, "Toy_3"), 2, "fk04_piao01");
+		tap = HostScene.Tappable(card.transform, "miaoxiaomei_01", Vector3.zero);
+		TriangleAR triangle = CardKit.Fill(card.AddComponent<TriangleAR>());
+		card.SetActive(true);
+		return triangle;
+	}
+
 	[Fact]
 	public void TriangleARThrowsTheToysFliesThePlaneAndEnds()
 	{
-		GameObject card = HostScene.Card("TriangleAR");
-		Animation anim = CardKit.Anim(card, 2, "fk04_wudao01", "fk04_xuanzhuan01", "fk04_chuchang01", "fk04_dajian01", "fk04_tian01", "fa04_talk01", "fa04_dihuatong01", "fa04_idel01", "fa04_idel02");
-		Animation plane = CardKit.Anim(HostScene.Child(card.transform, "Toy_3"), 2, "fk04_piao01");
-		GameObject tap = HostScene.Tappable(card.transform, "miaoxiaomei_01", Vector3.zero);
-		TriangleAR triangle = CardKit.Fill(card.AddComponent<TriangleAR>());
-		card.SetActive(true);
+		Animation anim;
+		GameObject tap;
+		TriangleAR triangle = Triangle(out anim, out tap);
+		Animation plane = triangle.Toy_3.GetComponent<Animation>();
 
 		SkipAndTap(triangle, triangle.Click, tap);
 		Assert.True(CardKit.RunUntil(() => triangle.Toy_1.activeSelf && triangle.Toy_2.activeSelf, 1.2f));
@@ -265,16 +319,37 @@ public class RecordingCardTestsB
 	}
 
 	[Fact]
-	public void WatermeionPeelARPicksUpTheRubbishThenRainsAndEnds()
+	public void TriangleARPlayAgainMidStoryStopsTheToysAndPutsTheCameraBack()
+	{
+		Animation anim;
+		GameObject tap;
+		TriangleAR triangle = Triangle(out anim, out tap);
+
+		SkipAndTap(triangle, triangle.Click, tap);
+		Assert.True(CardKit.RunUntil(() => triangle.Toy_3.activeSelf, 12));
+		PlayAgainMidStory(triangle, triangle.FixdedPosition.transform, () => triangle.Toy_4.activeSelf);
+	}
+
+	static WatermeionPeelAR Watermelon(out Animation anim, out GameObject tap)
 	{
 		GameObject card = HostScene.Card("WatermeionPeelAR");
-		Animation anim = CardKit.Anim(card, 2, "fk09_eat01", "fk09_sit01", "fk09_give01", "fk09_look01", "fk09_jianqi", "fk09_dingzainaodaishang", "fk09_run01", "fk09_jizaiyiqi01");
-		Animation cat = CardKit.Anim(HostScene.Child(card.transform, "tianxinmao"), 2, "fk09_jianlaji");
+		anim = CardKit.Anim(card, 2, "fk09_eat01", "fk09_sit01", "fk09_give01", "fk09_look01", "fk09_jianqi", "fk09_dingzainaodaishang", "fk09_run01", "fk09_jizaiyiqi01");
+		CardKit.Anim(HostScene.Child(card.transform, "tianxinmao"), 2, "fk09_jianlaji");
 		Effect(card.transform, "Star2");
 		Effect(card.transform, "yan");
-		GameObject tap = HostScene.Tappable(card.transform, "zhuxiaopang_01", Vector3.zero);
+		tap = HostScene.Tappable(card.transform, "zhuxiaopang_01", Vector3.zero);
 		WatermeionPeelAR watermelon = CardKit.Fill(card.AddComponent<WatermeionPeelAR>());
 		card.SetActive(true);
+		return watermelon;
+	}
+
+	[Fact]
+	public void WatermeionPeelARPicksUpTheRubbishThenRainsAndEnds()
+	{
+		Animation anim;
+		GameObject tap;
+		WatermeionPeelAR watermelon = Watermelon(out anim, out tap);
+		Animation cat = watermelon.tianxinmao.GetComponent<Animation>();
 
 		Assert.True(CardKit.RunUntil(() => CardKit.heard.Contains("playVoice0"), 5));
 		Assert.True(watermelon.xiguapi.activeSelf);
@@ -289,5 +364,17 @@ public class RecordingCardTestsB
 		Assert.True(CardKit.RunUntil(() => watermelon.lubiao1.activeSelf, 14));
 		Assert.False(watermelon.rain.activeSelf);
 		AssertEnds(9, 5, 6, 11, 7);
+	}
+
+	[Fact]
+	public void WatermeionPeelARPlayAgainMidStoryStopsTheRainAndPutsTheCameraBack()
+	{
+		Animation anim;
+		GameObject tap;
+		WatermeionPeelAR watermelon = Watermelon(out anim, out tap);
+
+		SkipAndTap(watermelon, watermelon.Click, tap);
+		Assert.True(CardKit.RunUntil(() => watermelon.tianxinmao.activeSelf, 4.5f));
+		PlayAgainMidStory(watermelon, watermelon.FixdedPosition.transform, () => watermelon.rain.activeSelf);
 	}
 }
