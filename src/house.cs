@@ -14,7 +14,7 @@ public class House : MonoBehaviour {
 	public void DoMoveEffect(){
 		// Random.Range with ints excludes the upper bound, so the rise lasts 1 to 4 seconds.
 		int t = Random.Range (1,5);
-		transform.DOLocalMoveY(58,t);
+		transform.DOLocalMoveY(58,t).SetAutoKill(false);
 		isEffect = true;
 	}
 	public void Reset(){

@@ -46,6 +46,9 @@ namespace DG.Tweening
 		internal int loops = 1;
 		internal TweenCallback onComplete;
 		internal bool started;
+		/// False after SetAutoKill(false): the finished tween stays, at its end, until rewound.
+		internal bool autoKill = true;
+		internal bool complete;
 		private float delayElapsed;
 		private float elapsed;
 		private int completedLoops;
@@ -276,11 +279,15 @@ namespace DG.Tweening
 					tweens.Remove(tween);
 					continue;
 				}
-				if (!tween.Step(dt))
+				if (tween.complete || !tween.Step(dt))
 				{
 					continue;
 				}
-				tweens.Remove(tween);
+				if (tween.autoKill)
+				{
+					tweens.Remove(tween);
+				}
+				tween.complete = true;
 				if (tween.onComplete == null)
 				{
 					continue;
@@ -355,6 +362,12 @@ namespace DG.Tweening
 			{
 				t.SetFrom(isRelative);
 			}
+			return t;
+		}
+
+		public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween
+		{
+			t.autoKill = autoKillOnCompletion;
 			return t;
 		}
 

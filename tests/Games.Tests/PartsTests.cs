@@ -243,6 +243,8 @@ public class PartsTests
 		Assert.True(house.transform.localPosition.y < 58);
 		Engine.Run(3.2f);
 		Assert.Equal(new Vector3(1, 58, 3), house.transform.localPosition);
+		house.Reset();
+		Assert.Equal(new Vector3(1, 2, 3), house.transform.localPosition);
 	}
 
 	[Fact]
