@@ -128,10 +128,10 @@ public class Coloring3D : MonoBehaviour
         webcamTex2ScreenScale.y = 1;
         for (int i = 0; i < marks.Length; i++)
         {
-            // Adds the target's world position to marks in place, so each call moves the corners
-            // further; only rotation-free translation is taken into account.
-            marks[i] = marks[i] + imageTargetBehaviour.transform.position;
-            Vector4 worldPosition = AdjustUV(rendercamera.WorldToViewportPoint(marks[i]));
+            // Offsets each corner by the target's world position; only rotation-free translation is
+            // taken into account.
+            Vector3 mark = marks[i] + imageTargetBehaviour.transform.position;
+            Vector4 worldPosition = AdjustUV(rendercamera.WorldToViewportPoint(mark));
             string posName = string.Format("p{0}", i);
             cubeMat.SetVector(posName, worldPosition);
 
@@ -176,8 +176,8 @@ public class Coloring3D : MonoBehaviour
         if (marks == null) return;
         for (int i = 0; i < marks.Length; i++)
         {
-            marks[i] = marks[i] + imageTargetBehaviour.transform.position;
-            Vector4 worldPosition = AdjustUV(rendercamera.WorldToViewportPoint(marks[i]));
+            Vector3 mark = marks[i] + imageTargetBehaviour.transform.position;
+            Vector4 worldPosition = AdjustUV(rendercamera.WorldToViewportPoint(mark));
             string posName = string.Format("p{0}", i);
             cubeMat.SetVector(posName, worldPosition);
             // fixPos is only written while a capture is pending, so it keeps the corners of the

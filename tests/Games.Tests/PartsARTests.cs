@@ -93,6 +93,19 @@ public class PartsARTests
 	}
 
 	[Fact]
+	public void TheCornersOfAPageAwayFromTheOriginStayPutFrameAfterFrame()
+	{
+		HostScene.Build();
+		GameObject card = HostScene.Card("Card");
+		GameObject part = HostScene.Child(card.transform, "color mesh/part");
+		part.AddComponent<MeshRenderer>();
+		Coloring3D coloring = part.AddComponent<Coloring3D>();
+		card.SetActive(true);
+		Engine.Run(0.2f);
+		AssertCorners(Corners(10), coloring);
+	}
+
+	[Fact]
 	public void CreateARTextureRendersThroughAHiddenCameraIntoATextureOfTheCameraSize()
 	{
 		HostScene.Build();
