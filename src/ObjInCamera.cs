@@ -9,10 +9,10 @@ public class ObjInCamera : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// Logs when the object's screen point lies within 200 pixels of the screen center on both
-		// axes.
+		// Logs when the object is in front of the camera and its screen point lies within 200
+		// pixels of the screen center on both axes.
 		Vector3 screenPoint=Camera.main.WorldToScreenPoint(transform.position);
-		if(Mathf.Abs(screenPoint.x-Screen.width/2)<200 && Mathf.Abs(screenPoint.y-Screen.height/2)<200)
+		if(screenPoint.z>0 && Mathf.Abs(screenPoint.x-Screen.width/2)<200 && Mathf.Abs(screenPoint.y-Screen.height/2)<200)
 		Debug.Log("-------------In Camera-----------------");
 	}
 	void OnBecameVisible(){

@@ -66,11 +66,10 @@ public class PeopleMoveCtr : ARLogicBase {
 						flashing2.SetActive(true);
 					}
 				}
-				// Nothing here requires the sea tap first, so the house sequence can start before
-				// the people have walked out.
+				// The house sequence waits until the people have walked out after the sea tap.
 				if(hit.transform.name.Equals("HouseCollider"))
 				{
-					if(isOnceHouse)
+					if(isOnceHouse && isOnclikSea)
 					{
 						isOnceHouse = false;
 						flashing2.SetActive(false);
