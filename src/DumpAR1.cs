@@ -125,6 +125,15 @@ public class DumpAR1 : ARLogicBase {
     /// </summary>
     void RePosition()
     {
+        garbage1.transform.DORewind();
+        garbage2.transform.DORewind();
+        garbage3.transform.DORewind();
+        garbage4.transform.DORewind();
+        garbage5.transform.DORewind();
+        garbage6.transform.DORewind();
+        garbage7.transform.DORewind();
+        garbage8.transform.DORewind();
+        garbage9.transform.DORewind();
         garbage1.SetActive(true);
         garbage2.SetActive(true);
         garbage3.SetActive(true);
@@ -175,6 +184,7 @@ public class DumpAR1 : ARLogicBase {
     /// </summary>
     public override void ResetAll()
     {
+        StopAllCoroutines();
         RePosition();
         dumpAudioSource.clip = dumpAR01;
         dumpAudioSource.Play();
