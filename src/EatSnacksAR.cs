@@ -152,6 +152,7 @@ public class EatSnacksAR : ARLogicBase
             // false hides the replay prompt that WaitPlay showed with true.
             UIScreen.SendMessage("ReGame", false);
         }
+        StopAllCoroutines();
         // Snacks go back to their stored places before the counter is cleared and the intro clip
         // restarts.
         PlayAgain();
@@ -174,6 +175,12 @@ public class EatSnacksAR : ARLogicBase
     #region 方法
     private void PlayAgain()
     {
+        snacks1.transform.DORewind();
+        snacks2.transform.DORewind();
+        snacks3.transform.DORewind();
+        snacks4.transform.DORewind();
+        snacks5.transform.DORewind();
+        snacks6.transform.DORewind();
         snacks1.SetActive(true);
         snacks2.SetActive(true);
         snacks3.SetActive(true);
@@ -299,16 +306,16 @@ public class EatSnacksAR : ARLogicBase
     void Update ()
     {
         // This is checked every frame: while the intro clip eatClip1 is playing, the bowl's hint
-        // is hidden and its collider is on. Otherwise the hint is shown and the collider is off.
+        // is hidden and its collider is off. Otherwise the hint is shown and the collider is on.
         if (audEat.clip == eatClip1 && audEat.isPlaying)
         {
             snacks7.transform.GetChild(0).gameObject.SetActive(false);
-            snacks7.GetComponent<Collider>().enabled = true;
+            snacks7.GetComponent<Collider>().enabled = false;
         }
         else
         {
             snacks7.transform.GetChild(0).gameObject.SetActive(true);
-            snacks7.GetComponent<Collider>().enabled = false;
+            snacks7.GetComponent<Collider>().enabled = true;
         }
         if (Input.GetMouseButtonDown(0))
         {
