@@ -101,6 +101,7 @@ public class ElectricityAR : ARLogicBase
         car1Move = true;
         Car1Move();
         light.GetComponent<Collider>().enabled = true;
+        audElrct.loop = false;
         audElrct.clip = audClip[0];
         audElrct.Play();
         StartCoroutine("WaitTimes", 7f);
@@ -127,6 +128,8 @@ public class ElectricityAR : ARLogicBase
         {
             obj.SendMessage("ReGame", false);
         }
+        StopAllCoroutines();
+        car.transform.DORewind();
         PlayAgin();
        
     }
