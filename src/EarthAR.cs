@@ -257,6 +257,7 @@ public class EarthAR : ARLogicBase {
             ui.SendMessage("ReGame", false);
         }
 
+        StopAllCoroutines();
         // The one-second delay keeps the input block in place briefly after the reset.
         StartCoroutine(WaitIsret());
         xuanqu1.SetActive(true);
@@ -280,6 +281,7 @@ public class EarthAR : ARLogicBase {
         grass.transform.localScale = new Vector3(1f, 1f, 1f);
 
         color_tree.SetActive(true);
+        color_tree.transform.DORewind(true);
         color_tree.transform.localScale = new Vector3(51, 51, 51);
 
         ocean.SetActive(true);
@@ -295,12 +297,15 @@ public class EarthAR : ARLogicBase {
         houce_grass.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
         houce_farm.SetActive(false);
         houce_farm.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
+        elepahnt.transform.DORewind(true);
         elepahnt.transform.localPosition = new Vector3(0, 0, 0);
         elepahnt.transform.localRotation = Quaternion.Euler(0,0,0);
         elepahnt.GetComponent<Animation>().Play("idle");
+        lion.transform.DORewind(true);
         lion.transform.localPosition = new Vector3(0, 0, 0);
         lion.transform.localRotation = Quaternion.Euler(0, 0, 0);
         lion.GetComponent<Animation>().Play("idle");
+        impala.transform.DORewind(true);
         impala.transform.localPosition = new Vector3(0, 0, 0);
         impala.transform.localRotation = Quaternion.Euler(0, 0, 0);
         impala.GetComponent<Animation>().Play("idle");
