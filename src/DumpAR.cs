@@ -59,9 +59,7 @@ public class DumpAR : MonoBehaviour
 
         hand = Instantiate(Resources.Load("hand_01") as GameObject);
         hand.transform.SetParent(transform);
-        // This is a raw quaternion built from angle-like numbers, not Euler angles. Unity
-        // normalises it, so the resulting rotation is not -55 and -78 degrees.
-        hand.transform.localRotation = new Quaternion(-55, -78, 0, 0);
+        hand.transform.localRotation = Quaternion.Euler(-55, -78, 0);
         hand.transform.localPosition = new Vector3(3, 2.22f, -2.75f);
         hand.transform.DOLocalMove(new Vector3(2.3f, 4, 0.4f), 2).SetLoops(-1);
         CreateImage();
