@@ -132,6 +132,42 @@ public class OwnSoundCardTestsA : IDisposable
 	}
 
 	[Fact]
+	public void ElectricityAR_AResetStopsTheOldLapAndTheBlackoutTimers()
+	{
+		GameObject lamp = null;
+		ElectricityAR card = Load<ElectricityAR>("ElectricityAR", t =>
+		{
+			foreach (string r in new[] { "room", "sofa1", "sofa2", "sofa2_1", "footcloth", "toy1", "toy2", "table", "basketfall" })
+				With<MeshRenderer>(t, r);
+			for (int i = 0; i < 3; i++)
+			{
+				With<MeshRenderer>(t, "car/part" + i);
+				With<MeshRenderer>(t, "juanjuanyang/part" + i);
+			}
+			With<Animator>(t, "car");
+			With<Animator>(t, "juanjuanyang");
+			lamp = HostScene.Tappable(t, "light_08_01", Vector3.zero);
+		}, c => c.light = lamp);
+		Engine.Run(7.1f);
+		HostScene.Tap(lamp);
+		Engine.Run(15);
+		Assert.True(card.tear.activeSelf);
+		card.ResetAll();
+		Assert.False(card.GetComponent<AudioSource>().loop);
+		Engine.Run(8);
+		HostScene.Tap(lamp);
+		Engine.Run(1);
+		card.ResetAll();
+		// Two seconds on, a second lap left running would be driving the car towards z > 0.
+		Engine.Run(2);
+		Assert.True(card.car.transform.localPosition.z < 0);
+		Engine.Run(21);
+		Assert.True(card.car.activeSelf);
+		Assert.False(card.tear.activeSelf);
+		Assert.DoesNotContain("ReGame(true)", ui.messages);
+	}
+
+	[Fact]
 	public void EatSnacksAR_TheBowlThenSixSnacksEndInTears()
 	{
 		GameObject[] snacks = new GameObject[7];
@@ -160,6 +196,35 @@ public class OwnSoundCardTestsA : IDisposable
 		LastTapEnds(snacks[5], 12);
 		Assert.True(card.yanlei.activeSelf);
 		Assert.Equal("againClip", Heard(card, 1));
+	}
+
+	[Fact]
+	public void EatSnacksAR_ABowlWithNoColliderOfItsOwnStartsTheRoundAndAResetStopsTheEating()
+	{
+		GameObject[] snacks = new GameObject[7];
+		EatSnacksAR card = Load<EatSnacksAR>("EatSnacksAR", t =>
+		{
+			With<Animator>(t, "zhuxiaopang");
+			for (int i = 0; i < 6; i++)
+				HostScene.Child((snacks[i] = HostScene.Tappable(t, "snacks_09_0" + (i + 1), new Vector3(i * 1.5f - 4.5f, 0, 0))).transform, "zhishi");
+			// The bowl has no collider of its own: Start gives it one.
+			HostScene.Child((snacks[6] = HostScene.Child(t, "snacks_09_07")).transform, "zhishi");
+			snacks[6].transform.localPosition = new Vector3(4.5f, 0, 0);
+		}, c =>
+		{
+			c.snacks1 = snacks[0]; c.snacks2 = snacks[1]; c.snacks3 = snacks[2];
+			c.snacks4 = snacks[3]; c.snacks5 = snacks[4]; c.snacks6 = snacks[5]; c.snacks7 = snacks[6];
+		});
+		Engine.Frame(1f / 30);
+		Assert.True(CardKit.RunUntil(() => Heard(card) == null, 3));
+		HostScene.Tap(snacks[6]);
+		Assert.False(snacks[6].activeSelf);
+		HostScene.Tap(snacks[0]);
+		card.ResetAll();
+		Engine.Run(1.5f);
+		Assert.True(snacks[6].activeSelf);
+		Assert.Equal(new Vector3(4.5f, 0, 0), snacks[6].transform.localPosition);
+		Assert.Equal(new Vector3(-4.5f, 0, 0), snacks[0].transform.localPosition);
 	}
 
 	[Fact]
@@ -195,6 +260,47 @@ public class OwnSoundCardTestsA : IDisposable
 		Assert.False(g[9].activeSelf);
 		Assert.Equal("againPlay", Heard(card));
 		Assert.NotNull(GameObject.Find("Canvas").transform.Find("dumpImageRight").GetComponent<UnityEngine.UI.Image>());
+	}
+
+	[Fact]
+	public void DumpAR1_AResetStopsTheClosingWaitAndThePieceInFlight()
+	{
+		new GameObject("Canvas");
+		GameObject[] g = new GameObject[10];
+		DumpAR1 card = Load<DumpAR1>("DumpAR1", t =>
+		{
+			for (int i = 1; i <= 9; i++)
+			{
+				g[i] = HostScene.Tappable(t, "garbage" + i, new Vector3(i - 5, 0, 0));
+				HostScene.Child(g[i].transform, "model");
+				HostScene.Child(g[i].transform, "marker");
+			}
+			for (int i = 1; i <= 3; i++)
+				With<MeshRenderer>(t, "garbagecan" + i);
+		});
+		Func<bool> marked = () => g[7].transform.GetChild(1).gameObject.activeSelf;
+		Engine.Frame(1f / 30);
+		Assert.True(CardKit.RunUntil(marked, 3));
+		HostScene.Tap(g[7]);
+		Assert.True(CardKit.RunUntil(() => Heard(card) == "dumpClip1", 6));
+		foreach (int i in new[] { 6, 2, 3, 4, 8 })
+			HostScene.Tap(g[i]);
+		Assert.True(CardKit.RunUntil(() => Heard(card) == "dumpClip2", 8));
+		HostScene.Tap(g[5]);
+		Assert.True(CardKit.RunUntil(() => Heard(card) == "dumpClip3", 8));
+		HostScene.Tap(g[1]);
+		HostScene.Tap(g[9]);
+		Assert.True(CardKit.RunUntil(() => Heard(card) == "dumpAR03", 3));
+		card.ResetAll();
+		Assert.True(CardKit.RunUntil(marked, 3));
+		HostScene.Tap(g[7]);
+		Assert.True(CardKit.RunUntil(() => Heard(card) == "dumpClip1", 6));
+		HostScene.Tap(g[6]);
+		card.ResetAll();
+		Engine.Run(2.5f);
+		Assert.True(g[6].activeSelf);
+		Assert.Equal("clickClip", Heard(card));
+		Assert.DoesNotContain("ReGame(true)", ui.messages);
 	}
 
 	/// <summary>The movie file the card opens, as the app keeps it, and its segments (ms).</summary>

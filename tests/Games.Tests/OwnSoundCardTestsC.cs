@@ -106,6 +106,36 @@ public class OwnSoundCardTestsC
 	}
 
 	[Fact]
+	public void EarthARAResetSoonAfterTheThreeTapsStopsTheTreeTheAnimalsAndTheIdlePrompt()
+	{
+		GameObject land = null, grass = null, farm = null;
+		EarthAR c = Make<EarthAR>(t =>
+		{
+			new GameObject("Earth_Effect");
+			new GameObject("smoke_grass").AddComponent<ParticleSystem>();
+			new GameObject("smoke_fram").AddComponent<ParticleSystem>();
+			land = HostScene.Tappable(t, "land_di", new Vector3(-3, 0, 0));
+			grass = HostScene.Tappable(t, "grass", Vector3.zero);
+			farm = HostScene.Tappable(t, "color_farm", new Vector3(3, 0, 0));
+			foreach (string animal in new[] { "elepahnt", "lion", "impala" })
+				CardKit.Anim(HostScene.Child(t, animal), 1, "run", "idle");
+			foreach (string house in new[] { "houce_ocean", "houce_grass", "houce_farm" })
+				HostScene.Child(t, house).SetActive(false);
+		});
+		Engine.Run(1);
+		c.SetLockCamera(true);
+		foreach (GameObject area in new[] { land, grass, farm })
+			HostScene.Tap(area);
+		Engine.Run(1);
+		c.ResetAll();
+		Engine.Run(15);
+		Assert.False(Ended());
+		Assert.True(c.color_tree.activeSelf);
+		Assert.Equal(new Vector3(51, 51, 51), c.color_tree.transform.localScale);
+		Assert.Equal(Vector3.zero, c.elepahnt.transform.localPosition);
+	}
+
+	[Fact]
 	public void TeethARVideoThenTheBrushWipesTheSixGerms()
 	{
 		GameObject brush = null, tooth = null;
