@@ -299,6 +299,8 @@ public class AR02_04WhatIsLove : ARLogicBase
 
     public override void ResetAll()
     {
+        CancelInvoke();
+        StopAllCoroutines();
         GameObject script1 = GameObject.Find("UIScreen(Clone)");
 
         if (script1)
@@ -309,13 +311,14 @@ public class AR02_04WhatIsLove : ARLogicBase
         Ring.SetActive(false);
         huatong.SetActive(false);
         canClick = false;
+        isSpeaking = false;
         
         huabi.SetActive(true);
         huaBan.SetActive(true);
 
-        // Uses world position and a fixed -60 degree turn rather than the values Start set;
-        // Drawing is queued again as in Start.
-        Anim.transform.position = Vector3.zero;
+        // Back to the local rest spot the grow-in tween in Start ends on, with a fixed -60 degree
+        // turn; Drawing is queued again as in Start.
+        Anim.transform.localPosition = Vector3.zero;
 
         Anim.transform.eulerAngles = new Vector3(0, -60.0f, 0);
         Effect.transform.localPosition = effectPrePos;

@@ -270,6 +270,8 @@ public class AR02_06MysteryGift : ARLogicBase
 
     public override void ResetAll()
     {
+        this.CancelInvoke();
+        this.StopAllCoroutines();
         GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
         if (uiScreen)
         {
@@ -280,6 +282,7 @@ public class AR02_06MysteryGift : ARLogicBase
         Rings[1].SetActive(false);
         index = 0;
         canClick = false;
+        isSpeaking = false;
         huatong.gameObject.SetActive(false);
         pic.SetActive(false);
         wangYuanJing.SetActive(true);

@@ -236,6 +236,8 @@ public class AR02_07IFindYou : ARLogicBase
     //回到初始状态
     public override void ResetAll()
     {
+        CancelInvoke();
+        StopAllCoroutines();
         GameObject go = GameObject.Find("UIScreen(Clone)");
         if (go)
             go.SendMessage("ReGame", false);
@@ -255,6 +257,7 @@ public class AR02_07IFindYou : ARLogicBase
         }
         Ring.SetActive(false);
         canClick = false;
+        isSpeaking = false;
         oldMan.SetActive(true);
         FixedPostion.localPosition = PreFixedPos;
         DaWeiLang.Play("eat");

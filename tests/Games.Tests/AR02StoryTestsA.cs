@@ -115,24 +115,43 @@ public class AR02StoryTestsA
 		Assert.True(card.transform.Find("tianxinmao/fk02_03_matong").gameObject.activeInHierarchy);
 	}
 
-	[Fact]
-	public void WhatIsLove_TheWallIsDrawnThenTheTapShowsThreePictures()
+	static AR02_04WhatIsLove Love(out AppUI ui, out GameObject boy)
 	{
-		GameObject boy = null;
-		AR02_04WhatIsLove card = Open<AR02_04WhatIsLove>(out AppUI ui, t =>
+		GameObject tap = null;
+		AR02_04WhatIsLove card = Open<AR02_04WhatIsLove>(out ui, t =>
 		{
 			HostScene.Child(t, "fk02_01/effect");
 			t.Find("fk02_01").gameObject.AddComponent<Animation>();
 			new GameObject("effectPos").transform.position = new Vector3(3, 0, 10);
 			HostScene.Child(t, "pic").AddComponent<MeshRenderer>();
-			boy = HostScene.Tappable(t, "shaxiaopi_01", X(0));
+			tap = HostScene.Tappable(t, "shaxiaopi_01", X(0));
 		});
+		boy = tap;
+		return card;
+	}
+
+	[Fact]
+	public void WhatIsLove_TheWallIsDrawnThenTheTapShowsThreePictures()
+	{
+		AR02_04WhatIsLove card = Love(out AppUI ui, out GameObject boy);
 		bool wall = false;
 		Assert.True(CardKit.RunUntil(() => wall |= card.TheGreatWall.activeSelf, 10));
 		Answer(ui, card, card.Ring);
 		LastTap(ui, boy, 25);
 		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips7" }, CardKit.heard);
 		Assert.Same(card.mat[2], card.transform.Find("pic").GetComponent<Renderer>().material);
+	}
+
+	[Fact]
+	public void WhatIsLove_ResetAllDuringTheRecordingPutsTheBoyBackOnTheCardAndDropsItsTimers()
+	{
+		AR02_04WhatIsLove card = Love(out AppUI ui, out _);
+		Assert.True(CardKit.RunUntil(() => ui.messages.Contains("ProgressBar(true)"), 30));
+		card.ResetAll();
+		Assert.Equal(Vector3.zero, card.transform.Find("fk02_01").localPosition);
+		CardKit.RunUntil(() => false, 35);
+		Assert.Equal(2, ui.messages.FindAll(m => m == "ProgressBar(true)").Count);
+		Assert.DoesNotContain("Skill2(true)", ui.messages);
 	}
 
 	[Fact]
@@ -156,17 +175,25 @@ public class AR02StoryTestsA
 		Assert.NotEqual(Color.white, card.transform.Find("Tree_01").GetComponent<Renderer>().materials[1].color);
 	}
 
-	[Fact]
-	public void MysteryGift_ThreeLooksThroughTheTelescopeShowThreePictures()
+	static AR02_06MysteryGift Gift(out AppUI ui, out GameObject sheep, out GameObject scope)
 	{
-		GameObject sheep = null, scope = null;
-		AR02_06MysteryGift card = Open<AR02_06MysteryGift>(out AppUI ui, t =>
+		GameObject tap = null, look = null;
+		AR02_06MysteryGift card = Open<AR02_06MysteryGift>(out ui, t =>
 		{
 			Children(HostScene.Child(t, "fk07_01").AddComponent<Animation>().transform, 14);
 			HostScene.Child(t, "pic").AddComponent<MeshRenderer>();
-			sheep = HostScene.Tappable(t, "juanjuanyang_01", X(0));
-			scope = HostScene.Tappable(t, "fk02_06_wangyuanjing", X(2));
+			tap = HostScene.Tappable(t, "juanjuanyang_01", X(0));
+			look = HostScene.Tappable(t, "fk02_06_wangyuanjing", X(2));
 		});
+		sheep = tap;
+		scope = look;
+		return card;
+	}
+
+	[Fact]
+	public void MysteryGift_ThreeLooksThroughTheTelescopeShowThreePictures()
+	{
+		AR02_06MysteryGift card = Gift(out AppUI ui, out GameObject sheep, out GameObject scope);
 		Answer(ui, card, card.Rings[0]);
 		HostScene.Tap(sheep);
 		for (int i = 0; i < 2; i++)
@@ -178,6 +205,19 @@ public class AR02StoryTestsA
 		LastTap(ui, scope, 3);
 		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips9" }, CardKit.heard);
 		Assert.Same(card.mats[2], card.transform.Find("pic").GetComponent<Renderer>().material);
+	}
+
+	[Fact]
+	public void MysteryGift_ResetAllRightAfterTheTapStopsTheTelescopeStep()
+	{
+		AR02_06MysteryGift card = Gift(out AppUI ui, out GameObject sheep, out _);
+		Answer(ui, card, card.Rings[0]);
+		HostScene.Tap(sheep);
+		card.ResetAll();
+		Assert.True(CardKit.RunUntil(() => ui.messages.FindAll(m => m == "ProgressBar(true)").Count == 2, 20));
+		Assert.Equal(new[] { "clips0", "clips1", "clips0" }, CardKit.heard);
+		Assert.False(card.Rings[1].activeSelf);
+		Assert.Equal(Vector3.zero, card.transform.parent.parent.Find("FixdedPosition").localPosition);
 	}
 
 	/// <summary>AR02_07's scene; the recording pattern's cases run on it too.</summary>
@@ -205,6 +245,17 @@ public class AR02StoryTestsA
 		Assert.Equal(new[] { "clips0", "clips1", "clips3", "clips4", "clips5", "clips6" }, CardKit.heard);
 		Assert.True(card.transform.Find("fk02_07/fk02_07_oldman").gameObject.activeInHierarchy);
 		Assert.False(card.toys[0].activeSelf);
+	}
+
+	[Fact]
+	public void IFindYou_ResetAllDuringTheReplyShowsNoRingBeforeTheNextAnswer()
+	{
+		AR02_07IFindYou card = FindYou(out AppUI ui, out _);
+		Assert.True(CardKit.RunUntil(() => ui.messages.Contains("ProgressBar(true)"), 30));
+		card.Skill();
+		card.ResetAll();
+		Assert.True(CardKit.RunUntil(() => ui.messages.FindAll(m => m == "ProgressBar(true)").Count == 2, 20));
+		Assert.False(card.Ring.activeSelf);
 	}
 
 	[Fact]
