@@ -280,6 +280,8 @@ public class AR02_12GrandFatherCrutch : ARLogicBase
 
     public override void ResetAll()
     {
+        CancelInvoke();
+        StopAllCoroutines();
         GameObject game = GameObject.Find("UIScreen(Clone)");
         if (game)
         {
@@ -290,13 +292,14 @@ public class AR02_12GrandFatherCrutch : ARLogicBase
         shapiModel.gameObject.SetActive(false);
         ShaPi.gameObject.SetActive(true);
         canClick = false;
+        isSpeaking = false;
         huaTong.SetActive(false);
         Effect.SetActive(false);
         huabi.SetActive(true);
         huaBan.SetActive(true);
-        // Puts back the world position and rotation that the turn in Drawing changed, so the next
-        // turn starts from -60°.
-        ShaPi.transform.position = Vector3.zero;
+        // Puts the character back on its local rest spot and undoes the turn in Drawing, so the
+        // next turn starts from -60°.
+        ShaPi.transform.localPosition = Vector3.zero;
         ShaPi.transform.eulerAngles = new Vector3(0, -60, 0);
         index = 0;
         Effect.transform.localPosition = effectPrePos;

@@ -110,6 +110,8 @@ public class AR02StoryTestsB
 		Assert.False(story.huabi.activeSelf);
 		Assert.True(shapi.transform.Find("fk02_12_zhibei").gameObject.activeSelf);
 		Assert.False(t.Find("fk02_01").gameObject.activeSelf);
+		story.ResetAll();
+		Assert.Equal(Vector3.zero, t.Find("fk02_01").localPosition);
 	}
 
 	[Fact]
