@@ -364,6 +364,8 @@ public class CupAR : ARLogicBase
 
     public override void ResetAll()
     {
+        CancelInvoke();
+        StopAllCoroutines();
         GameObject se = GameObject.Find("UIScreen(Clone)");
         if (se)
             se.SendMessage("ReGame", false);
@@ -378,13 +380,16 @@ public class CupAR : ARLogicBase
         }
         state = 0;
         canClick = false;
+        SpeakIsOver = false;
+        timer = 0;
         // Playing the chest clips at speed -1 runs them backwards, closing the chests again; Start
-        // and ShowAnimation2/3 set speed back to 1 before playing forward.
+        // and ShowAnimation2/3 set speed back to 1 before playing forward. The intro clip plays
+        // forward again, as in Start.
         tianxiaomao.GetComponent<Animation>()["fk13_kaibaoxiang"].speed = -1;
         tianxiaomao.GetComponent<Animation>().Play("fk13_kaibaoxiang");
         juanjuanyang.GetComponent<Animation>()["fk13_juanjuanyang_kaibaoxiang"].speed = -1;
         juanjuanyang.GetComponent<Animation>().Play("fk13_juanjuanyang_kaibaoxiang");
-        tumeimei.GetComponent<Animation>()["fk13_tumeimei_chuchang"].speed = -1;
+        tumeimei.GetComponent<Animation>()["fk13_tumeimei_chuchang"].speed = 1;
         tumeimei.GetComponent<Animation>().Play("fk13_tumeimei_chuchang");
         Invoke("Question", 2.1f);
         IsRecive = false;

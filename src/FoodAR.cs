@@ -372,6 +372,8 @@ public class FoodAR : ARLogicBase
     }
     public override void ResetAll()
     {
+        CancelInvoke();
+        StopAllCoroutines();
         GameObject Screen = GameObject.Find("UIScreen(Clone)");
         if (Screen)
         {
@@ -385,11 +387,12 @@ public class FoodAR : ARLogicBase
         xiguapi.SetActive(false);
         state = 0;
         canClick = false;
+        SpeakIsOver = false;
+        timer = 0;
         huatong.SetActive(false);
+        FixdedPosition.transform.localPosition = CameraPos;
         GetComponent<Animation>().Play("fk01_eat01");
         script.PlayAudioClip(playVoice[12], 0, false);
-        // Timers are not cancelled here, so a reset while a round is running leaves the earlier
-        // Invokes queued next to this new Question.
         Invoke("Question", 5.0f);
         IsRecive = false;
     }

@@ -418,6 +418,8 @@ public class ListenAndThinkAR : ARLogicBase
 
     public override void ResetAll()
     {
+        CancelInvoke();
+        StopAllCoroutines();
         GameObject obj = GameObject.Find("UIScreen(Clone)");
         if (obj)
         {
@@ -435,10 +437,10 @@ public class ListenAndThinkAR : ARLogicBase
         stareffect.SetActive(false);
         state = 0;
         canClick = false;
+        SpeakIsOver = false;
+        timer = 0;
         GetComponent<Animation>().Play("tiaowu_01");
         Invoke("Question", 10);
-        // ResetAll queues Question again, so it should not be called while a Question from Start
-        // is still pending, or a later Question may cancel it.
         IsRecive = false;
     }
 }

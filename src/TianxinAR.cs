@@ -44,9 +44,10 @@ public class TianxinAR : ARLogicBase
         transform.localScale = new Vector3(1, 0.1f, 1);
         transform.DOLocalMoveY(0, 1).SetEase(Ease.OutBack);
         transform.DOScaleY(1, 1).SetEase(Ease.OutBack);
-        // The backpack's starting position is saved here so ResetAll can put it back after the
-        // story hides it.
+        // The backpack's and the tortoise's starting positions are saved here so ResetAll can put
+        // them back after the story moves them.
         shubaoPrePos = shubao.transform.localPosition;
+        wuguiPrePos = wugui.transform.localPosition;
         GetComponent<Animation>().Play("fk14_guancha");
         Invoke("Question", 2f);
     }
@@ -220,8 +221,8 @@ public class TianxinAR : ARLogicBase
 
     void Question()
     {
-        // Clears any pending Invoke, so Question scheduled twice (for example by ResetAll) still
-        // leads to just one StartRecord.
+        // Clears any pending Invoke, so Question scheduled twice still leads to just one
+        // StartRecord.
         CancelInvoke();
         state = 1;
         GetComponent<Animation>().Play("fk14_guancha");
@@ -356,11 +357,13 @@ public class TianxinAR : ARLogicBase
         CancelInvoke();
     }
     /// <summary>
-    /// Restores the same start layout as Awake, plus the camera rotation and the backpack pose
-    /// saved in Start, then asks the question again after 2 seconds.
+    /// Restores the same start layout as Awake, plus the camera rotation and the backpack and
+    /// tortoise poses saved in Start, then asks the question again after 2 seconds.
     /// </summary>
     public override void ResetAll()
     {
+        CancelInvoke();
+        StopAllCoroutines();
         GameObject imageObj = GameObject.Find("UIScreen(Clone)");
         if (imageObj)
         {
@@ -376,8 +379,11 @@ public class TianxinAR : ARLogicBase
         lubo.SetActive(false);
         zhuozi.SetActive(true);
         wugui.SetActive(false);
+        wugui.transform.localPosition = wuguiPrePos;
         Click.SetActive(false);
         state = 0;
+        SpeakIsOver = false;
+        timer = 0;
         GetComponent<Animation>().Play("fk14_guancha");
         Invoke("Question", 2f);
         shubao.SetActive(true);
@@ -386,6 +392,7 @@ public class TianxinAR : ARLogicBase
     }
 
     Vector3 shubaoPrePos;
+    Vector3 wuguiPrePos;
     Vector3 CameraPos;
     Quaternion CameraRot;
 

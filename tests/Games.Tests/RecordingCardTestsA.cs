@@ -53,8 +53,23 @@ public class RecordingCardTestsA
 		return seen;
 	}
 
-	[Fact]
-	public void CupARTumeimeiOpensTheThreeChests()
+	static int Bars()
+	{
+		return ui.messages.FindAll(m => m == "ProgressBar(true)").Count;
+	}
+
+	/// <summary>The next recording skipped once it opens, the tap on the character once the hint shows, then play again at once.</summary>
+	static void ResetAfterTheTap(ARLogicBase card, GameObject click, GameObject hero)
+	{
+		int bars = Bars();
+		Assert.True(CardKit.RunUntil(() => Bars() > bars, 40));
+		card.Skill();
+		Assert.True(CardKit.RunUntil(() => click.activeSelf, 6));
+		HostScene.Tap(hero);
+		card.ResetAll();
+	}
+
+	static CupAR Cup(out GameObject hero)
 	{
 		CupAR c = Make<CupAR>(t =>
 		{
@@ -63,22 +78,58 @@ public class RecordingCardTestsA
 			CardKit.Anim(HostScene.Child(t, "juanjuanyang"), 2, "fk13_juanjuanyang_kaibaoxiang");
 			HostScene.Child(t, "Star").AddComponent<ParticleSystem>();
 		});
-		GameObject hero = HostScene.Tappable(c.tumeimei.transform, "tumeimei_01", Vector3.zero);
+		hero = HostScene.Tappable(c.tumeimei.transform, "tumeimei_01", Vector3.zero);
+		return c;
+	}
+
+	[Fact]
+	public void CupARTumeimeiOpensTheThreeChests()
+	{
+		CupAR c = Cup(out GameObject hero);
 		Assert.True(Story(c, c.playVoice, c.Click, hero, () => c.juanjuanyang.GetComponent<Animation>().IsPlaying("fk13_juanjuanyang_kaibaoxiang")));
 		Assert.True(c.baoxiang[0].activeSelf);
 	}
 
 	[Fact]
-	public void FoodARZhuxiaopangEatsTheThreeToys()
+	public void CupARPlayAgainRightAfterTheTapKeepsTheChestsShutAndTheIntroForward()
+	{
+		CupAR c = Cup(out GameObject hero);
+		ResetAfterTheTap(c, c.Click, hero);
+		Assert.False(CardKit.RunUntil(() => c.baoxiang[0].activeSelf || Told("ReGame(true)"), 30));
+		Assert.Equal(1, c.tumeimei.GetComponent<Animation>()["fk13_tumeimei_chuchang"].speed);
+	}
+
+	static FoodAR Food(out GameObject hero)
 	{
 		FoodAR c = Make<FoodAR>(t => CardKit.Anim(t.gameObject, 2, "fk01_talk01", "fk01_eat01", "fk01_give", "fk01_talk02", "fk01_eat02", "fk01_kiss"));
-		GameObject hero = HostScene.Tappable(c.transform, "zhuxiaopang_01", Vector3.zero);
+		hero = HostScene.Tappable(c.transform, "zhuxiaopang_01", Vector3.zero);
+		return c;
+	}
+
+	[Fact]
+	public void FoodARZhuxiaopangEatsTheThreeToys()
+	{
+		FoodAR c = Food(out GameObject hero);
 		Assert.True(Story(c, c.playVoice, c.Click, hero, () => c.Toy_3.activeSelf));
 		Assert.Equal(180, c.transform.eulerAngles.y, 1);
 	}
 
 	[Fact]
-	public void ListenAndThinkARMiaoxiaomeiEndsAtTheFishTank()
+	public void FoodARPlayAgainDuringTheRoundStartsItAfresh()
+	{
+		FoodAR c = Food(out GameObject hero);
+		Assert.True(CardKit.RunUntil(() => Bars() == 1, 40));
+		c.Skill();
+		c.ResetAll();
+		Assert.True(CardKit.RunUntil(() => Bars() == 2, 20));
+		Assert.False(c.Click.activeSelf);
+		c.ResetAll();
+		Assert.Equal(Vector3.zero, c.FixdedPosition.transform.localPosition);
+		ResetAfterTheTap(c, c.Click, hero);
+		Assert.False(CardKit.RunUntil(() => c.Toy_1.activeSelf || Told("ReGame(true)"), 41));
+	}
+
+	static ListenAndThinkAR Listen(out GameObject hero)
 	{
 		ListenAndThinkAR c = Make<ListenAndThinkAR>(t =>
 		{
@@ -89,10 +140,29 @@ public class RecordingCardTestsA
 				CardKit.Anim(HostScene.Child(t, "fishes" + i), 1, "idle");
 			}
 		});
-		GameObject hero = HostScene.Tappable(c.transform, "miaoxiaomei_01", Vector3.zero);
+		hero = HostScene.Tappable(c.transform, "miaoxiaomei_01", Vector3.zero);
+		return c;
+	}
+
+	[Fact]
+	public void ListenAndThinkARMiaoxiaomeiEndsAtTheFishTank()
+	{
+		ListenAndThinkAR c = Listen(out GameObject hero);
 		Assert.True(Story(c, c.playVoice, c.Click, hero, () => c.youyongchi.activeSelf));
 		Assert.True(c.fishes[0].IsPlaying("idle"));
 		Assert.False(c.shuizuguan.activeSelf);
+	}
+
+	[Fact]
+	public void ListenAndThinkARPlayAgainDuringTheQuestionOrTheShowStartsItAfresh()
+	{
+		ListenAndThinkAR c = Listen(out GameObject hero);
+		Assert.True(CardKit.RunUntil(() => Voice() == c.playVoice[0], 15));
+		Engine.Run(5);
+		c.ResetAll();
+		Assert.False(CardKit.RunUntil(() => Bars() > 0, 9));
+		ResetAfterTheTap(c, c.Click, hero);
+		Assert.False(CardKit.RunUntil(() => c.zhuozi.activeSelf || Told("ReGame(true)"), 45));
 	}
 
 	internal static TianxinAR Tianxin()
@@ -113,6 +183,15 @@ public class RecordingCardTestsA
 		GameObject hero = HostScene.Tappable(c.transform, "juanjuanyang_01", Vector3.zero);
 		Assert.True(Story(c, c.playVoice, c.Click, hero, () => c.wugui.GetComponent<Animation>().IsPlaying("fk14_suodaokeli")));
 		Assert.False(c.shubao.activeSelf);
+	}
+
+	[Fact]
+	public void TianxinARPlayAgainRightAfterTheTapDropsTheShow()
+	{
+		TianxinAR c = Tianxin();
+		GameObject hero = HostScene.Tappable(c.transform, "juanjuanyang_01", Vector3.zero);
+		ResetAfterTheTap(c, c.Click, hero);
+		Assert.False(CardKit.RunUntil(() => c.canzhuo.activeSelf || Told("ReGame(true)"), 40));
 	}
 
 	[Fact]
