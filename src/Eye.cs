@@ -210,7 +210,13 @@ public class Eye : ARLogicBase {
 		}
 		rings [0].SetActive (false);
 		rings [1].SetActive (false);
+		turnRight = false;
+		canMoveIn = false;
+		canMoveOut = false;
+		MoveToCenter1 = false;
+		MoveToCenter2 = false;
 		// The model was moved by the tween in step 6 and must be put back before replay.
+		transform.DORewind ();
 		transform.localPosition = TransformPos;
 		sheepAnim.transform.localPosition = preSheepPos;
 		sheepAnim.transform.localRotation = preSheepRotate;

@@ -153,6 +153,26 @@ public class TapCardTestsA
 	}
 
 	[Fact]
+	public void EyeReplayedMidWalkKeepsTheSheepAtItsStart()
+	{
+		GameObject card = HostScene.Card("Eye");
+		GameObject sheep = HostScene.Child(card.transform, "mesh/juanjuanyang_02");
+		sheep.AddComponent<Animator>();
+		sheep.transform.localPosition = new Vector3(1, 0, 0);
+		GameObject machine = HostScene.Tappable(card.transform, "machine", new Vector3(-3, 0, 0));
+		Eye story = CardKit.Fill(card.AddComponent<Eye>(), 5);
+		card.SetActive(true);
+
+		Wait(() => story.rings[0].activeSelf);
+		Tap(machine);
+		Engine.Run(1);
+		story.ResetAll();
+		Engine.Run(8);
+		Assert.Equal(new Vector3(1, 0, 0), sheep.transform.localPosition);
+		Assert.False(story.rings[1].activeSelf);
+	}
+
+	[Fact]
 	public void FireIsPutOutByTheFireEngine()
 	{
 		GameObject card = HostScene.Card("Fire");
