@@ -84,8 +84,8 @@ public class Fire : ARLogicBase {
                     index = 2;
                 }
                 // The truck can be tapped only after it has driven in and rings[1] is shown; a tap
-                // during the drive still counts while index is 2.
-                if (hit.collider.name == "che" && index == 2) {
+                // during the drive is ignored.
+                if (hit.collider.name == "che" && index == 2 && !carCanMove) {
                     carAnim.SetBool("isPutOut", true);
                     carCanMove = true;
                     rings[1].SetActive(false);
@@ -156,6 +156,7 @@ public class Fire : ARLogicBase {
             carAnim.Play("idle");
         }
         index = 1;
+        waitTimer = 0;
         foreach (GameObject go in rings) {
             go.SetActive(false);
         }

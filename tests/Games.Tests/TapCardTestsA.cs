@@ -192,6 +192,10 @@ public class TapCardTestsA
 
 		Tap(house);
 		Assert.True(flames.gameObject.activeSelf);
+		// A tap on the truck while it drives in does nothing.
+		Engine.Run(0.5f);
+		Tap(truck);
+		Assert.False(story.rings[2].activeSelf);
 		Wait(() => story.rings[1].activeSelf);
 		Tap(truck);
 		Wait(() => story.rings[2].activeSelf);
