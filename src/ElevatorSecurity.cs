@@ -203,6 +203,9 @@ public class ElevatorSecurity : ARLogicBase {
             script.PlayAudioClip(clips[3], 1, true);
         }
         index = 1;
+        flicker = false;
+        canWait = false;
+        moveTimer = 0;
         foreach (GameObject  g in lights) {
             g.SetActive(false);
         }

@@ -130,6 +130,23 @@ public class TapCardTestsA
 	}
 
 	[Fact]
+	public void ElevatorSecurityReplayedDuringTheRiseWaitsForTheDoorAgain()
+	{
+		GameObject card = HostScene.Card("ElevatorSecurity");
+		GameObject door = HostScene.Tappable(card.transform, "door", Vector3.zero);
+		ElevatorSecurity story = CardKit.Fill(card.AddComponent<ElevatorSecurity>(), 4);
+		card.SetActive(true);
+
+		Tap(door);
+		Engine.Run(1);
+		story.ResetAll();
+		// No light blinks and the next tap starts the rise again, not the shake.
+		Assert.False(CardKit.RunUntil(() => story.lights[2].activeSelf, 3));
+		Tap(door);
+		Assert.False(voice.isPlaying);
+	}
+
+	[Fact]
 	public void EyeWalksTheSheepThroughTheMachineAndTakesOffItsGlasses()
 	{
 		GameObject card = HostScene.Card("Eye");
