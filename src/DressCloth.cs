@@ -302,6 +302,7 @@ public class DressCloth : ARLogicBase {
         Rain.SetActive(false);
         fire.SetActive(false);
 
+        planeMat[0].color = new Color(255/255f, 255/255f, 255/255f, 255/255f);
         Plane.material = planeMat[0];
     }
     public override void SetObjFix(bool fix)

@@ -109,6 +109,9 @@ public class TapCardTestsA
 		Assert.True(Time.time - lastTap > 4);
 		Assert.True(story.Snow.activeSelf && story.Players[3].activeSelf && !story.Players[0].activeSelf);
 		Assert.Same(story.planeMat[2], story.Plane.material);
+		// Play again: the ground summer tinted green is white again.
+		story.ResetAll();
+		Assert.Equal(Color.white, story.planeMat[0].color);
 	}
 
 	[Fact]
