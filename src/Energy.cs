@@ -75,6 +75,7 @@ public class Energy : ARLogicBase
         if (transform.parent.FindChild("Plane"))
         {
             hasMovie = true;
+            canMove = false;
             plane = transform.parent.Find("Plane").GetComponent<PlayMovie>();
 
             MovieData.GetData(GetMovieData.Jsoncontent, "BS0204MK2017SXGH.mp4", "zhuxiaopang", out moviePosition, out duration);
@@ -121,6 +122,8 @@ public class Energy : ARLogicBase
         if (hasMovie && plane.isFinish)
         {
             index = 1;
+            canMove = true;
+            bus.localPosition = new Vector3(-3.75f, 0, -1.56f);
             script.PlayAudioClip(clips[0], 0,false);
             Lighting.Play();
             plane.isFinish = false;
@@ -308,8 +311,11 @@ public class Energy : ARLogicBase
             }
         }
         lights[0].GetComponent<Light>().intensity = 0.3f;
-        lights[1].GetComponent<Light>().enabled = false;
-        canMove = true;
+        for (int i = 1; i < lights.Length; i++)
+        {
+            lights[i].GetComponent<Light>().enabled = false;
+        }
+        canMove = !hasMovie;
         threeAnim[1].transform.localPosition = new Vector3(threeAnim[1].transform.localPosition.x, 2.4f, threeAnim[1].transform.localPosition.z);
         foreach (GameObject item in threeAnim)
         {

@@ -74,6 +74,30 @@ public class MoviePathTests
 	}
 
 	[Fact]
+	public void EnergyHoldsTheBusWhileItsSegmentPlaysThenDrivesItFromTheRoadsStart()
+	{
+		AppUI ui = HostScene.Build();
+		GameObject card = HostScene.Card("Energy");
+		card.transform.parent.name = "BS0204MK2017SXGH_Holder";
+		Energy energy = TapCardTestsB.Weather(card);
+		// The bus stands half a unit before the road's end.
+		Transform bus = card.transform.Find("color mesh/ar04_che");
+		bus.localPosition = new Vector3(3, 0, -1.56f);
+		Plane(card.transform.parent, "BS0204MK2017SXGH.mp4", 6000);
+		card.SetActive(true);
+		for (int run = 1; run <= 2; run++)
+		{
+			if (run == 2)
+				energy.ResetAll();
+			Assert.True(CardKit.RunUntil(() => card.layer == AR, 6.5f));
+			Engine.Frame(1f / 30);
+			Assert.Equal(0, TapCardTestsB.Ends(ui));
+			Assert.InRange(bus.localPosition.x, -3.749f, -3.7f);
+			Assert.Equal("clips0", TapCardTestsB.Heard(0));
+		}
+	}
+
+	[Fact]
 	public void PhysicalMachinePlaysTheMovieAgainAfterResetAllAndDrivesOn()
 	{
 		AppUI ui = HostScene.Build();

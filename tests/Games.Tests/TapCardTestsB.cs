@@ -253,25 +253,8 @@ public class TapCardTestsB
 	public void EnergyRunsTheFourWeatherButtonsAndTheBusArrives()
 	{
 		AppUI ui = HostScene.Build();
-		new GameObject("Directional light").AddComponent<Light>();
-		GameObject card = HostScene.Card("Energy");
-		Transform t = card.transform;
-		Transform bus = HostScene.Child(t, "color mesh/ar04_che").transform;
-		bus.gameObject.AddComponent<Animator>();
-		Energy energy = card.AddComponent<Energy>();
-		energy.lights = new[] { null, HostScene.Child(t, "lamp") };
-		energy.lights[1].AddComponent<Light>();
-		energy.gases = new[] { HostScene.Child(t, "gas") };
-		energy.gases[0].AddComponent<ParticleSystem>();
-		string[] names = { "thunderButton", "rainButton", "hazeButton", "rubbishButton" };
-		energy.buttons = new SphereCollider[4];
-		for (int i = 0; i < 4; i++)
-		{
-			energy.buttons[i] = HostScene.Child(t, names[i]).AddComponent<SphereCollider>();
-			energy.buttons[i].transform.localPosition = new Vector3(3 * i - 4.5f, 3, 0);
-		}
-		CardKit.Fill(energy, 8);
-		card.SetActive(true);
+		Energy energy = Weather(HostScene.Card("Energy"));
+		energy.gameObject.SetActive(true);
 		Engine.Frame(1f / 30);
 		Assert.Equal("clips0", Heard(0));
 		Assert.Equal("clips7", Heard(1));
@@ -292,6 +275,27 @@ public class TapCardTestsB
 		// Once the end clip is over, the filler prompt stays silent.
 		Assert.True(CardKit.RunUntil(() => Heard(0) == null, 3));
 		Assert.False(CardKit.RunUntil(() => Heard(0) != null, 10));
+	}
+
+	/// <summary>The bus, a lamp, the gas and the four weather buttons with the card's fields; the card stays inactive.</summary>
+	internal static Energy Weather(GameObject card)
+	{
+		new GameObject("Directional light").AddComponent<Light>();
+		Transform t = card.transform;
+		HostScene.Child(t, "color mesh/ar04_che").AddComponent<Animator>();
+		Energy energy = card.AddComponent<Energy>();
+		energy.lights = new[] { null, HostScene.Child(t, "lamp") };
+		energy.lights[1].AddComponent<Light>();
+		energy.gases = new[] { HostScene.Child(t, "gas") };
+		energy.gases[0].AddComponent<ParticleSystem>();
+		string[] names = { "thunderButton", "rainButton", "hazeButton", "rubbishButton" };
+		energy.buttons = new SphereCollider[4];
+		for (int i = 0; i < 4; i++)
+		{
+			energy.buttons[i] = HostScene.Child(t, names[i]).AddComponent<SphereCollider>();
+			energy.buttons[i].transform.localPosition = new Vector3(3 * i - 4.5f, 3, 0);
+		}
+		return CardKit.Fill(energy, 8);
 	}
 
 	/// <summary>Cars, walkers, the light box and the floor with their rings; the card stays inactive.</summary>
