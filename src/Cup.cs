@@ -140,12 +140,12 @@ public class Cup : ARLogicBase
 					normalCups [0].SetActive (false);
 					normalCups [1].SetActive (true);
 					SetAllLayer(normalCups [1].transform,"AR");
-				}else if (hit.collider.name == "ar01_zhuozi"&&index==2) {
+				}else if (hit.collider.name == "ar01_zhuozi"&&index==2&&rings[1].activeSelf) {
 					//换杯子
 					rings[1].SetActive(false);
 					script.PlayAudioClip(clips[1],0,false);
-					// index only becomes 3 when the tween completes, so repeat taps on the table
-					// during the 2 second move fall through because index stays 2 until then.
+					// index only becomes 3 when the tween completes; rings[1] goes off at the first
+					// tap, so repeat taps on the table during the 2 second move are ignored.
 					loveCup.transform.DOLocalMoveY (0.368f, 2.0f, false).OnComplete(delegate{
 						rings[3].SetActive(true);
 						index = 3;
@@ -310,6 +310,8 @@ public class Cup : ARLogicBase
 		normalCups [0].transform.localRotation = normalCupPreRotation;
 		normalCups [0].transform.localScale = normalCupPreScale;
 
+		CancelInvoke ();
+		loveCup.transform.DORewind ();
 		loveCup.transform.localPosition=loveCupPrePos;
 		// Unlike Start, a reset leaves the gas hidden.
 		gas.SetActive (false);
