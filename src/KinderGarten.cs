@@ -163,6 +163,9 @@ public class KinderGarten : ARLogicBase
 			script.PlayAudioClip(clips[0],0,false);
 		}
 		index = 1;
+		canRotate = false;
+		timer = 0;
+		CancelInvoke ();
 		ring.SetActive (true);
 		// Only the local rotation is restored, so the three turns start again from the same view.
 		Earth.transform.localRotation = earthPreRotation;

@@ -153,9 +153,8 @@ public class NotBadFood : ARLogicBase {
             foreach (Animator tem in xijunAnim)
             {
                 tem.transform.DOScale(0,1f);
-                // This reads localPosition but tweens world x. The offset is random within plus or
-                // minus 0.1.
-                tem.transform.DOMoveX(tem.transform.localPosition.x + Random.Range(-0.1f,0.1f),1f);
+                // The offset is random within plus or minus 0.1.
+                tem.transform.DOLocalMoveX(tem.transform.localPosition.x + Random.Range(-0.1f,0.1f),1f);
             }
             freshLight.isFinish = true;
             freshLight.canDrag = false;
