@@ -109,6 +109,9 @@ public class TapCardTestsA
 		Assert.True(Time.time - lastTap > 4);
 		Assert.True(story.Snow.activeSelf && story.Players[3].activeSelf && !story.Players[0].activeSelf);
 		Assert.Same(story.planeMat[2], story.Plane.material);
+		// Play again: the ground summer tinted green is white again.
+		story.ResetAll();
+		Assert.Equal(Color.white, story.planeMat[0].color);
 	}
 
 	[Fact]
@@ -127,6 +130,23 @@ public class TapCardTestsA
 		End(() => Tap(door), "clips0", "clips1", "clips2");
 		Assert.True(story.anim[0].GetCurrentAnimatorStateInfo(0).IsName("hug"));
 		Wait(() => story.spring.activeSelf, 1);
+	}
+
+	[Fact]
+	public void ElevatorSecurityReplayedDuringTheRiseWaitsForTheDoorAgain()
+	{
+		GameObject card = HostScene.Card("ElevatorSecurity");
+		GameObject door = HostScene.Tappable(card.transform, "door", Vector3.zero);
+		ElevatorSecurity story = CardKit.Fill(card.AddComponent<ElevatorSecurity>(), 4);
+		card.SetActive(true);
+
+		Tap(door);
+		Engine.Run(1);
+		story.ResetAll();
+		// No light blinks and the next tap starts the rise again, not the shake.
+		Assert.False(CardKit.RunUntil(() => story.lights[2].activeSelf, 3));
+		Tap(door);
+		Assert.False(voice.isPlaying);
 	}
 
 	[Fact]
@@ -153,6 +173,26 @@ public class TapCardTestsA
 	}
 
 	[Fact]
+	public void EyeReplayedMidWalkKeepsTheSheepAtItsStart()
+	{
+		GameObject card = HostScene.Card("Eye");
+		GameObject sheep = HostScene.Child(card.transform, "mesh/juanjuanyang_02");
+		sheep.AddComponent<Animator>();
+		sheep.transform.localPosition = new Vector3(1, 0, 0);
+		GameObject machine = HostScene.Tappable(card.transform, "machine", new Vector3(-3, 0, 0));
+		Eye story = CardKit.Fill(card.AddComponent<Eye>(), 5);
+		card.SetActive(true);
+
+		Wait(() => story.rings[0].activeSelf);
+		Tap(machine);
+		Engine.Run(1);
+		story.ResetAll();
+		Engine.Run(8);
+		Assert.Equal(new Vector3(1, 0, 0), sheep.transform.localPosition);
+		Assert.False(story.rings[1].activeSelf);
+	}
+
+	[Fact]
 	public void FireIsPutOutByTheFireEngine()
 	{
 		GameObject card = HostScene.Card("Fire");
@@ -172,6 +212,10 @@ public class TapCardTestsA
 
 		Tap(house);
 		Assert.True(flames.gameObject.activeSelf);
+		// A tap on the truck while it drives in does nothing.
+		Engine.Run(0.5f);
+		Tap(truck);
+		Assert.False(story.rings[2].activeSelf);
 		Wait(() => story.rings[1].activeSelf);
 		Tap(truck);
 		Wait(() => story.rings[2].activeSelf);
