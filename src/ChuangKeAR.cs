@@ -343,8 +343,7 @@ public class ChuangKeAR : ARLogicBase
 		GetComponent<Animation>().Play ("fk02_walk");
 		transform.DORotate (new Vector3 (0f, -90, 0f), 1).OnComplete(
 			delegate {
-				// DOMove is in world space, unlike the local tweens elsewhere.
-				transform.DOMove (new Vector3 (-10f, 0f, 0f), 3).OnComplete (delegate {
+				transform.DOLocalMove (new Vector3 (-10f, 0f, 0f), 3).OnComplete (delegate {
 					this.GetComponent<Animation> ().Play ("fk02_bishengao");
 					state = 6;
 				});
@@ -383,10 +382,12 @@ public class ChuangKeAR : ARLogicBase
 	}
 
 	/// <summary>
-	/// Returns to the drawing intro; pending invokes and running coroutines are not stopped here.
+	/// Returns to the drawing intro.
 	/// </summary>
 	public override void ResetAll ()
 	{
+		CancelInvoke ();
+		StopAllCoroutines ();
 		GameObject screen = GameObject.Find ("UIScreen(Clone)");
 		if (screen) {
 			screen.SendMessage ("ReGame",false);
@@ -394,6 +395,8 @@ public class ChuangKeAR : ARLogicBase
 		Click.SetActive (false);
 		state = 0;
 		canClick = false;
+		SpeakIsOver = false;
+		timer = 0f;
 		changjinglu.SetActive (false);
 		lou.SetActive (false);
 		tizi.SetActive (false);
@@ -404,8 +407,8 @@ public class ChuangKeAR : ARLogicBase
 		birdfly.SetActive (false);
 		huaban.SetActive (true);
 		huatong.SetActive (false);
-		// World origin here, while Start places the object by local position.
-		transform.position = Vector3.zero;
+		transform.DORewind ();
+		transform.localPosition = Vector3.zero;
 		transform.eulerAngles = new Vector3(0f,-60f,0f);
 		Effect.transform.position = Click.transform.position;
 		Changcheng.SetActive (false);

@@ -317,6 +317,8 @@ public class CloudAR : ARLogicBase
     }
     public override void ResetAll()
     {
+        CancelInvoke();
+        StopAllCoroutines();
         GameObject go = GameObject.Find("UIScreen(Clone)");
         if (go)
             go.SendMessage("ReGame", false);
@@ -324,11 +326,15 @@ public class CloudAR : ARLogicBase
         Star.SetActive(false);
         Toy_3.SetActive(false);
         Toy_4.SetActive(false);
+        putao.SetActive(false);
+        HuaTong.SetActive(false);
         Click.SetActive(false);
         FixdedPosition.transform.localPosition = CameraPos;
         state = 0;
         xiguapi.SetActive(false);
         canClick = false;
+        SpeakIsOver = false;
+        timer = 0;
         script.PlayAudioClip(playVoice[13], 0);
         GetComponent<Animation>().Play("eat_02");
         // Restarts the question 5 seconds after a reset, compared with 3 seconds on first start.

@@ -328,8 +328,7 @@ public class FriendsAR : ARLogicBase
     {
         yun.SetActive(false);
         PlayParticle(yan);
-        // Clears every pending Invoke, including a second Question queued when both Start and
-        // ResetAll have scheduled one.
+        // Clears every pending Invoke.
         CancelInvoke();
         state = 1;
         GetComponent<Animation>().Play("talk_01");
@@ -486,11 +485,14 @@ public class FriendsAR : ARLogicBase
     {
         // ResetAll restores the objects switched off in Awake and also re-shows the box, brush and
         // cloud hidden during play, then restarts from state 0.
+        CancelInvoke();
+        StopAllCoroutines();
         GameObject temp = GameObject.Find("UIScreen(Clone)");
         if (temp)
         {
             temp.SendMessage("ReGame", false);
         }
+        FixdedPosition.transform.DORewind();
         FixdedPosition.transform.localPosition = CameraPos;
         FixdedPosition.transform.localEulerAngles = CameraRot;
         zhuxiaopang.SetActive(false);
@@ -507,6 +509,8 @@ public class FriendsAR : ARLogicBase
         ball.SetActive(false);
         state = 0;
         canClick = false;
+        SpeakIsOver = false;
+        timer = 0;
         GetComponent<Animation>().Play("talk_02");
         Invoke("Question", 3);
         // IsRecive is reset last; Question is not called until 3 s later, so the order here does

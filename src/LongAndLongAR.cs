@@ -184,8 +184,7 @@ public class LongAndLongAR : ARLogicBase {
     }
     void Question()
     {//guancha
-        // Clears any duplicate pending Question call, for example when ResetAll and Start both
-        // scheduled one.
+        // Clears any pending Invoke.
         CancelInvoke();
         state = 1;
         this.GetComponent<Animation>().Play("fk03_guancha");
@@ -332,6 +331,8 @@ public class LongAndLongAR : ARLogicBase {
       
     public override void ResetAll()
     {
+        CancelInvoke();
+        StopAllCoroutines();
         GameObject battle = GameObject.Find("UIScreen(Clone)");
         if (battle)
         {
@@ -343,6 +344,8 @@ public class LongAndLongAR : ARLogicBase {
         Toy_4.SetActive(false);
         Toy_5.SetActive(false);
         Toy_6.SetActive(false);
+        Toy_3.transform.DORewind();
+        Water.transform.DORewind();
         Water.transform.position = pos1.transform.position;
         Water.SetActive(false);
         HuaTong.SetActive(false);
@@ -352,6 +355,8 @@ public class LongAndLongAR : ARLogicBase {
     
         state = 0;
         canClick = false;
+        SpeakIsOver = false;
+        timer = 0;
         this.GetComponent<Animation>().Play("fk03_guancha");
         Invoke("Question", 2);
         IsRecive = false;

@@ -12,6 +12,7 @@ public class ParkAR : ARLogicBase {
 
 	private Vector3 CameraPos;
 	private Quaternion CameraRot;
+	private Vector3 FriendPos;
     public GameObject fangdajing;
     public GameObject Star;
     public GameObject chazi;
@@ -46,6 +47,7 @@ public class ParkAR : ARLogicBase {
         script.PlayAudioClip(playVoice[19], 1, true);
         fangdajing.SetActive(true);
         tianxiaomiao.SetActive(false);
+        FriendPos = tianxiaomiao.transform.localPosition;
         // Stores the starting pose of the fixed view so EndRecord and ResetAll can put it back
         // after the sequences move it.
         CameraPos = FixdedPosition.transform.localPosition;
@@ -379,6 +381,8 @@ public class ParkAR : ARLogicBase {
     }
     public override void ResetAll()
     {
+        this.CancelInvoke();
+        this.StopAllCoroutines();
         GameObject gui = GameObject.Find("UIScreen(Clone)");
         if (gui)
         {
@@ -386,6 +390,8 @@ public class ParkAR : ARLogicBase {
         }
         fangdajing.SetActive(true);
         tianxiaomiao.SetActive(false);
+        tianxiaomiao.transform.DORewind();
+        tianxiaomiao.transform.localPosition = FriendPos;
         FixdedPosition.transform.localPosition = CameraPos;
         FixdedPosition.transform.localRotation = CameraRot;
         HuaTong.SetActive(false);
@@ -402,6 +408,8 @@ public class ParkAR : ARLogicBase {
         Panzi.SetActive(false);
         EffectStar.SetActive(false);
         Click.SetActive(false);
+        SpeakIsOver = false;
+        timer = 0;
         state = 0;
         // The intro tween in Start is not repeated on reset. Only the animation plays and the
         // question is scheduled again.

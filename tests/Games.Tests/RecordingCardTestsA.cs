@@ -33,12 +33,8 @@ public class RecordingCardTestsA
 		return ui.messages.Contains(message);
 	}
 
-	/// <summary>
-	/// The shortest path: skip once the recording bar shows (reply clip 3), the tap hint, a tap on
-	/// the character, then frames until ReGame(true) with the end clip 9; says whether the story
-	/// showed what shown looks for on the way.
-	/// </summary>
-	static bool Story(ARLogicBase card, AudioClip[] voice, GameObject click, GameObject hero, Func<bool> shown)
+	/// <summary>Skip once the recording bar shows (reply clip 3), the tap hint, a tap on the character.</summary>
+	static void SkipAndTap(ARLogicBase card, AudioClip[] voice, GameObject click, GameObject hero)
 	{
 		Assert.True(CardKit.RunUntil(() => Told("ProgressBar(true)"), 40));
 		card.Skill();
@@ -47,6 +43,15 @@ public class RecordingCardTestsA
 		Assert.False(Told("ReGame(true)"));
 		HostScene.Tap(hero);
 		Assert.False(click.activeSelf);
+	}
+
+	/// <summary>
+	/// The shortest path: SkipAndTap, then frames until ReGame(true) with the end clip 9; says
+	/// whether the story showed what shown looks for on the way.
+	/// </summary>
+	static bool Story(ARLogicBase card, AudioClip[] voice, GameObject click, GameObject hero, Func<bool> shown)
+	{
+		SkipAndTap(card, voice, click, hero);
 		bool seen = false;
 		Assert.True(CardKit.RunUntil(() => { seen |= shown(); return Told("ReGame(true)"); }, 60));
 		Assert.Equal(voice[9], Voice());
@@ -115,32 +120,55 @@ public class RecordingCardTestsA
 		Assert.False(c.shubao.activeSelf);
 	}
 
-	[Fact]
-	public void CloudARZhuxiaopangWatchesTheToyWalk()
+	static CloudAR Cloud()
 	{
-		CloudAR c = Make<CloudAR>(t =>
+		return Make<CloudAR>(t =>
 		{
 			CardKit.Anim(t.gameObject, 2, "eat_02", "talk_01", "give_01", "eat_01", "kouzi_01");
 			CardKit.Anim(HostScene.Child(t, "Toy_3"), 1, "walk_01");
 			HostScene.Child(t, "Star").AddComponent<ParticleSystem>();
 		});
+	}
+
+	[Fact]
+	public void CloudARZhuxiaopangWatchesTheToyWalk()
+	{
+		CloudAR c = Cloud();
 		GameObject hero = HostScene.Tappable(c.transform, "zhuxiaopang_01", Vector3.zero);
 		Assert.True(Story(c, c.playVoice, c.Click, hero, () => c.Toy_3.GetComponent<Animation>().IsPlaying("walk_01")));
 		Assert.True(c.xiguapi.activeSelf);
 	}
 
 	[Fact]
-	public void LongAndLongARJuanjuanyangBathesAndEnds()
+	public void CloudARPlayAgainDuringTheRecordingOrTheToysStartsAfresh()
 	{
-		GameObject spot = null;
-		LongAndLongAR c = Make<LongAndLongAR>(t =>
+		CloudAR c = Cloud();
+		GameObject hero = HostScene.Tappable(c.transform, "zhuxiaopang_01", Vector3.zero);
+		Assert.True(CardKit.RunUntil(() => Told("ProgressBar(true)"), 40));
+		c.ResetAll();
+		ui.messages.Clear();
+		Assert.False(c.HuaTong.activeSelf);
+		SkipAndTap(c, c.playVoice, c.Click, hero);
+		Assert.True(CardKit.RunUntil(() => c.Toy_3.activeSelf, 10));
+		c.ResetAll();
+		Assert.False(CardKit.RunUntil(() => c.Toy_3.activeSelf || c.Toy_4.activeSelf || Told("ReGame(true)"), 15));
+	}
+
+	static LongAndLongAR LongAndLong()
+	{
+		return Make<LongAndLongAR>(t =>
 		{
 			CardKit.Anim(t.gameObject, 2, "fk03_guancha", "fk03_dihuatong", "fk03_look", "fk03_eat", "fk03_tiaowang");
 			CardKit.Anim(HostScene.Child(t, "Toy_3"), 2, "fk03_xizao");
 			HostScene.Child(t, "pos2").transform.localPosition = new Vector3(0, 1, 0);
-			spot = new GameObject("POS");
-			spot.transform.position = new Vector3(0, 2, 5);
+			new GameObject("POS").transform.position = new Vector3(0, 2, 5);
 		});
+	}
+
+	[Fact]
+	public void LongAndLongARJuanjuanyangBathesAndEnds()
+	{
+		LongAndLongAR c = LongAndLong();
 		GameObject hero = HostScene.Tappable(c.transform, "juanjuanyang_01", Vector3.zero);
 		Animation anim = c.GetComponent<Animation>();
 		int eating = 0, otherClip = 0;
@@ -157,21 +185,58 @@ public class RecordingCardTestsA
 		}));
 		Assert.True(eating > 10);
 		Assert.Equal(0, otherClip);
-		Assert.Equal(spot.transform.position, c.FixdedPosition.transform.position);
+		Assert.Equal(GameObject.Find("POS").transform.position, c.FixdedPosition.transform.position);
+	}
+
+	/// <summary>Play again while the water moves, then while the tub shrinks: the star and the eating never come.</summary>
+	[Fact]
+	public void LongAndLongARPlayAgainDuringTheBathStartsAfresh()
+	{
+		LongAndLongAR c = LongAndLong();
+		GameObject hero = HostScene.Tappable(c.transform, "juanjuanyang_01", Vector3.zero);
+		for (int round = 0; round < 2; round++)
+		{
+			SkipAndTap(c, c.playVoice, c.Click, hero);
+			Assert.True(CardKit.RunUntil(() => c.Water.activeSelf, 10));
+			if (round == 1)
+				Assert.True(CardKit.RunUntil(() => !c.Water.activeSelf, 3));
+			c.ResetAll();
+			ui.messages.Clear();
+			Assert.False(CardKit.RunUntil(() => c.Star.activeSelf || c.Toy_4.activeSelf, 10));
+		}
+	}
+
+	/// <summary>The friend waits 2 along z from the spot it walks to.</summary>
+	static ParkAR Park()
+	{
+		return Make<ParkAR>(t =>
+		{
+			CardKit.Anim(t.gameObject, 2, "fk07_kaichang", "fk07_dihuatong", "fk07_xunhuan", "fk07_eat", "fk07_nahuabi");
+			CardKit.Anim(HostScene.Child(t, "tianxiaomiao"), 1, "fk07_walk", "fk07_idel").transform.localPosition = new Vector3(0, 0, 2);
+			HostScene.Child(t, "Star").AddComponent<ParticleSystem>();
+		});
 	}
 
 	[Fact]
 	public void ParkARTianxiaomiaoWalksIn()
 	{
-		ParkAR c = Make<ParkAR>(t =>
-		{
-			CardKit.Anim(t.gameObject, 2, "fk07_kaichang", "fk07_dihuatong", "fk07_xunhuan", "fk07_eat", "fk07_nahuabi");
-			CardKit.Anim(HostScene.Child(t, "tianxiaomiao"), 1, "fk07_walk", "fk07_idel");
-			HostScene.Child(t, "Star").AddComponent<ParticleSystem>();
-		});
+		ParkAR c = Park();
 		GameObject hero = HostScene.Tappable(c.transform, "juanjuanyang_01", Vector3.zero);
 		Assert.True(Story(c, c.playVoice, c.Click, hero, () => c.tianxiaomiao.GetComponent<Animation>().IsPlaying("fk07_walk")));
 		Assert.True(c.tianxiaomiao.activeSelf);
+		c.ResetAll();
+		Assert.Equal(new Vector3(0, 0, 2), c.tianxiaomiao.transform.localPosition);
+	}
+
+	[Fact]
+	public void ParkARPlayAgainDuringTheWalkInStartsAfresh()
+	{
+		ParkAR c = Park();
+		Transform friend = c.tianxiaomiao.transform;
+		SkipAndTap(c, c.playVoice, c.Click, HostScene.Tappable(c.transform, "juanjuanyang_01", Vector3.zero));
+		Assert.True(CardKit.RunUntil(() => friend.localPosition.z < 1.5f, 40));
+		c.ResetAll();
+		Assert.False(CardKit.RunUntil(() => friend.localPosition.z != 2 || TapCardTestsB.Heard(0) == "playVoice14" || Told("ReGame(true)"), 15));
 	}
 
 	internal static RedBalloonAR RedBalloon()

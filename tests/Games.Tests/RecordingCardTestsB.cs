@@ -134,16 +134,24 @@ public class RecordingCardTestsB
 		Assert.Empty(CardKit.errors);
 	}
 
+	static ChuangKeAR ChuangKe(out Animation anim, out GameObject tap)
+	{
+		GameObject card = HostScene.Card("ChuangKeAR");
+		anim = CardKit.Anim(card, 2, "fk02_huahua", "fk02_talk", "fk02_give", "fk02_walk", "fk02_look", "fk02_weishi", "fk02_eat", "fk02_jump", "fk02_bishengao");
+		CardKit.Anim(HostScene.Child(card.transform, "baba"), 2, "fk02_idel");
+		HostScene.Child(card.transform, "EffectPos").transform.localPosition = new Vector3(2, 0, 0);
+		tap = HostScene.Tappable(card.transform, "shaxiaopi_01", Vector3.zero);
+		ChuangKeAR chuangKe = CardKit.Fill(card.AddComponent<ChuangKeAR>());
+		card.SetActive(true);
+		return chuangKe;
+	}
+
 	[Fact]
 	public void ChuangKeARDrawsTheWallThenEndsMeasuringWithDad()
 	{
-		GameObject card = HostScene.Card("ChuangKeAR");
-		Animation anim = CardKit.Anim(card, 2, "fk02_huahua", "fk02_talk", "fk02_give", "fk02_walk", "fk02_look", "fk02_weishi", "fk02_eat", "fk02_jump", "fk02_bishengao");
-		CardKit.Anim(HostScene.Child(card.transform, "baba"), 2, "fk02_idel");
-		HostScene.Child(card.transform, "EffectPos").transform.localPosition = new Vector3(2, 0, 0);
-		GameObject tap = HostScene.Tappable(card.transform, "shaxiaopi_01", Vector3.zero);
-		ChuangKeAR chuangKe = CardKit.Fill(card.AddComponent<ChuangKeAR>());
-		card.SetActive(true);
+		Animation anim;
+		GameObject tap;
+		ChuangKeAR chuangKe = ChuangKe(out anim, out tap);
 
 		Run(1);
 		Assert.True(CardKit.RunUntil(() => chuangKe.Changcheng.activeSelf, 6));
@@ -158,6 +166,22 @@ public class RecordingCardTestsB
 		Assert.True(CardKit.RunUntil(() => chuangKe.baba.activeSelf, 3));
 		Assert.True(CardKit.RunUntil(() => anim.IsPlaying("fk02_bishengao"), 9));
 		AssertEnds(15, 5, 13, 6, 12, 7);
+	}
+
+	/// <summary>The walk beside dad stays on the page (the marker is off the world origin); play again stops it on the spot.</summary>
+	[Fact]
+	public void ChuangKeARWalksOnThePageAndPlayAgainStopsTheWalk()
+	{
+		Animation anim;
+		GameObject tap;
+		ChuangKeAR chuangKe = ChuangKe(out anim, out tap);
+		Transform t = chuangKe.transform;
+
+		SkipAndTap(chuangKe, chuangKe.Click, tap);
+		Assert.True(CardKit.RunUntil(() => t.localPosition.x < -1, 40));
+		Assert.Equal(0, t.localPosition.z, 3);
+		chuangKe.ResetAll();
+		Assert.False(CardKit.RunUntil(() => t.localPosition != Vector3.zero || ui.messages.Contains("ReGame(true)"), 15));
 	}
 
 	[Fact]
@@ -216,18 +240,26 @@ public class RecordingCardTestsB
 		Assert.False(vase.Rain.activeSelf);
 	}
 
-	[Fact]
-	public void FriendsAROpensTheBoxPlaysFootballAndEndsWithAHug()
+	static FriendsAR Friends(out Animation scene, out GameObject box)
 	{
 		GameObject card = HostScene.Card("FriendsAR");
 		CardKit.Anim(card, 2, "talk_01", "talk_02", "talk_03", "gave_01", "fa04_talk01");
-		Animation scene = CardKit.Anim(HostScene.Child(card.transform, "Scene"), 2, "fk11_tumeimei_run", "fk11_tumeimei_football", "fk11_yongbao");
+		scene = CardKit.Anim(HostScene.Child(card.transform, "Scene"), 2, "fk11_tumeimei_run", "fk11_tumeimei_football", "fk11_yongbao");
 		Effect(card.transform, "Star");
-		GameObject box = HostScene.Tappable(card.transform, "Box001", Vector3.zero);
+		box = HostScene.Tappable(card.transform, "Box001", Vector3.zero);
 		HostScene.Child(card.transform, "POS1").transform.localPosition = new Vector3(1, 1, -2);
 		HostScene.Child(card.transform, "POS2").transform.localPosition = new Vector3(-1, 1, -2);
 		FriendsAR friends = CardKit.Fill(card.AddComponent<FriendsAR>());
 		card.SetActive(true);
+		return friends;
+	}
+
+	[Fact]
+	public void FriendsAROpensTheBoxPlaysFootballAndEndsWithAHug()
+	{
+		Animation scene;
+		GameObject box;
+		FriendsAR friends = Friends(out scene, out box);
 
 		SkipAndTap(friends, friends.Click, box);
 		Assert.False(box.activeSelf);
@@ -238,6 +270,25 @@ public class RecordingCardTestsB
 		Assert.True(CardKit.RunUntil(() => friends.zhuxiaopang.activeSelf && friends.floor.activeSelf, 13));
 		Assert.True(CardKit.RunUntil(() => scene.IsPlaying("fk11_yongbao"), 2.5f));
 		AssertEnds(6, 5, 6, 7);
+	}
+
+	/// <summary>Play again just after the skip, then as the camera flies to the ball: no tap hint, friend or end follows.</summary>
+	[Fact]
+	public void FriendsARPlayAgainAfterTheSkipOrDuringTheCutSceneStartsAfresh()
+	{
+		Animation scene;
+		GameObject box;
+		FriendsAR friends = Friends(out scene, out box);
+
+		Assert.True(CardKit.RunUntil(() => ui.messages.Contains("ProgressBar(true)"), 40));
+		friends.Skill();
+		friends.ResetAll();
+		ui.messages.Clear();
+		Assert.False(CardKit.RunUntil(() => friends.Click.activeSelf, 6));
+		SkipAndTap(friends, friends.Click, box);
+		Assert.True(CardKit.RunUntil(() => CardKit.heard.Contains("playVoice5"), 2));
+		friends.ResetAll();
+		Assert.False(CardKit.RunUntil(() => friends.tumeimei.activeSelf || friends.StarEffect.activeSelf || ui.messages.Contains("ReGame(true)"), 15));
 	}
 
 	[Fact]
