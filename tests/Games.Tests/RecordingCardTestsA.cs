@@ -188,18 +188,16 @@ public class RecordingCardTestsA
 		Assert.Equal(GameObject.Find("POS").transform.position, c.FixdedPosition.transform.position);
 	}
 
-	/// <summary>Play again while the water moves, then while the tub shrinks: the star and the eating never come.</summary>
+	/// <summary>Play again as the tub comes, as the water moves and as the tub shrinks: the star and the eating never come.</summary>
 	[Fact]
 	public void LongAndLongARPlayAgainDuringTheBathStartsAfresh()
 	{
 		LongAndLongAR c = LongAndLong();
 		GameObject hero = HostScene.Tappable(c.transform, "juanjuanyang_01", Vector3.zero);
-		for (int round = 0; round < 2; round++)
+		foreach (Func<bool> moment in new Func<bool>[] { () => c.Toy_3.activeSelf, () => c.Water.activeSelf, () => c.Toy_3.transform.localScale.x < 0.4f })
 		{
 			SkipAndTap(c, c.playVoice, c.Click, hero);
-			Assert.True(CardKit.RunUntil(() => c.Water.activeSelf, 10));
-			if (round == 1)
-				Assert.True(CardKit.RunUntil(() => !c.Water.activeSelf, 3));
+			Assert.True(CardKit.RunUntil(moment, 10));
 			c.ResetAll();
 			ui.messages.Clear();
 			Assert.False(CardKit.RunUntil(() => c.Star.activeSelf || c.Toy_4.activeSelf, 10));
