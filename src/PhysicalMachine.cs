@@ -139,6 +139,7 @@ public class PhysicalMachine : ARLogicBase
                 if (hit.collider.name == "ar08_shu" && index == 1)
                 {
                     rings[0].SetActive(false);
+                    canFillerPlay = false;
                     for (int i = 0; i < 3; i++)
                     {
                         GameObject go = GameObject.Instantiate(leafPrefab) as GameObject;
@@ -239,6 +240,7 @@ public class PhysicalMachine : ARLogicBase
             screen.gameObject.SendMessage("ReGame", false);
         }
         canFillerPlay = false;
+        CancelInvoke();
         index = 1;
         foreach (var item in rings)
         {
@@ -246,7 +248,7 @@ public class PhysicalMachine : ARLogicBase
         }
         if (hasMovie)
         {
-            
+            canMove = false;
             plane.gameObject.SetActive(true);
             // Hides the model under the first grandchild so the video plays on its own again
             // before the steps restart.

@@ -96,6 +96,25 @@ public class MoviePathTests
 	}
 
 	[Fact]
+	public void PhysicalMachineHoldsTheTruckWhileTheMoviePlaysAgainAfterAResetMidDrive()
+	{
+		HostScene.Build();
+		GameObject card = CardOnTarget("PhysicalMachine", "BS0208MK2017WLJX_Target");
+		card.transform.parent.name = "BS0208MK2017WLJX";
+		PhysicalMachine machine = TapCardTestsB.Machine(card);
+		Plane(card.transform.parent.parent, "BS0208MK2017WLJX.mp4", 1000);
+		card.SetActive(true);
+		SegmentPlays(card, 1);
+		Transform truck = machine.transform.Find("color mesh/AR08_che_00");
+		Engine.Run(2);
+		Assert.True(truck.localPosition.x > 0.9f);
+		machine.ResetAll();
+		Engine.Run(0.5f);
+		Assert.Equal(Hide, card.layer);
+		Assert.Equal(0, truck.localPosition.x);
+	}
+
+	[Fact]
 	public void SafeToCrossTheRodePlaysTheMovieAgainAfterResetAllAndCrossesAgain()
 	{
 		AppUI ui = HostScene.Build();

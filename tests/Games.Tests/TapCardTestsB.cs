@@ -114,10 +114,13 @@ public class TapCardTestsB
 		Assert.Equal("clips0", Heard(0));
 		Assert.Equal("clips5", Heard(1));
 		int parts = machine.transform.childCount;
+		CardKit.Listen();
 		HostScene.Tap(GameObject.Find("ar08_shu"));
 		Assert.Equal("clips1", Heard(0));
 		Assert.Equal(parts + 3, machine.transform.childCount);
 		Assert.True(CardKit.RunUntil(() => machine.rings[1].activeSelf, 6.1f));
+		// The tree prompt is not heard again once the tree has been tapped.
+		Assert.Equal(new[] { "clips1" }, CardKit.heard);
 		HostScene.Tap(button);
 		Assert.Equal("clips2", Heard(0));
 		Animator anim = truck.GetComponent<Animator>();
