@@ -126,14 +126,14 @@ public class SafeToCrossTheRode : ARLogicBase
             cars[1].GetComponent<Animator>().Play("move");
             // The two cars move in opposite directions at 0.9 units per second along the scene's
             // right axis.
-            cars[0].transform.localPosition += transform.right * Time.deltaTime * 0.9f;
-            cars[1].transform.localPosition -= transform.right * Time.deltaTime * 0.9f;
+            cars[0].transform.localPosition += new Vector3(1, 0, 0) * Time.deltaTime * 0.9f;
+            cars[1].transform.localPosition -= new Vector3(1, 0, 0) * Time.deltaTime * 0.9f;
             if (!script.IsPlaying(0)) script.PlayAudioClip(clips[1], 0, true);
         }
         if (carCannMoveforward)
         {
             cars[2].GetComponent<Animator>().Play("move");
-            cars[2].transform.localPosition += transform.forward * Time.deltaTime * 0.9f;
+            cars[2].transform.localPosition += Vector3.forward * Time.deltaTime * 0.9f;
         }
         if (PeoPleCanMove)
         {
@@ -234,6 +234,7 @@ public class SafeToCrossTheRode : ARLogicBase
             PeoPleCanMove = false;
             carCannMoveforward = false;
             carCanMoveleft = false;
+            index = 0;
             cars[0].GetComponent<Animator>().Play("idle");
             cars[1].GetComponent<Animator>().Play("idle");
             cars[2].GetComponent<Animator>().Play("idle");
@@ -291,6 +292,9 @@ public class SafeToCrossTheRode : ARLogicBase
         }
         if (hasMovie)
         {
+            carCanMoveleft = false;
+            carCannMoveforward = false;
+            PeoPleCanMove = false;
             plane.gameObject.SetActive(true);
             plane.SetAllLayer(transform.parent.GetChild(0), "Hide");
             plane.StartPlay();
@@ -303,6 +307,7 @@ public class SafeToCrossTheRode : ARLogicBase
             script.PlayAudioClip(clips[3], 1, true);
         }
         index = 1;
+        roadCanMove = false;
         foreach (var item in rings)
         {
             item.SetActive(false);

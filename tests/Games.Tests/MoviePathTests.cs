@@ -132,4 +132,27 @@ public class MoviePathTests
 			TapCardTestsB.Cross(cross, ui, run);
 		}
 	}
+
+	[Fact]
+	public void SafeToCrossTheRodeHoldsTheRoadThePeopleAndTheCarsWhileTheMoviePlaysAgainAfterAResetMidCrossing()
+	{
+		HostScene.Build();
+		GameObject card = HostScene.Card("SafeToCrossTheRode");
+		card.transform.parent.name = "BS0213MK2017VKPO_Holder";
+		SafeToCrossTheRode cross = TapCardTestsB.Crossing(card);
+		Plane(card.transform.parent, "BS0213MK2017VKPO.mp4", 1000);
+		GameObject[] moving = { cross.Roads[0], cross.anims[0].gameObject, cross.cars[0], cross.cars[2] };
+		Vector3[] start = System.Array.ConvertAll(moving, m => m.transform.position);
+		card.SetActive(true);
+		SegmentPlays(card, 1);
+		Assert.True(CardKit.RunUntil(() => cross.rings[0].activeSelf, 2));
+		HostScene.Tap(cross.rings[0].transform.parent.gameObject);
+		HostScene.Tap(cross.rings[4].transform.parent.gameObject);
+		Engine.Run(1);
+		cross.ResetAll();
+		Engine.Run(0.5f);
+		Assert.Equal(Hide, card.layer);
+		for (int i = 0; i < moving.Length; i++)
+			Assert.Equal(start[i], moving[i].transform.position);
+	}
 }

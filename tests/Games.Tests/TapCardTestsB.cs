@@ -344,4 +344,16 @@ public class TapCardTestsB
 		Assert.Equal("clips3", Heard(1));
 		Cross(cross, ui, 1);
 	}
+
+	[Fact]
+	public void SafeToCrossTheRodeDrivesTheCarsAlongItsRoadWhenThePageIsTurned()
+	{
+		HostScene.Build();
+		SafeToCrossTheRode cross = Crossing(HostScene.Card("SafeToCrossTheRode"));
+		cross.transform.localRotation = Quaternion.Euler(0, 90, 0);
+		cross.gameObject.SetActive(true);
+		Engine.Run(1);
+		Assert.Equal(-0.1f, cross.cars[0].transform.localPosition.x, 1);
+		Assert.Equal(0, cross.cars[0].transform.localPosition.z, 3);
+	}
 }
