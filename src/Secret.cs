@@ -159,9 +159,9 @@ public class Secret : ARLogicBase
             rings[1].SetActive(true);
             ctrlHat.isFinish = false;
         }
-        // Once hat[1]'s local z passes -0.05, the drag is treated as done and the hat is pinned
-        // just below that threshold, at z -0.051.
-        if (hat[1].localPosition.z > -0.05f)
+        // Until the hat is placed, once hat[1]'s local z passes -0.05, the drag is treated as done
+        // and the hat is pinned just below that threshold, at z -0.051.
+        if (index > 0 && index < 4 && hat[1].localPosition.z > -0.05f)
         {
             ctrlHat.isFinish = true;
             hat[1].localPosition = new Vector3(0, 0.36f, -0.051f);
@@ -201,6 +201,7 @@ public class Secret : ARLogicBase
         {
             screen.SendMessage("ReGame", false);
         }
+        CancelInvoke();
         if (hasMovie)
         {
             plane.SetAllLayer(transform.parent.GetChild(0), "Hide");

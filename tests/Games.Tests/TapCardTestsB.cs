@@ -143,25 +143,33 @@ public class TapCardTestsB
 		Assert.Null(Heard(1));
 	}
 
-	[Fact]
-	public void SecretOpensTheHatsDragsOneOntoTheChildAndRollsTheBall()
+	/// <summary>The pair, the ball, the hats (the second one draggable) and the child; the card stays inactive.</summary>
+	internal static Secret Hats(GameObject card)
 	{
-		AppUI ui = HostScene.Build();
-		GameObject card = HostScene.Card("Secret");
 		Transform t = card.transform;
 		HostScene.Child(t, "mesh/ar06_baby").AddComponent<Animator>();
 		GameObject shapi = HostScene.Child(t, "mesh/ar6_shapi");
 		shapi.AddComponent<Animator>();
-		GameObject pi = HostScene.Tappable(shapi.transform, "shaxiaopi_01", new Vector3(-3, 0, 0));
-		GameObject ball = HostScene.Tappable(t, "color mesh/ar06_qiu", new Vector3(3, 0, 0));
+		HostScene.Tappable(shapi.transform, "shaxiaopi_01", new Vector3(-3, 0, 0));
+		HostScene.Tappable(t, "color mesh/ar06_qiu", new Vector3(3, 0, 0));
 		GameObject hat = HostScene.Tappable(t, "hat", new Vector3(0, 2, -0.3f));
 		hat.AddComponent<Rigidbody>();
 		hat.AddComponent<ControllerCup>();
-		GameObject child = Trigger(t, "xiaohai001", new Vector3(0, -3, 0));
+		Trigger(t, "xiaohai001", new Vector3(0, -3, 0));
 		Secret secret = card.AddComponent<Secret>();
 		secret.hat = new[] { HostScene.Child(t, "hat0").transform, hat.transform };
-		CardKit.Fill(secret, 7);
-		card.SetActive(true);
+		return CardKit.Fill(secret, 7);
+	}
+
+	[Fact]
+	public void SecretOpensTheHatsDragsOneOntoTheChildAndRollsTheBall()
+	{
+		AppUI ui = HostScene.Build();
+		Secret secret = Hats(HostScene.Card("Secret"));
+		Transform t = secret.transform;
+		GameObject pi = t.Find("mesh/ar6_shapi/shaxiaopi_01").gameObject, ball = t.Find("color mesh/ar06_qiu").gameObject;
+		GameObject hat = secret.hat[1].gameObject, child = t.Find("xiaohai001").gameObject;
+		secret.gameObject.SetActive(true);
 		Engine.Frame(1f / 30);
 		Assert.Equal("clips0", Heard(0));
 		Assert.Equal("clips6", Heard(1));
@@ -180,6 +188,37 @@ public class TapCardTestsB
 		Assert.True(CardKit.RunUntil(() => Ends(ui) == 1, 3));
 		Assert.True(Vector3.Distance(ball.transform.position, secret.targetPos.transform.position) < 0.01f);
 		Assert.Equal("clips5", Heard(0));
+	}
+
+	[Fact]
+	public void SecretDropsTheStepPendingAtResetAndKeepsTheHatWhereItIsPlaced()
+	{
+		AppUI ui = HostScene.Build();
+		Secret secret = Hats(HostScene.Card("Secret"));
+		Transform t = secret.transform;
+		GameObject pi = t.Find("mesh/ar6_shapi/shaxiaopi_01").gameObject, hat = secret.hat[1].gameObject;
+		secret.gameObject.SetActive(true);
+		Assert.True(CardKit.RunUntil(() => secret.rings[0].activeSelf, 9));
+		HostScene.Tap(pi);
+		secret.ResetAll();
+		Engine.Run(6);
+		Assert.False(secret.rings[1].activeSelf);
+
+		// The hat is dragged onto the child before its ring shows; it is placed when the ring shows.
+		Assert.True(CardKit.RunUntil(() => secret.rings[0].activeSelf, 3));
+		HostScene.Tap(pi);
+		Engine.Run(1.5f);
+		Drag(hat, t.Find("xiaohai001").gameObject);
+		Assert.True(CardKit.RunUntil(() => !secret.Arrow.activeSelf, 4));
+		Assert.True(secret.rings[1].activeSelf);
+		Vector3 placed = new Vector3(-0.171f, -0.027f, 0);
+		Assert.Equal(placed, hat.transform.localPosition);
+		HostScene.Tap(hat);
+		Assert.True(CardKit.RunUntil(() => secret.rings[2].activeSelf, 6));
+		HostScene.Tap(t.Find("color mesh/ar06_qiu").gameObject);
+		Assert.True(CardKit.RunUntil(() => Ends(ui) == 1, 3));
+		Engine.Frame(1f / 30);
+		Assert.Equal(placed, hat.transform.localPosition);
 	}
 
 	[Fact]
