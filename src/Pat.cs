@@ -96,7 +96,7 @@ public class Pat : ARLogicBase {
                     rings[0].SetActive(false);
                     index = 2;
                 }
-                if (hit.collider.name == "zhuxiaopang_01" && index == 2) {
+                if (hit.collider.name == "zhuxiaopang_01" && index == 2 && !canRun) {
                     rings[1].SetActive(false);
                     anim.Play("pen");
                     script.PlayAudioClip(clips[2]);
@@ -161,7 +161,8 @@ public class Pat : ARLogicBase {
     }
 
     public override void ResetAll () {
-        // canWalk is not cleared here; PlayAgain clears it.
+        CancelInvoke();
+        canWalk = false;
         anim.transform.position = prePos;
         wind.windMain = 0.5f;
         if (screen) {

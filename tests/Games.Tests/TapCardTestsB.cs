@@ -43,38 +43,49 @@ public class TapCardTestsB
 		return go;
 	}
 
-	[Fact]
-	public void PatRunsTheDogThenSpraysTheFourMessesAway()
+	/// <summary>The boy with his dog, the spray can and four messes; the card stays inactive.</summary>
+	internal static Pat DogWalk(GameObject card)
 	{
-		AppUI ui = HostScene.Build();
-		GameObject card = HostScene.Card("Pat");
 		Transform t = card.transform;
 		card.AddComponent<WindZone>();
 		GameObject pair = HostScene.Child(t, "color mesh/zhuxiaopang&gou_01");
 		pair.AddComponent<Animator>();
-		GameObject dog = HostScene.Tappable(pair.transform, "ar05_gou_01", new Vector3(-2, 2, 0));
-		GameObject boy = HostScene.Tappable(pair.transform, "zhuxiaopang_01", new Vector3(-5, 2, 0));
+		HostScene.Tappable(pair.transform, "ar05_gou_01", new Vector3(-2, 2, 0));
+		HostScene.Tappable(pair.transform, "zhuxiaopang_01", new Vector3(-5, 2, 0));
 		GameObject can = HostScene.Tappable(t, "mesh/ar05_penhu_01", new Vector3(-4, -1, 0));
 		can.AddComponent<Rigidbody>();
 		can.AddComponent<ControllerCup>();
 		Pat pat = card.AddComponent<Pat>();
-		GameObject[] messes = new GameObject[4];
 		pat.Arrows = new GameObject[4];
 		pat.stones = new GameObject[4];
 		pat.gases = new GameObject[4];
 		for (int i = 0; i < 4; i++)
 		{
-			messes[i] = Trigger(t, "dogshit", new Vector3(2 * i - 2, -3, 0));
-			pat.Arrows[i] = HostScene.Child(messes[i].transform, "Arrows");
-			pat.stones[i] = HostScene.Child(messes[i].transform, "stone");
-			pat.gases[i] = HostScene.Child(messes[i].transform, "gas");
+			GameObject mess = Trigger(t, "dogshit", new Vector3(2 * i - 2, -3, 0));
+			pat.Arrows[i] = HostScene.Child(mess.transform, "Arrows");
+			pat.stones[i] = HostScene.Child(mess.transform, "stone");
+			pat.gases[i] = HostScene.Child(mess.transform, "gas");
 		}
-		CardKit.Fill(pat, 7);
-		card.SetActive(true);
+		return CardKit.Fill(pat, 7);
+	}
+
+	[Fact]
+	public void PatRunsTheDogThenSpraysTheFourMessesAway()
+	{
+		AppUI ui = HostScene.Build();
+		Pat pat = DogWalk(HostScene.Card("Pat"));
+		Transform pair = pat.transform.Find("color mesh/zhuxiaopang&gou_01");
+		GameObject dog = pair.Find("ar05_gou_01").gameObject, boy = pair.Find("zhuxiaopang_01").gameObject;
+		GameObject can = pat.transform.Find("mesh/ar05_penhu_01").gameObject;
+		GameObject[] messes = Array.ConvertAll(pat.stones, s => s.transform.parent.gameObject);
+		pat.gameObject.SetActive(true);
 		Engine.Frame(1f / 30);
 		Assert.Equal("clips6", Heard(1));
 
 		HostScene.Tap(dog);
+		Assert.Equal("clips0", Heard(0));
+		// The boy is tapped while the dog still runs: he waits for the fall.
+		HostScene.Tap(boy);
 		Assert.Equal("clips0", Heard(0));
 		Assert.True(CardKit.RunUntil(() => pat.rings[1].activeSelf, 6));
 		HostScene.Tap(boy);
@@ -88,6 +99,23 @@ public class TapCardTestsB
 		Assert.True(CardKit.RunUntil(() => Ends(ui) == 1, 4));
 		Assert.Equal("clips5", Heard(0));
 		Assert.Null(Heard(1));
+	}
+
+	[Fact]
+	public void PatResetAfterTheBoyIsTappedPutsThePairBackToStay()
+	{
+		HostScene.Build();
+		Pat pat = DogWalk(HostScene.Card("Pat"));
+		Transform pair = pat.transform.Find("color mesh/zhuxiaopang&gou_01");
+		Vector3 start = pair.position;
+		pat.gameObject.SetActive(true);
+		HostScene.Tap(pair.Find("ar05_gou_01").gameObject);
+		Assert.True(CardKit.RunUntil(() => pat.rings[1].activeSelf, 6));
+		HostScene.Tap(pair.Find("zhuxiaopang_01").gameObject);
+		pat.ResetAll();
+		Engine.Run(2);
+		Assert.Equal(start, pair.position);
+		Assert.False(pat.stones[0].activeSelf);
 	}
 
 	/// <summary>The truck, the tree and the card's fields; the card stays inactive.</summary>
