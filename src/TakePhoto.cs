@@ -158,6 +158,8 @@ public class TakePhoto : ARLogicBase {
 
         if (hasMovie)
         {
+            index = 0;
+            script.Stop(0);
             plane.gameObject.SetActive(true);
             plane.SetAllLayer(transform.parent.GetChild(0), "Hide");
             plane.StartPlay();

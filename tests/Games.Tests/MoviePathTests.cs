@@ -15,7 +15,7 @@ public class MoviePathTests
 	/// A "Plane" under parent, the movie data with the card's segment (1 s to 1 s + duration ms)
 	/// among others, and a placeholder file named after parent less its last 7 characters.
 	/// </summary>
-	static void Plane(Transform parent, string movie, int duration)
+	internal static void Plane(Transform parent, string movie, int duration)
 	{
 		GetMovieData.Jsoncontent = "{\"other.mp4\":[{\"name\":\"zhuxiaopang\",\"start\":\"0\",\"duration\":\"9\"}]};{\"" + movie
 			+ "\":[{\"name\":\"shapi\",\"start\":\"0\",\"duration\":\"9\"},{\"name\":\"zhuxiaopang\",\"start\":\"1000\",\"duration\":\"" + duration + "\"}]}";

@@ -288,19 +288,26 @@ public class TapCardTestsB
 		Assert.Null(Heard(1));
 	}
 
+	/// <summary>The girl, the camera and the photo with its flash; the card stays inactive.</summary>
+	internal static TakePhoto Photo(GameObject card)
+	{
+		Transform t = card.transform;
+		GameObject girl = HostScene.Tappable(t, "tumeimei_01", new Vector3(-2, 0, 0));
+		HostScene.Tappable(t, "ar16_zhaoxiangji", new Vector3(2, 0, 0));
+		HostScene.Child(t, "photo/flash").AddComponent<Light>();
+		TakePhoto photo = card.AddComponent<TakePhoto>();
+		photo.anims = new[] { girl.AddComponent<Animator>() };
+		return CardKit.Fill(photo, 5);
+	}
+
 	[Fact]
 	public void TakePhotoTalksToTheGirlThenFlashesTheCamera()
 	{
 		AppUI ui = HostScene.Build();
-		GameObject card = HostScene.Card("TakePhoto");
-		Transform t = card.transform;
-		GameObject girl = HostScene.Tappable(t, "tumeimei_01", new Vector3(-2, 0, 0));
-		GameObject camera = HostScene.Tappable(t, "ar16_zhaoxiangji", new Vector3(2, 0, 0));
-		Light flash = HostScene.Child(t, "photo/flash").AddComponent<Light>();
-		TakePhoto photo = card.AddComponent<TakePhoto>();
-		photo.anims = new[] { girl.AddComponent<Animator>() };
-		CardKit.Fill(photo, 5);
-		card.SetActive(true);
+		TakePhoto photo = Photo(HostScene.Card("TakePhoto"));
+		GameObject girl = photo.anims[0].gameObject, camera = photo.transform.Find("ar16_zhaoxiangji").gameObject;
+		Light flash = photo.transform.Find("photo/flash").GetComponent<Light>();
+		photo.gameObject.SetActive(true);
 		Engine.Frame(1f / 30);
 		Assert.Equal("clips4", Heard(1));
 		Assert.False(photo.photo.activeSelf);
@@ -317,6 +324,23 @@ public class TapCardTestsB
 		Assert.Equal(0, flash.intensity);
 		Assert.Equal("clips3", Heard(0));
 		Assert.Null(Heard(1));
+	}
+
+	[Fact]
+	public void TakePhotoWaitsQuietlyForTheMovieAgainAfterAReset()
+	{
+		HostScene.Build();
+		GameObject card = HostScene.Card("TakePhoto");
+		card.transform.parent.name = "BS0216MK2017FGHJ_Holder";
+		TakePhoto photo = Photo(card);
+		MoviePathTests.Plane(card.transform.parent, "BS0216MK2017FGHJ.mp4", 2000);
+		card.SetActive(true);
+		Assert.True(CardKit.RunUntil(() => Heard(0) == "clips2", 2.5f));
+		photo.ResetAll();
+		Engine.Run(1);
+		Assert.Null(Heard(0));
+		HostScene.Tap(photo.anims[0].gameObject);
+		Assert.Null(Heard(0));
 	}
 
 	[Fact]
