@@ -15,7 +15,7 @@ public class MoviePathTests
 	/// A "Plane" under parent, the movie data with the card's segment (1 s to 1 s + duration ms)
 	/// among others, and a placeholder file named after parent less its last 7 characters.
 	/// </summary>
-	static void Plane(Transform parent, string movie, int duration)
+	internal static void Plane(Transform parent, string movie, int duration)
 	{
 		GetMovieData.Jsoncontent = "{\"other.mp4\":[{\"name\":\"zhuxiaopang\",\"start\":\"0\",\"duration\":\"9\"}]};{\"" + movie
 			+ "\":[{\"name\":\"shapi\",\"start\":\"0\",\"duration\":\"9\"},{\"name\":\"zhuxiaopang\",\"start\":\"1000\",\"duration\":\"" + duration + "\"}]}";
@@ -120,6 +120,25 @@ public class MoviePathTests
 	}
 
 	[Fact]
+	public void PhysicalMachineHoldsTheTruckWhileTheMoviePlaysAgainAfterAResetMidDrive()
+	{
+		HostScene.Build();
+		GameObject card = CardOnTarget("PhysicalMachine", "BS0208MK2017WLJX_Target");
+		card.transform.parent.name = "BS0208MK2017WLJX";
+		PhysicalMachine machine = TapCardTestsB.Machine(card);
+		Plane(card.transform.parent.parent, "BS0208MK2017WLJX.mp4", 1000);
+		card.SetActive(true);
+		SegmentPlays(card, 1);
+		Transform truck = machine.transform.Find("color mesh/AR08_che_00");
+		Engine.Run(2);
+		Assert.True(truck.localPosition.x > 0.9f);
+		machine.ResetAll();
+		Engine.Run(0.5f);
+		Assert.Equal(Hide, card.layer);
+		Assert.Equal(0, truck.localPosition.x);
+	}
+
+	[Fact]
 	public void SafeToCrossTheRodePlaysTheMovieAgainAfterResetAllAndCrossesAgain()
 	{
 		AppUI ui = HostScene.Build();
@@ -136,5 +155,28 @@ public class MoviePathTests
 			Assert.Equal("clips3", TapCardTestsB.Heard(1));
 			TapCardTestsB.Cross(cross, ui, run);
 		}
+	}
+
+	[Fact]
+	public void SafeToCrossTheRodeHoldsTheRoadThePeopleAndTheCarsWhileTheMoviePlaysAgainAfterAResetMidCrossing()
+	{
+		HostScene.Build();
+		GameObject card = HostScene.Card("SafeToCrossTheRode");
+		card.transform.parent.name = "BS0213MK2017VKPO_Holder";
+		SafeToCrossTheRode cross = TapCardTestsB.Crossing(card);
+		Plane(card.transform.parent, "BS0213MK2017VKPO.mp4", 1000);
+		GameObject[] moving = { cross.Roads[0], cross.anims[0].gameObject, cross.cars[0], cross.cars[2] };
+		Vector3[] start = System.Array.ConvertAll(moving, m => m.transform.position);
+		card.SetActive(true);
+		SegmentPlays(card, 1);
+		Assert.True(CardKit.RunUntil(() => cross.rings[0].activeSelf, 2));
+		HostScene.Tap(cross.rings[0].transform.parent.gameObject);
+		HostScene.Tap(cross.rings[4].transform.parent.gameObject);
+		Engine.Run(1);
+		cross.ResetAll();
+		Engine.Run(0.5f);
+		Assert.Equal(Hide, card.layer);
+		for (int i = 0; i < moving.Length; i++)
+			Assert.Equal(start[i], moving[i].transform.position);
 	}
 }

@@ -43,38 +43,49 @@ public class TapCardTestsB
 		return go;
 	}
 
-	[Fact]
-	public void PatRunsTheDogThenSpraysTheFourMessesAway()
+	/// <summary>The boy with his dog, the spray can and four messes; the card stays inactive.</summary>
+	internal static Pat DogWalk(GameObject card)
 	{
-		AppUI ui = HostScene.Build();
-		GameObject card = HostScene.Card("Pat");
 		Transform t = card.transform;
 		card.AddComponent<WindZone>();
 		GameObject pair = HostScene.Child(t, "color mesh/zhuxiaopang&gou_01");
 		pair.AddComponent<Animator>();
-		GameObject dog = HostScene.Tappable(pair.transform, "ar05_gou_01", new Vector3(-2, 2, 0));
-		GameObject boy = HostScene.Tappable(pair.transform, "zhuxiaopang_01", new Vector3(-5, 2, 0));
+		HostScene.Tappable(pair.transform, "ar05_gou_01", new Vector3(-2, 2, 0));
+		HostScene.Tappable(pair.transform, "zhuxiaopang_01", new Vector3(-5, 2, 0));
 		GameObject can = HostScene.Tappable(t, "mesh/ar05_penhu_01", new Vector3(-4, -1, 0));
 		can.AddComponent<Rigidbody>();
 		can.AddComponent<ControllerCup>();
 		Pat pat = card.AddComponent<Pat>();
-		GameObject[] messes = new GameObject[4];
 		pat.Arrows = new GameObject[4];
 		pat.stones = new GameObject[4];
 		pat.gases = new GameObject[4];
 		for (int i = 0; i < 4; i++)
 		{
-			messes[i] = Trigger(t, "dogshit", new Vector3(2 * i - 2, -3, 0));
-			pat.Arrows[i] = HostScene.Child(messes[i].transform, "Arrows");
-			pat.stones[i] = HostScene.Child(messes[i].transform, "stone");
-			pat.gases[i] = HostScene.Child(messes[i].transform, "gas");
+			GameObject mess = Trigger(t, "dogshit", new Vector3(2 * i - 2, -3, 0));
+			pat.Arrows[i] = HostScene.Child(mess.transform, "Arrows");
+			pat.stones[i] = HostScene.Child(mess.transform, "stone");
+			pat.gases[i] = HostScene.Child(mess.transform, "gas");
 		}
-		CardKit.Fill(pat, 7);
-		card.SetActive(true);
+		return CardKit.Fill(pat, 7);
+	}
+
+	[Fact]
+	public void PatRunsTheDogThenSpraysTheFourMessesAway()
+	{
+		AppUI ui = HostScene.Build();
+		Pat pat = DogWalk(HostScene.Card("Pat"));
+		Transform pair = pat.transform.Find("color mesh/zhuxiaopang&gou_01");
+		GameObject dog = pair.Find("ar05_gou_01").gameObject, boy = pair.Find("zhuxiaopang_01").gameObject;
+		GameObject can = pat.transform.Find("mesh/ar05_penhu_01").gameObject;
+		GameObject[] messes = Array.ConvertAll(pat.stones, s => s.transform.parent.gameObject);
+		pat.gameObject.SetActive(true);
 		Engine.Frame(1f / 30);
 		Assert.Equal("clips6", Heard(1));
 
 		HostScene.Tap(dog);
+		Assert.Equal("clips0", Heard(0));
+		// The boy is tapped while the dog still runs: he waits for the fall.
+		HostScene.Tap(boy);
 		Assert.Equal("clips0", Heard(0));
 		Assert.True(CardKit.RunUntil(() => pat.rings[1].activeSelf, 6));
 		HostScene.Tap(boy);
@@ -88,6 +99,23 @@ public class TapCardTestsB
 		Assert.True(CardKit.RunUntil(() => Ends(ui) == 1, 4));
 		Assert.Equal("clips5", Heard(0));
 		Assert.Null(Heard(1));
+	}
+
+	[Fact]
+	public void PatResetAfterTheBoyIsTappedPutsThePairBackToStay()
+	{
+		HostScene.Build();
+		Pat pat = DogWalk(HostScene.Card("Pat"));
+		Transform pair = pat.transform.Find("color mesh/zhuxiaopang&gou_01");
+		Vector3 start = pair.position;
+		pat.gameObject.SetActive(true);
+		HostScene.Tap(pair.Find("ar05_gou_01").gameObject);
+		Assert.True(CardKit.RunUntil(() => pat.rings[1].activeSelf, 6));
+		HostScene.Tap(pair.Find("zhuxiaopang_01").gameObject);
+		pat.ResetAll();
+		Engine.Run(2);
+		Assert.Equal(start, pair.position);
+		Assert.False(pat.stones[0].activeSelf);
 	}
 
 	/// <summary>The truck, the tree and the card's fields; the card stays inactive.</summary>
@@ -114,10 +142,13 @@ public class TapCardTestsB
 		Assert.Equal("clips0", Heard(0));
 		Assert.Equal("clips5", Heard(1));
 		int parts = machine.transform.childCount;
+		CardKit.Listen();
 		HostScene.Tap(GameObject.Find("ar08_shu"));
 		Assert.Equal("clips1", Heard(0));
 		Assert.Equal(parts + 3, machine.transform.childCount);
 		Assert.True(CardKit.RunUntil(() => machine.rings[1].activeSelf, 6.1f));
+		// The tree prompt is not heard again once the tree has been tapped.
+		Assert.Equal(new[] { "clips1" }, CardKit.heard);
 		HostScene.Tap(button);
 		Assert.Equal("clips2", Heard(0));
 		Animator anim = truck.GetComponent<Animator>();
@@ -140,25 +171,33 @@ public class TapCardTestsB
 		Assert.Null(Heard(1));
 	}
 
-	[Fact]
-	public void SecretOpensTheHatsDragsOneOntoTheChildAndRollsTheBall()
+	/// <summary>The pair, the ball, the hats (the second one draggable) and the child; the card stays inactive.</summary>
+	internal static Secret Hats(GameObject card)
 	{
-		AppUI ui = HostScene.Build();
-		GameObject card = HostScene.Card("Secret");
 		Transform t = card.transform;
 		HostScene.Child(t, "mesh/ar06_baby").AddComponent<Animator>();
 		GameObject shapi = HostScene.Child(t, "mesh/ar6_shapi");
 		shapi.AddComponent<Animator>();
-		GameObject pi = HostScene.Tappable(shapi.transform, "shaxiaopi_01", new Vector3(-3, 0, 0));
-		GameObject ball = HostScene.Tappable(t, "color mesh/ar06_qiu", new Vector3(3, 0, 0));
+		HostScene.Tappable(shapi.transform, "shaxiaopi_01", new Vector3(-3, 0, 0));
+		HostScene.Tappable(t, "color mesh/ar06_qiu", new Vector3(3, 0, 0));
 		GameObject hat = HostScene.Tappable(t, "hat", new Vector3(0, 2, -0.3f));
 		hat.AddComponent<Rigidbody>();
 		hat.AddComponent<ControllerCup>();
-		GameObject child = Trigger(t, "xiaohai001", new Vector3(0, -3, 0));
+		Trigger(t, "xiaohai001", new Vector3(0, -3, 0));
 		Secret secret = card.AddComponent<Secret>();
 		secret.hat = new[] { HostScene.Child(t, "hat0").transform, hat.transform };
-		CardKit.Fill(secret, 7);
-		card.SetActive(true);
+		return CardKit.Fill(secret, 7);
+	}
+
+	[Fact]
+	public void SecretOpensTheHatsDragsOneOntoTheChildAndRollsTheBall()
+	{
+		AppUI ui = HostScene.Build();
+		Secret secret = Hats(HostScene.Card("Secret"));
+		Transform t = secret.transform;
+		GameObject pi = t.Find("mesh/ar6_shapi/shaxiaopi_01").gameObject, ball = t.Find("color mesh/ar06_qiu").gameObject;
+		GameObject hat = secret.hat[1].gameObject, child = t.Find("xiaohai001").gameObject;
+		secret.gameObject.SetActive(true);
 		Engine.Frame(1f / 30);
 		Assert.Equal("clips0", Heard(0));
 		Assert.Equal("clips6", Heard(1));
@@ -177,6 +216,37 @@ public class TapCardTestsB
 		Assert.True(CardKit.RunUntil(() => Ends(ui) == 1, 3));
 		Assert.True(Vector3.Distance(ball.transform.position, secret.targetPos.transform.position) < 0.01f);
 		Assert.Equal("clips5", Heard(0));
+	}
+
+	[Fact]
+	public void SecretDropsTheStepPendingAtResetAndKeepsTheHatWhereItIsPlaced()
+	{
+		AppUI ui = HostScene.Build();
+		Secret secret = Hats(HostScene.Card("Secret"));
+		Transform t = secret.transform;
+		GameObject pi = t.Find("mesh/ar6_shapi/shaxiaopi_01").gameObject, hat = secret.hat[1].gameObject;
+		secret.gameObject.SetActive(true);
+		Assert.True(CardKit.RunUntil(() => secret.rings[0].activeSelf, 9));
+		HostScene.Tap(pi);
+		secret.ResetAll();
+		Engine.Run(6);
+		Assert.False(secret.rings[1].activeSelf);
+
+		// The hat is dragged onto the child before its ring shows; it is placed when the ring shows.
+		Assert.True(CardKit.RunUntil(() => secret.rings[0].activeSelf, 3));
+		HostScene.Tap(pi);
+		Engine.Run(1.5f);
+		Drag(hat, t.Find("xiaohai001").gameObject);
+		Assert.True(CardKit.RunUntil(() => !secret.Arrow.activeSelf, 4));
+		Assert.True(secret.rings[1].activeSelf);
+		Vector3 placed = new Vector3(-0.171f, -0.027f, 0);
+		Assert.Equal(placed, hat.transform.localPosition);
+		HostScene.Tap(hat);
+		Assert.True(CardKit.RunUntil(() => secret.rings[2].activeSelf, 6));
+		HostScene.Tap(t.Find("color mesh/ar06_qiu").gameObject);
+		Assert.True(CardKit.RunUntil(() => Ends(ui) == 1, 3));
+		Engine.Frame(1f / 30);
+		Assert.Equal(placed, hat.transform.localPosition);
 	}
 
 	[Fact]
@@ -218,19 +288,26 @@ public class TapCardTestsB
 		Assert.Null(Heard(1));
 	}
 
+	/// <summary>The girl, the camera and the photo with its flash; the card stays inactive.</summary>
+	internal static TakePhoto Photo(GameObject card)
+	{
+		Transform t = card.transform;
+		GameObject girl = HostScene.Tappable(t, "tumeimei_01", new Vector3(-2, 0, 0));
+		HostScene.Tappable(t, "ar16_zhaoxiangji", new Vector3(2, 0, 0));
+		HostScene.Child(t, "photo/flash").AddComponent<Light>();
+		TakePhoto photo = card.AddComponent<TakePhoto>();
+		photo.anims = new[] { girl.AddComponent<Animator>() };
+		return CardKit.Fill(photo, 5);
+	}
+
 	[Fact]
 	public void TakePhotoTalksToTheGirlThenFlashesTheCamera()
 	{
 		AppUI ui = HostScene.Build();
-		GameObject card = HostScene.Card("TakePhoto");
-		Transform t = card.transform;
-		GameObject girl = HostScene.Tappable(t, "tumeimei_01", new Vector3(-2, 0, 0));
-		GameObject camera = HostScene.Tappable(t, "ar16_zhaoxiangji", new Vector3(2, 0, 0));
-		Light flash = HostScene.Child(t, "photo/flash").AddComponent<Light>();
-		TakePhoto photo = card.AddComponent<TakePhoto>();
-		photo.anims = new[] { girl.AddComponent<Animator>() };
-		CardKit.Fill(photo, 5);
-		card.SetActive(true);
+		TakePhoto photo = Photo(HostScene.Card("TakePhoto"));
+		GameObject girl = photo.anims[0].gameObject, camera = photo.transform.Find("ar16_zhaoxiangji").gameObject;
+		Light flash = photo.transform.Find("photo/flash").GetComponent<Light>();
+		photo.gameObject.SetActive(true);
 		Engine.Frame(1f / 30);
 		Assert.Equal("clips4", Heard(1));
 		Assert.False(photo.photo.activeSelf);
@@ -247,6 +324,23 @@ public class TapCardTestsB
 		Assert.Equal(0, flash.intensity);
 		Assert.Equal("clips3", Heard(0));
 		Assert.Null(Heard(1));
+	}
+
+	[Fact]
+	public void TakePhotoWaitsQuietlyForTheMovieAgainAfterAReset()
+	{
+		HostScene.Build();
+		GameObject card = HostScene.Card("TakePhoto");
+		card.transform.parent.name = "BS0216MK2017FGHJ_Holder";
+		TakePhoto photo = Photo(card);
+		MoviePathTests.Plane(card.transform.parent, "BS0216MK2017FGHJ.mp4", 2000);
+		card.SetActive(true);
+		Assert.True(CardKit.RunUntil(() => Heard(0) == "clips2", 2.5f));
+		photo.ResetAll();
+		Engine.Run(1);
+		Assert.Null(Heard(0));
+		HostScene.Tap(photo.anims[0].gameObject);
+		Assert.Null(Heard(0));
 	}
 
 	[Fact]
@@ -344,5 +438,17 @@ public class TapCardTestsB
 		Engine.Frame(1f / 30);
 		Assert.Equal("clips3", Heard(1));
 		Cross(cross, ui, 1);
+	}
+
+	[Fact]
+	public void SafeToCrossTheRodeDrivesTheCarsAlongItsRoadWhenThePageIsTurned()
+	{
+		HostScene.Build();
+		SafeToCrossTheRode cross = Crossing(HostScene.Card("SafeToCrossTheRode"));
+		cross.transform.localRotation = Quaternion.Euler(0, 90, 0);
+		cross.gameObject.SetActive(true);
+		Engine.Run(1);
+		Assert.Equal(-0.1f, cross.cars[0].transform.localPosition.x, 1);
+		Assert.Equal(0, cross.cars[0].transform.localPosition.z, 3);
 	}
 }
