@@ -286,21 +286,38 @@ public class AR_5 : ARLogicBase
             obj.SendMessage("ReGame", false);//修改按钮
         }
 
+        // Drops the pending StoryPlay and the transformation's ShowObj1/ShowObj2.
+        CancelInvoke();
         SelNum = 0;
         State = 0;
         isPlayer = false;
         CanClick = false;
         isMove = false;
+        // A story clip still opening or playing is stopped and the looping clip comes back, as
+        // at the end of a clip.
+        isOpen = false;
+        isPlayingAtPos = false;
+        CommonVideo.Stop();
+        CommonVideo.Close();
+        script.PlayAudioClip(clips[10], 1, true);
+        foreach (GameObject right in rightObj)
+            right.transform.FindChild("Check").gameObject.SetActive(false);
         rightObj.Clear();
         PlayVoice(clips[0]);
 
         // Only choices that have moved at least once were recorded in oldPos, so only those are
-        // put back; a name that Find cannot match is skipped.
+        // put back, their moves stopped and a wrong one's child 0 hidden; a name that Find cannot
+        // match is skipped.
         foreach (KeyValuePair<string, Vector3> data in oldPos)
         {
             GameObject obj2 = GameObject.Find(data.Key);
             if (obj2 != null)
+            {
+                obj2.transform.DORewind();
                 obj2.transform.localPosition = data.Value;
+                if (obj2 != RightSel1 && obj2 != RightSel2)
+                    obj2.transform.GetChild(0).gameObject.SetActive(false);
+            }
         }
         Wrong1.transform.parent.localPosition = WrongPrePos[0];
         Wrong2.transform.parent.localPosition = WrongPrePos[1];
@@ -425,19 +442,20 @@ public class AR_5 : ARLogicBase
 
     void SelMoveEnd(GameObject sel)
     {
-        isMove = false;
         if (sel != RightSel1 && sel != RightSel2)
         {
             // A wrong choice slides back to where it was recorded and its slot is freed; child 0
-            // is shown once it arrives.
+            // is shown and taps move choices again once it arrives.
             sel.transform.DOLocalMove(oldPos[sel.name], 0.5f).OnComplete(() =>
              {
                  sel.transform.GetChild(0).gameObject.SetActive(true);
+                 isMove = false;
              });
             SelNum--;
         }
         else
         {//正确
+            isMove = false;
             sel.transform.FindChild("Check").gameObject.SetActive(true);
             rightObj.Add(sel);
             // SelNum reaches 2 here only when both slots hold right answers, because wrong answers

@@ -219,6 +219,14 @@ public class CampAR :ARLogicBase
         time = 0;
 
         isPlaying = true;
+        // Drops a pending WaitTime or replay prompt before WaitTime starts again.
+        StopAllCoroutines();
+        // A clip still opening or playing is stopped, so it does not count in the new round.
+        isOpen = false;
+        isPlayingAtPos = false;
+        CommonVideo.Stop();
+        CommonPlane.SetActive(false);
+        audBg.volume = 0.5f;
         StartCoroutine("WaitTime");
         zhishiZhu.SetActive(true);
         zhishiShaPi.SetActive(true);
@@ -332,8 +340,8 @@ public class CampAR :ARLogicBase
 
 
     /// <summary>
-    /// Called with every tapped collider's name; only the four exit names stop the clip, and none
-    /// of them counts toward the replay total.
+    /// Called with every tapped collider's name; only the four exit names stop the clip, which then
+    /// ends as a finished one does and counts toward the replay total.
     /// </summary>
     public void ExitPlay(string name)
     {
@@ -368,6 +376,16 @@ public class CampAR :ARLogicBase
             aniZhu.SetBool("Zhu", true);
             CommonPlane.SetActive(false);
             Debug.Log("ZhuExit猪");
+        }
+        // An exit ends a clip that is opening or playing: its timer stops, so the clip neither
+        // restarts hidden nor counts later, and it counts now.
+        if (name.EndsWith("Exit") && (isOpen || isPlayingAtPos))
+        {
+            isOpen = false;
+            isPlayingAtPos = false;
+            audBg.volume = 0.5f;
+            time++;
+            IsPlayAgain(time);
         }
     }
 

@@ -80,8 +80,9 @@ public class DangerAR : ARLogicBase
     void PlayAgain()
     {
         // Coroutines were started by string name, so stopping all of them is what cancels a chain
-        // already in progress before the pose is reset.
+        // already in progress before the pose is reset; a walk still under way is stopped too.
         StopAllCoroutines();
+        tumeimei.transform.DORewind();
         tumeimei.transform.localEulerAngles = tuRoate;
         tumeimei.transform.localPosition = tuPosition;
         aniTu.Play("reading_11_01");
@@ -93,6 +94,7 @@ public class DangerAR : ARLogicBase
         daweilang.SetActive(false);
         rope.SetActive(true);
         somobile.SetActive(false);
+        rings.SetActive(false);
         audDanger.clip = danger06;
         audDanger.Play();
         StartCoroutine("WaitPlaySound");
@@ -219,6 +221,9 @@ public class DangerAR : ARLogicBase
                 if (hit.collider.name == "ClickPosition" && rings.activeSelf)
                 {
                     AppearWolf();                    
+                    // The rings are hidden so that another tap here starts nothing until the next
+                    // round shows them again.
+                    rings.SetActive(false);
                     audDanger.clip = danger03;
                     audDanger.Play();                 
                     // The wolf can only be clicked once it has been summoned; its collider is

@@ -109,13 +109,13 @@ public class DryAR : ARLogicBase
             water2.transform.position.z);
 
         // time has already been incremented in Update before this 2 s wait ends. So 1 means the
-        // first tap and 2 means the second or third tap.
+        // first tap, 2 the second and 3 the third.
         if (time == 1)
         {
             auiTalk.clip = dry2clip;
             auiTalk.Play();
         }
-        if (time == 2)
+        if (time == 3)
         {
             //第三次点击隐藏水
             water1.SetActive(false);
@@ -166,6 +166,9 @@ public class DryAR : ARLogicBase
     /// </summary>
     void PlayAgain()
     {
+        // The old round's waits and walk are stopped so none of them fires in the new one.
+        StopAllCoroutines();
+        shapi.transform.DORewind();
         click = false;
         time = 0;
         water1.SetActive(true);
@@ -261,6 +264,7 @@ public class DryAR : ARLogicBase
                             auiDry.clip = machineclip;
                             auiDry.Play();
                             click = false;
+                            time++;
 
 
                             //第三次点击出水

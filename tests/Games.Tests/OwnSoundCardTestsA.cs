@@ -66,6 +66,45 @@ public class OwnSoundCardTestsA : IDisposable
 		Assert.Equal("againClip", Heard(card));
 	}
 
+	/// <summary>DangerAR on its page once its rings are shown; place is the spot to tap.</summary>
+	static DangerAR Danger(out GameObject place)
+	{
+		GameObject wolf = null, p = null;
+		DangerAR card = Load<DangerAR>("DangerAR", t =>
+		{
+			With<Animator>(t, "tumeimei");
+			(wolf = HostScene.Tappable(t, "daweilang_01", new Vector3(0, -2, 0))).AddComponent<Animator>();
+			HostScene.Child(wolf.transform, "zhishi_01");
+			HostScene.Child((p = HostScene.Tappable(t, "ClickPosition", new Vector3(0, 2, 0))).transform, "zhishi_01");
+		}, c => c.daweilang = wolf);
+		place = p;
+		Engine.Run(6.2f);
+		return card;
+	}
+
+	[Fact]
+	public void DangerAR_ResetDuringTheWalkLeavesHerWhereSheStarted()
+	{
+		DangerAR card = Danger(out GameObject place);
+		Vector3 home = card.tumeimei.transform.localPosition;
+		HostScene.Tap(place);
+		Engine.Run(3);
+		card.ResetAll();
+		Engine.Run(5);
+		Assert.Equal(home, card.tumeimei.transform.localPosition);
+	}
+
+	[Fact]
+	public void DangerAR_ASecondTapOnThePlaceStartsNoSecondWalk()
+	{
+		DangerAR card = Danger(out GameObject place);
+		HostScene.Tap(place);
+		Engine.Run(3);
+		HostScene.Tap(place);
+		Engine.Run(4.2f);
+		Assert.Equal(new Vector3(0, 0, 0.9f), card.tumeimei.transform.localPosition);
+	}
+
 	[Fact]
 	public void DryAR_ThreeTapsOnTheMachineEndTheStory()
 	{
@@ -82,6 +121,7 @@ public class OwnSoundCardTestsA : IDisposable
 		Engine.Run(5.1f);
 		HostScene.Tap(machine);
 		Engine.Run(5.1f);
+		Assert.True(card.water1.activeSelf);
 		LastTapEnds(machine, 11);
 		Assert.False(card.water1.activeSelf);
 		Assert.Equal("againClip", Heard(card, 1));
@@ -239,6 +279,61 @@ public class OwnSoundCardTestsA : IDisposable
 		Assert.Equal("bgClip", Heard(card, 1));
 	}
 
+	/// <summary>CampAR on its page, with Zhu's exit to tap, once the four friends can be tapped.</summary>
+	static CampAR Camp(GameObject[] friends, out GameObject exit)
+	{
+		Movie("BS0112MK2016BIKL.mp4", "zhuxiaopang", "shapi", "tumeimei", "miaoxiaomei");
+		string[] names = { "zhuxiaopang", "shaxiaopi", "tumeimei", "miaoxiaomei" };
+		GameObject e = null;
+		CampAR card = Load<CampAR>("CampAR", t =>
+		{
+			for (int i = 0; i < 4; i++)
+				(friends[i] = HostScene.Tappable(t, names[i] + "_01", new Vector3(i * 2 - 3, 0, 0))).AddComponent<Animator>();
+			With<VideoPlayerBaseBehaviour>(t, "CommonPlane");
+			e = HostScene.Tappable(t, "ZhuExit", new Vector3(0, 2, 0));
+		}, c =>
+		{
+			c.zhuxiaopang = friends[0]; c.shaxiaopi = friends[1]; c.tumeimei = friends[2]; c.miaoxiaomei = friends[3];
+		});
+		exit = e;
+		Engine.Run(5.1f);
+		return card;
+	}
+
+	[Fact]
+	public void CampAR_AClipLeftByItsExitStillCountsTowardTheEnd()
+	{
+		GameObject[] friends = new GameObject[4];
+		CampAR card = Camp(friends, out GameObject exit);
+		HostScene.Tap(friends[0]);
+		HostScene.Tap(exit);
+		Assert.False(card.CommonPlane.activeSelf);
+		for (int i = 1; i < 3; i++)
+		{
+			HostScene.Tap(friends[i]);
+			Assert.True(CardKit.RunUntil(() => !card.CommonPlane.activeSelf, 3));
+		}
+		LastTapEnds(friends[3], 7);
+	}
+
+	[Fact]
+	public void CampAR_AClipCutByResetDoesNotCountInTheNewRound()
+	{
+		GameObject[] friends = new GameObject[4];
+		CampAR card = Camp(friends, out GameObject exit);
+		HostScene.Tap(friends[0]);
+		card.ResetAll();
+		Assert.False(card.CommonPlane.activeSelf);
+		Engine.Run(5.1f);
+		for (int i = 0; i < 3; i++)
+		{
+			HostScene.Tap(friends[i]);
+			Assert.True(CardKit.RunUntil(() => !card.CommonPlane.activeSelf, 3));
+		}
+		HostScene.Tap(friends[3]);
+		Assert.True(card.CommonPlane.activeSelf);
+	}
+
 	[Fact]
 	public void AR_5_TwoStoriesThenTwoRightChoicesTransformTheCat()
 	{
@@ -284,5 +379,94 @@ public class OwnSoundCardTestsA : IDisposable
 		Assert.True(card.Cat_Obj2.activeSelf);
 		Assert.Equal(Vector3.zero, card.Wrong1.transform.parent.localScale);
 		Assert.Equal("clips11", voice.clip.name);
+	}
+
+	/// <summary>AR_5 on its page, Sel1 and Sel3 right, once its story taps are open.</summary>
+	static AR_5 AR5(GameObject[] sel)
+	{
+		Movie("AR_5_movie.mp4", "arin", "arout");
+		AR_5 card = Load<AR_5>("AR_5", t =>
+		{
+			With<VideoPlayerBaseBehaviour>(t, "CommonPlane");
+			HostScene.Tappable(t, "Story1", new Vector3(-2, 2, 0));
+			HostScene.Tappable(t, "Story2", new Vector3(2, 2, 0));
+			for (int i = 1; i <= 4; i++)
+				HostScene.Child((sel[i] = HostScene.Tappable(t, "Sel" + i, new Vector3(i * 2 - 5, -2, 0))).transform, "Check");
+			CardKit.Anim(HostScene.Child(t, "Cat_Obj"), 1, "talk_01", "idel_01", "tuoju_01", "bianshen_01");
+			CardKit.Anim(HostScene.Child(t, "Cat_Obj2"), 1, "bianshen_01", "bianshen_idel01");
+		}, c =>
+		{
+			c.ImageTarget = c.transform.parent.parent.gameObject;
+			c.ImageTarget.name = "AR_5_movie_target";
+			c.RightSel1 = sel[1]; c.RightSel2 = sel[3];
+			c.Wrong1 = HostScene.Child(c.transform, "Line1/Wrong1");
+			c.Wrong2 = HostScene.Child(c.transform, "Line2/Wrong2");
+		});
+		Engine.Frame(1f / 30);
+		Assert.True(CardKit.RunUntil(() => card.StoryClick1.activeSelf, 3));
+		return card;
+	}
+
+	static void WatchStory(AR_5 card, GameObject story)
+	{
+		HostScene.Tap(story);
+		Assert.True(CardKit.RunUntil(() => !card.CommonPlane.activeSelf, 2));
+	}
+
+	[Fact]
+	public void AR_5_ResetDuringTheSecondStoryStopsItAndBringsBackTheLoop()
+	{
+		AR_5 card = AR5(new GameObject[5]);
+		AudioSource loop = GameObject.Find("ARVoice").GetComponents<AudioSource>()[1];
+		WatchStory(card, card.Story1);
+		HostScene.Tap(card.Story2);
+		Assert.False(loop.isPlaying);
+		card.ResetAll();
+		Assert.True(loop.isPlaying);
+		Engine.Run(1.5f);
+		Assert.False(card.QiaoSiPlane.activeSelf);
+	}
+
+	[Fact]
+	public void AR_5_ResetWhileTheCatWaitsToTransformStartsAFreshRound()
+	{
+		GameObject[] sel = new GameObject[5];
+		AR_5 card = AR5(sel);
+		AudioSource voice = GameObject.Find("ARVoice").GetComponent<AudioSource>();
+		WatchStory(card, card.Story1);
+		WatchStory(card, card.Story2);
+		HostScene.Tap(sel[1]);
+		Engine.Run(0.6f);
+		HostScene.Tap(sel[3]);
+		Assert.True(CardKit.RunUntil(() => voice.clip.name == "clips8", 6));
+		card.ResetAll();
+		Assert.False(sel[1].transform.Find("Check").gameObject.activeSelf);
+		Assert.False(sel[3].transform.Find("Check").gameObject.activeSelf);
+		Engine.Run(11);
+		Assert.True(card.Cat_Obj.activeSelf);
+		Assert.False(card.Cat_Obj2.activeSelf);
+	}
+
+	[Fact]
+	public void AR_5_AWrongChoiceTappedOnItsWayBackStillGoesHome()
+	{
+		GameObject[] sel = new GameObject[5];
+		AR_5 card = AR5(sel);
+		WatchStory(card, card.Story1);
+		WatchStory(card, card.Story2);
+		Vector3 home = sel[2].transform.localPosition;
+		GameObject mark = sel[2].transform.GetChild(0).gameObject;
+		HostScene.Tap(sel[2]);
+		Engine.Run(0.7f);
+		HostScene.Tap(sel[2]);
+		Engine.Run(1.5f);
+		Assert.Equal(home, sel[2].transform.localPosition);
+		Assert.True(mark.activeSelf);
+		HostScene.Tap(sel[2]);
+		Engine.Run(0.6f);
+		card.ResetAll();
+		Engine.Run(1);
+		Assert.Equal(home, sel[2].transform.localPosition);
+		Assert.False(mark.activeSelf);
 	}
 }
