@@ -43,19 +43,28 @@ public class OwnSoundCardTestsA : IDisposable
 		Assert.True(CardKit.RunUntil(() => ui.messages.Contains("ReGame(true)"), seconds));
 	}
 
-	[Fact]
-	public void DangerAR_TheWolfTrippedByTheRopeEndsTheStory()
+	/// <summary>DangerAR on its page; place is the spot to tap.</summary>
+	static DangerAR Danger(out GameObject place)
 	{
-		GameObject wolf = null, place = null;
+		GameObject wolf = null, p = null;
 		DangerAR card = Load<DangerAR>("DangerAR", t =>
 		{
 			With<Animator>(t, "tumeimei");
 			wolf = HostScene.Tappable(t, "daweilang_01", new Vector3(0, -2, 0));
 			wolf.AddComponent<Animator>();
 			HostScene.Child(wolf.transform, "zhishi_01");
-			place = HostScene.Tappable(t, "ClickPosition", new Vector3(0, 2, 0));
-			HostScene.Child(place.transform, "zhishi_01");
+			p = HostScene.Tappable(t, "ClickPosition", new Vector3(0, 2, 0));
+			HostScene.Child(p.transform, "zhishi_01");
 		}, c => c.daweilang = wolf);
+		place = p;
+		return card;
+	}
+
+	[Fact]
+	public void DangerAR_TheWolfTrippedByTheRopeEndsTheStory()
+	{
+		DangerAR card = Danger(out GameObject place);
+		GameObject wolf = card.daweilang;
 		Engine.Run(6.2f);
 		Assert.Equal("clickClip", Heard(card));
 		HostScene.Tap(place);
@@ -66,26 +75,11 @@ public class OwnSoundCardTestsA : IDisposable
 		Assert.Equal("againClip", Heard(card));
 	}
 
-	/// <summary>DangerAR on its page once its rings are shown; place is the spot to tap.</summary>
-	static DangerAR Danger(out GameObject place)
-	{
-		GameObject wolf = null, p = null;
-		DangerAR card = Load<DangerAR>("DangerAR", t =>
-		{
-			With<Animator>(t, "tumeimei");
-			(wolf = HostScene.Tappable(t, "daweilang_01", new Vector3(0, -2, 0))).AddComponent<Animator>();
-			HostScene.Child(wolf.transform, "zhishi_01");
-			HostScene.Child((p = HostScene.Tappable(t, "ClickPosition", new Vector3(0, 2, 0))).transform, "zhishi_01");
-		}, c => c.daweilang = wolf);
-		place = p;
-		Engine.Run(6.2f);
-		return card;
-	}
-
 	[Fact]
 	public void DangerAR_ResetDuringTheWalkLeavesHerWhereSheStarted()
 	{
 		DangerAR card = Danger(out GameObject place);
+		Engine.Run(6.2f);
 		Vector3 home = card.tumeimei.transform.localPosition;
 		HostScene.Tap(place);
 		Engine.Run(3);
@@ -98,6 +92,7 @@ public class OwnSoundCardTestsA : IDisposable
 	public void DangerAR_ASecondTapOnThePlaceStartsNoSecondWalk()
 	{
 		DangerAR card = Danger(out GameObject place);
+		Engine.Run(6.2f);
 		HostScene.Tap(place);
 		Engine.Run(3);
 		HostScene.Tap(place);
@@ -146,11 +141,10 @@ public class OwnSoundCardTestsA : IDisposable
 		Assert.Equal("againClip", Heard(card, 2));
 	}
 
-	[Fact]
-	public void ElectricityAR_TappingTheLampBlacksOutTheRoomAndEnds()
+	static ElectricityAR Electricity()
 	{
 		GameObject lamp = null;
-		ElectricityAR card = Load<ElectricityAR>("ElectricityAR", t =>
+		return Load<ElectricityAR>("ElectricityAR", t =>
 		{
 			foreach (string r in new[] { "room", "sofa1", "sofa2", "sofa2_1", "footcloth", "toy1", "toy2", "table", "basketfall" })
 				With<MeshRenderer>(t, r);
@@ -163,6 +157,13 @@ public class OwnSoundCardTestsA : IDisposable
 			With<Animator>(t, "juanjuanyang");
 			lamp = HostScene.Tappable(t, "light_08_01", Vector3.zero);
 		}, c => c.light = lamp);
+	}
+
+	[Fact]
+	public void ElectricityAR_TappingTheLampBlacksOutTheRoomAndEnds()
+	{
+		ElectricityAR card = Electricity();
+		GameObject lamp = card.light;
 		Engine.Run(7.1f);
 		Assert.True(card.zhishi.activeSelf);
 		LastTapEnds(lamp, 23);
@@ -174,20 +175,8 @@ public class OwnSoundCardTestsA : IDisposable
 	[Fact]
 	public void ElectricityAR_AResetStopsTheOldLapAndTheBlackoutTimers()
 	{
-		GameObject lamp = null;
-		ElectricityAR card = Load<ElectricityAR>("ElectricityAR", t =>
-		{
-			foreach (string r in new[] { "room", "sofa1", "sofa2", "sofa2_1", "footcloth", "toy1", "toy2", "table", "basketfall" })
-				With<MeshRenderer>(t, r);
-			for (int i = 0; i < 3; i++)
-			{
-				With<MeshRenderer>(t, "car/part" + i);
-				With<MeshRenderer>(t, "juanjuanyang/part" + i);
-			}
-			With<Animator>(t, "car");
-			With<Animator>(t, "juanjuanyang");
-			lamp = HostScene.Tappable(t, "light_08_01", Vector3.zero);
-		}, c => c.light = lamp);
+		ElectricityAR card = Electricity();
+		GameObject lamp = card.light;
 		Engine.Run(7.1f);
 		HostScene.Tap(lamp);
 		Engine.Run(15);
@@ -352,22 +341,32 @@ public class OwnSoundCardTestsA : IDisposable
 			n => "{\"name\":\"" + n + "\",\"start\":\"0\",\"duration\":\"1000\"}")) + "]}";
 	}
 
-	[Fact]
-	public void CampAR_EachOfTheFourFriendsTellsTheirPartThenTheEnd()
+	/// <summary>CampAR on its page, with Zhu's exit to tap.</summary>
+	static CampAR Camp(GameObject[] friends, out GameObject exit)
 	{
 		Movie("BS0112MK2016BIKL.mp4", "zhuxiaopang", "shapi", "tumeimei", "miaoxiaomei");
 		string[] names = { "zhuxiaopang", "shaxiaopi", "tumeimei", "miaoxiaomei" };
-		GameObject[] friends = new GameObject[4];
-		GameObject plane = null;
+		GameObject e = null;
 		CampAR card = Load<CampAR>("CampAR", t =>
 		{
 			for (int i = 0; i < 4; i++)
 				(friends[i] = HostScene.Tappable(t, names[i] + "_01", new Vector3(i * 2 - 3, 0, 0))).AddComponent<Animator>();
-			plane = With<VideoPlayerBaseBehaviour>(t, "CommonPlane");
+			With<VideoPlayerBaseBehaviour>(t, "CommonPlane");
+			e = HostScene.Tappable(t, "ZhuExit", new Vector3(0, 2, 0));
 		}, c =>
 		{
 			c.zhuxiaopang = friends[0]; c.shaxiaopi = friends[1]; c.tumeimei = friends[2]; c.miaoxiaomei = friends[3];
 		});
+		exit = e;
+		return card;
+	}
+
+	[Fact]
+	public void CampAR_EachOfTheFourFriendsTellsTheirPartThenTheEnd()
+	{
+		GameObject[] friends = new GameObject[4];
+		CampAR card = Camp(friends, out _);
+		GameObject plane = card.CommonPlane;
 		Engine.Run(2.1f);
 		Assert.Equal("clickClip", Heard(card));
 		Engine.Run(3);
@@ -385,32 +384,12 @@ public class OwnSoundCardTestsA : IDisposable
 		Assert.Equal("bgClip", Heard(card, 1));
 	}
 
-	/// <summary>CampAR on its page, with Zhu's exit to tap, once the four friends can be tapped.</summary>
-	static CampAR Camp(GameObject[] friends, out GameObject exit)
-	{
-		Movie("BS0112MK2016BIKL.mp4", "zhuxiaopang", "shapi", "tumeimei", "miaoxiaomei");
-		string[] names = { "zhuxiaopang", "shaxiaopi", "tumeimei", "miaoxiaomei" };
-		GameObject e = null;
-		CampAR card = Load<CampAR>("CampAR", t =>
-		{
-			for (int i = 0; i < 4; i++)
-				(friends[i] = HostScene.Tappable(t, names[i] + "_01", new Vector3(i * 2 - 3, 0, 0))).AddComponent<Animator>();
-			With<VideoPlayerBaseBehaviour>(t, "CommonPlane");
-			e = HostScene.Tappable(t, "ZhuExit", new Vector3(0, 2, 0));
-		}, c =>
-		{
-			c.zhuxiaopang = friends[0]; c.shaxiaopi = friends[1]; c.tumeimei = friends[2]; c.miaoxiaomei = friends[3];
-		});
-		exit = e;
-		Engine.Run(5.1f);
-		return card;
-	}
-
 	[Fact]
 	public void CampAR_AClipLeftByItsExitStillCountsTowardTheEnd()
 	{
 		GameObject[] friends = new GameObject[4];
 		CampAR card = Camp(friends, out GameObject exit);
+		Engine.Run(5.1f);
 		HostScene.Tap(friends[0]);
 		HostScene.Tap(exit);
 		Assert.False(card.CommonPlane.activeSelf);
@@ -427,6 +406,7 @@ public class OwnSoundCardTestsA : IDisposable
 	{
 		GameObject[] friends = new GameObject[4];
 		CampAR card = Camp(friends, out GameObject exit);
+		Engine.Run(5.1f);
 		HostScene.Tap(friends[0]);
 		card.ResetAll();
 		Assert.False(card.CommonPlane.activeSelf);
@@ -440,13 +420,11 @@ public class OwnSoundCardTestsA : IDisposable
 		Assert.True(card.CommonPlane.activeSelf);
 	}
 
-	[Fact]
-	public void AR_5_TwoStoriesThenTwoRightChoicesTransformTheCat()
+	/// <summary>AR_5 on its page, Sel1 and Sel3 right.</summary>
+	static AR_5 AR5(GameObject[] sel)
 	{
 		Movie("AR_5_movie.mp4", "arin", "arout");
-		Light sun = new GameObject("Directional light").AddComponent<Light>();
-		GameObject[] sel = new GameObject[5];
-		AR_5 card = Load<AR_5>("AR_5", t =>
+		return Load<AR_5>("AR_5", t =>
 		{
 			With<VideoPlayerBaseBehaviour>(t, "CommonPlane");
 			HostScene.Tappable(t, "Story1", new Vector3(-2, 2, 0));
@@ -463,6 +441,14 @@ public class OwnSoundCardTestsA : IDisposable
 			c.Wrong1 = HostScene.Child(c.transform, "Line1/Wrong1");
 			c.Wrong2 = HostScene.Child(c.transform, "Line2/Wrong2");
 		});
+	}
+
+	[Fact]
+	public void AR_5_TwoStoriesThenTwoRightChoicesTransformTheCat()
+	{
+		Light sun = new GameObject("Directional light").AddComponent<Light>();
+		GameObject[] sel = new GameObject[5];
+		AR_5 card = AR5(sel);
 		card.OnGameShow();
 		Assert.False(sun.enabled);
 		AudioSource voice = GameObject.Find("ARVoice").GetComponent<AudioSource>();
@@ -487,27 +473,9 @@ public class OwnSoundCardTestsA : IDisposable
 		Assert.Equal("clips11", voice.clip.name);
 	}
 
-	/// <summary>AR_5 on its page, Sel1 and Sel3 right, once its story taps are open.</summary>
-	static AR_5 AR5(GameObject[] sel)
+	/// <summary>AR_5 once its story taps are open.</summary>
+	static AR_5 Opened(AR_5 card)
 	{
-		Movie("AR_5_movie.mp4", "arin", "arout");
-		AR_5 card = Load<AR_5>("AR_5", t =>
-		{
-			With<VideoPlayerBaseBehaviour>(t, "CommonPlane");
-			HostScene.Tappable(t, "Story1", new Vector3(-2, 2, 0));
-			HostScene.Tappable(t, "Story2", new Vector3(2, 2, 0));
-			for (int i = 1; i <= 4; i++)
-				HostScene.Child((sel[i] = HostScene.Tappable(t, "Sel" + i, new Vector3(i * 2 - 5, -2, 0))).transform, "Check");
-			CardKit.Anim(HostScene.Child(t, "Cat_Obj"), 1, "talk_01", "idel_01", "tuoju_01", "bianshen_01");
-			CardKit.Anim(HostScene.Child(t, "Cat_Obj2"), 1, "bianshen_01", "bianshen_idel01");
-		}, c =>
-		{
-			c.ImageTarget = c.transform.parent.parent.gameObject;
-			c.ImageTarget.name = "AR_5_movie_target";
-			c.RightSel1 = sel[1]; c.RightSel2 = sel[3];
-			c.Wrong1 = HostScene.Child(c.transform, "Line1/Wrong1");
-			c.Wrong2 = HostScene.Child(c.transform, "Line2/Wrong2");
-		});
 		Engine.Frame(1f / 30);
 		Assert.True(CardKit.RunUntil(() => card.StoryClick1.activeSelf, 3));
 		return card;
@@ -522,7 +490,7 @@ public class OwnSoundCardTestsA : IDisposable
 	[Fact]
 	public void AR_5_ResetDuringTheSecondStoryStopsItAndBringsBackTheLoop()
 	{
-		AR_5 card = AR5(new GameObject[5]);
+		AR_5 card = Opened(AR5(new GameObject[5]));
 		AudioSource loop = GameObject.Find("ARVoice").GetComponents<AudioSource>()[1];
 		WatchStory(card, card.Story1);
 		HostScene.Tap(card.Story2);
@@ -537,7 +505,7 @@ public class OwnSoundCardTestsA : IDisposable
 	public void AR_5_ResetWhileTheCatWaitsToTransformStartsAFreshRound()
 	{
 		GameObject[] sel = new GameObject[5];
-		AR_5 card = AR5(sel);
+		AR_5 card = Opened(AR5(sel));
 		AudioSource voice = GameObject.Find("ARVoice").GetComponent<AudioSource>();
 		WatchStory(card, card.Story1);
 		WatchStory(card, card.Story2);
@@ -557,7 +525,7 @@ public class OwnSoundCardTestsA : IDisposable
 	public void AR_5_AWrongChoiceTappedOnItsWayBackStillGoesHome()
 	{
 		GameObject[] sel = new GameObject[5];
-		AR_5 card = AR5(sel);
+		AR_5 card = Opened(AR5(sel));
 		WatchStory(card, card.Story1);
 		WatchStory(card, card.Story2);
 		Vector3 home = sel[2].transform.localPosition;

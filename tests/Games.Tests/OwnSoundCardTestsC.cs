@@ -90,23 +90,30 @@ public class OwnSoundCardTestsC
 		Assert.True(c.roadClick.activeSelf);
 	}
 
-	[Fact]
-	public void EarthARThreeAreasTappedThenTheIdlePromptEndsTheRound()
+	/// <summary>EarthAR on its page; areas are the land, the grass and the farm to tap.</summary>
+	static EarthAR Earth(GameObject[] areas)
 	{
-		GameObject land = null, grass = null, farm = null;
-		EarthAR c = Make<EarthAR>(t =>
+		return Make<EarthAR>(t =>
 		{
 			new GameObject("Earth_Effect");
 			new GameObject("smoke_grass").AddComponent<ParticleSystem>();
 			new GameObject("smoke_fram").AddComponent<ParticleSystem>();
-			land = HostScene.Tappable(t, "land_di", new Vector3(-3, 0, 0));
-			grass = HostScene.Tappable(t, "grass", Vector3.zero);
-			farm = HostScene.Tappable(t, "color_farm", new Vector3(3, 0, 0));
+			areas[0] = HostScene.Tappable(t, "land_di", new Vector3(-3, 0, 0));
+			areas[1] = HostScene.Tappable(t, "grass", Vector3.zero);
+			areas[2] = HostScene.Tappable(t, "color_farm", new Vector3(3, 0, 0));
 			foreach (string animal in new[] { "elepahnt", "lion", "impala" })
 				CardKit.Anim(HostScene.Child(t, animal), 1, "run", "idle");
 			foreach (string house in new[] { "houce_ocean", "houce_grass", "houce_farm" })
 				HostScene.Child(t, house).SetActive(false);
 		});
+	}
+
+	[Fact]
+	public void EarthARThreeAreasTappedThenTheIdlePromptEndsTheRound()
+	{
+		GameObject[] areas = new GameObject[3];
+		EarthAR c = Earth(areas);
+		GameObject land = areas[0], grass = areas[1], farm = areas[2];
 		Engine.Run(1);
 		c.SetLockCamera(true);
 		AudioSource own = c.GetComponent<AudioSource>();
@@ -133,23 +140,11 @@ public class OwnSoundCardTestsC
 	[Fact]
 	public void EarthARAResetSoonAfterTheThreeTapsStopsTheTreeTheAnimalsAndTheIdlePrompt()
 	{
-		GameObject land = null, grass = null, farm = null;
-		EarthAR c = Make<EarthAR>(t =>
-		{
-			new GameObject("Earth_Effect");
-			new GameObject("smoke_grass").AddComponent<ParticleSystem>();
-			new GameObject("smoke_fram").AddComponent<ParticleSystem>();
-			land = HostScene.Tappable(t, "land_di", new Vector3(-3, 0, 0));
-			grass = HostScene.Tappable(t, "grass", Vector3.zero);
-			farm = HostScene.Tappable(t, "color_farm", new Vector3(3, 0, 0));
-			foreach (string animal in new[] { "elepahnt", "lion", "impala" })
-				CardKit.Anim(HostScene.Child(t, animal), 1, "run", "idle");
-			foreach (string house in new[] { "houce_ocean", "houce_grass", "houce_farm" })
-				HostScene.Child(t, house).SetActive(false);
-		});
+		GameObject[] areas = new GameObject[3];
+		EarthAR c = Earth(areas);
 		Engine.Run(1);
 		c.SetLockCamera(true);
-		foreach (GameObject area in new[] { land, grass, farm })
+		foreach (GameObject area in areas)
 			HostScene.Tap(area);
 		Engine.Run(1);
 		c.ResetAll();
