@@ -256,12 +256,11 @@ public class OwnSoundCardTestsA : IDisposable
 		Assert.Equal(new Vector3(-4.5f, 0, 0), snacks[0].transform.localPosition);
 	}
 
-	[Fact]
-	public void DumpAR1_SortingTheGarbageIntoThreeBinsEndsTheStory()
+	/// <summary>DumpAR1 on its page; g[1] to g[9] are the pieces of garbage.</summary>
+	static DumpAR1 Dump(GameObject[] g)
 	{
 		new GameObject("Canvas");
-		GameObject[] g = new GameObject[10];
-		DumpAR1 card = Load<DumpAR1>("DumpAR1", t =>
+		return Load<DumpAR1>("DumpAR1", t =>
 		{
 			for (int i = 1; i <= 9; i++)
 			{
@@ -272,6 +271,13 @@ public class OwnSoundCardTestsA : IDisposable
 			for (int i = 1; i <= 3; i++)
 				With<MeshRenderer>(t, "garbagecan" + i);
 		});
+	}
+
+	[Fact]
+	public void DumpAR1_SortingTheGarbageIntoThreeBinsEndsTheStory()
+	{
+		GameObject[] g = new GameObject[10];
+		DumpAR1 card = Dump(g);
 		Engine.Frame(1f / 30);
 		Assert.Equal("dumpAR01", Heard(card));
 		Assert.True(CardKit.RunUntil(() => g[7].transform.GetChild(1).gameObject.activeSelf, 3));
@@ -294,19 +300,8 @@ public class OwnSoundCardTestsA : IDisposable
 	[Fact]
 	public void DumpAR1_AResetStopsTheClosingWaitAndThePieceInFlight()
 	{
-		new GameObject("Canvas");
 		GameObject[] g = new GameObject[10];
-		DumpAR1 card = Load<DumpAR1>("DumpAR1", t =>
-		{
-			for (int i = 1; i <= 9; i++)
-			{
-				g[i] = HostScene.Tappable(t, "garbage" + i, new Vector3(i - 5, 0, 0));
-				HostScene.Child(g[i].transform, "model");
-				HostScene.Child(g[i].transform, "marker");
-			}
-			for (int i = 1; i <= 3; i++)
-				With<MeshRenderer>(t, "garbagecan" + i);
-		});
+		DumpAR1 card = Dump(g);
 		Func<bool> marked = () => g[7].transform.GetChild(1).gameObject.activeSelf;
 		Engine.Frame(1f / 30);
 		Assert.True(CardKit.RunUntil(marked, 3));
