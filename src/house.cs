@@ -13,8 +13,7 @@ public class House : MonoBehaviour {
 	}
 	public void DoMoveEffect(){
 		// Random.Range with ints excludes the upper bound, so the rise lasts 1 to 4 seconds.
-		int t = Random.Range (1,5);
-		transform.DOLocalMoveY(58,t).SetAutoKill(false);
+		transform.DOLocalMoveY(58,Random.Range (1,5)).SetAutoKill(false);
 		isEffect = true;
 	}
 	public void Reset(){
