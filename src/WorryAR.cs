@@ -51,14 +51,14 @@ public class WorryAR : ARLogicBase {
 
     private void InitSound() {
         // Three sources are added and then read back by index; if the object already carries an
-        // AudioSource, tem[0..2] shift and the roles land on the wrong sources.
+        // AudioSource, sources[0..2] shift and the roles land on the wrong sources.
         gameObject.AddComponent<AudioSource>();
         gameObject.AddComponent<AudioSource>();
         gameObject.AddComponent<AudioSource>();
-        AudioSource[] tem = gameObject.GetComponents<AudioSource>();
-        audBg = tem[0];
-        audWorry = tem[1];
-        audstream = tem[2];
+        AudioSource[] sources = gameObject.GetComponents<AudioSource>();
+        audBg = sources[0];
+        audWorry = sources[1];
+        audstream = sources[2];
         audBg.clip = bgClip;
         audBg.Play();
         zhishi.gameObject.SetActive(false);
@@ -141,7 +141,6 @@ public class WorryAR : ARLogicBase {
     }
 
     IEnumerator WaitForTimes() {
-        GameObject tem = GameObject.Find("tumeimei_01");
         anger.SetActive(true);
         yield return new WaitForSeconds(3f);
         aniTu.Play("crazy_13_01");
@@ -179,7 +178,6 @@ public class WorryAR : ARLogicBase {
             // The closing step stops the anger effect, puts the cars back at their start spots
             // and, 2 s later, offers the replay.
             aniTu.Play("New State 0");
-            GameObject tem = GameObject.Find("tumeimei_01");
             anger.SetActive(false);
             Orginposition();
             StartCoroutine(WaitPlay(2f));
