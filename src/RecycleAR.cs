@@ -81,8 +81,6 @@ public class RecycleAR : ARLogicBase {
         audRecycle.Play();
 
         HideZhi(false);
-        // This lookup result is never used.
-        GameObject UIManager = GameObject.Find("UIManager");
         
 	}
     public override void ResetAll() {
@@ -164,15 +162,15 @@ public class RecycleAR : ARLogicBase {
         audRecycle.Play();
         
     }
-    public void HideZhi(bool isHide)
+    public void HideZhi(bool show)
     {
-        vase_07_02.transform.FindChild("zhishi_01").gameObject.SetActive(isHide);
-        badminton_07_01.transform.FindChild("zhishi_01").gameObject.SetActive(isHide);
-        candelabrum_07_01.transform.FindChild("zhishi_01").gameObject.SetActive(isHide);
-        vase_07_01.transform.FindChild("zhishi_01").gameObject.SetActive(isHide);
-        house_07_01.transform.FindChild("zhishi_01").gameObject.SetActive(isHide);
-        carriage_07_01.transform.FindChild("zhishi_01").gameObject.SetActive(isHide);
-        robot_07_01.transform.FindChild("zhishi_01").gameObject.SetActive(isHide);
+        vase_07_02.transform.FindChild("zhishi_01").gameObject.SetActive(show);
+        badminton_07_01.transform.FindChild("zhishi_01").gameObject.SetActive(show);
+        candelabrum_07_01.transform.FindChild("zhishi_01").gameObject.SetActive(show);
+        vase_07_01.transform.FindChild("zhishi_01").gameObject.SetActive(show);
+        house_07_01.transform.FindChild("zhishi_01").gameObject.SetActive(show);
+        carriage_07_01.transform.FindChild("zhishi_01").gameObject.SetActive(show);
+        robot_07_01.transform.FindChild("zhishi_01").gameObject.SetActive(show);
              
     }
 
