@@ -34,7 +34,7 @@ public class DumpAR : MonoBehaviour
     AudioSource dumpAudioSource;
     bool wan = false;
     [HideInInspector]
-    int isClip = 0;
+    int clipStage = 0;
     GameObject hand;
     void Awake()
     {
@@ -42,7 +42,6 @@ public class DumpAR : MonoBehaviour
         gameObject.AddComponent<AudioSource>();
         dumpAudioSource = GetComponent<AudioSource>();
 
-        GameObject uiScreen = GameObject.Find("UIManager");
     }
 
     void Start()
@@ -96,14 +95,14 @@ public class DumpAR : MonoBehaviour
     void PlaySound()
     {
 
-        // isClip is the narration stage. 0 means waiting for the first tap, 1 means the intro is
+        // clipStage is the narration stage. 0 means waiting for the first tap, 1 means the intro is
         // playing, 2 means the second clip has started, and 3 means finished. The second clip
         // starts only once the first has ended.
-        if (!dumpAudioSource.isPlaying && isClip == 1)
+        if (!dumpAudioSource.isPlaying && clipStage == 1)
         {
             dumpAudioSource.clip = dumpClip2;
             dumpAudioSource.Play();
-            isClip = 2;
+            clipStage = 2;
         }
         //当垃圾全部归类结束，隐藏提示图片，播放音频
         if (!garbage1.activeSelf && !garbage2.activeSelf && !garbage3.activeSelf && !garbage4.activeSelf &&
@@ -119,7 +118,7 @@ public class DumpAR : MonoBehaviour
             }
             dumpAudioSource.clip = dumpClip3;
             dumpAudioSource.Play();
-            isClip = 3;
+            clipStage = 3;
 
         }
 
@@ -132,16 +131,16 @@ public class DumpAR : MonoBehaviour
 
         if (Input.GetMouseButtonDown(0))
         {
-            if (isClip == 0)
+            if (clipStage == 0)
             {
                 hand.SetActive(false);
                 dumpAudioSource.clip = dumpClip1;
                 dumpAudioSource.Play();
-                isClip = 1;
+                clipStage = 1;
             }
         }
         // Update polls every frame until the ending is reached.
-        if (isClip <= 2)
+        if (clipStage <= 2)
         {
             PlaySound();
         }
