@@ -86,12 +86,10 @@ public class GarbageMove : MonoBehaviour
     /// </summary>
     private void OnTriggerStay(Collider other)
     {
-        bool isDw = true;
             if (gameObject.name == "garbage_06_01" || gameObject.name == "garbage_06_09")
             {
                 if (other.name == "garbagecan_06_01")
                 {
-                    isDw = false;
                     GetComponent<Rigidbody>().useGravity = true;
                     gameObject.SetActive(false);
                     GetComponent<Rigidbody>().useGravity = false;
@@ -121,7 +119,6 @@ public class GarbageMove : MonoBehaviour
             {
                 if (other.name == "garbagecan_06_03")
                 {
-                    isDw = false;
                     GetComponent<Rigidbody>().useGravity = true;
                     gameObject.SetActive(false);
                     GetComponent<Rigidbody>().useGravity = false;
@@ -162,7 +159,6 @@ public class GarbageMove : MonoBehaviour
             {
                 if (other.name == "garbagecan_06_02" || other.name == "garbagecan_06_01")
                 {
-                    isDw = false;
                     DumpAR.isRight.color = new Color(DumpAR.isRight.color.r, DumpAR.isRight.color.g, DumpAR.isRight.color.b, 0);
                     DumpAR.isWrong.color = new Color(DumpAR.isWrong.color.r, DumpAR.isWrong.color.g, DumpAR.isWrong.color.b, 0);
                     DumpAR.isRight.DOColor(new Color(DumpAR.isRight.color.r, DumpAR.isRight.color.g, DumpAR.isRight.color.b, 0.5f), 2f).From(true);
