@@ -37,10 +37,9 @@ public class DressCloth : ARLogicBase {
     void Start()
     {
         index = 1;
-        // This local name hides the inherited script field inside the loop only.
-        foreach(SphereCollider script in Button)
+        foreach(SphereCollider button in Button)
         {
-            script.gameObject.SetActive(true);
+            button.gameObject.SetActive(true);
         }
         foreach (GameObject g in Players)
         {
@@ -308,10 +307,10 @@ public class DressCloth : ARLogicBase {
     public override void SetObjFix(bool fix)
     {
         base.SetObjFix(fix);
-        MoveModelToCamera script = transform.parent.GetComponent<MoveModelToCamera>();
-        if (script)
+        MoveModelToCamera moveModel = transform.parent.GetComponent<MoveModelToCamera>();
+        if (moveModel)
         {
-            script.SetFix(fix);
+            moveModel.SetFix(fix);
         }
     }
 }
