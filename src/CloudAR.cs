@@ -64,10 +64,10 @@ public class CloudAR : ARLogicBase
     public override void SetObjFix(bool fix)
     {
         base.SetObjFix(fix);
-        MoveModelToCamera temp = transform.parent.GetComponent<MoveModelToCamera>();
-        if (temp)
+        MoveModelToCamera moveModel = transform.parent.GetComponent<MoveModelToCamera>();
+        if (moveModel)
         {
-            temp.SetFix(fix);
+            moveModel.SetFix(fix);
         }
     }
 
