@@ -305,12 +305,12 @@ public class AR02_15TheDreamInArtGallery : ARLogicBase
         if( Input.GetMouseButtonDown(0) || (Input.touchCount>0&&Input.GetTouch(0).phase==TouchPhase.Ended))
         {
             Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
-            RaycastHit hit1;
-            if(Physics.Raycast(ray,out hit1))
+            RaycastHit hit;
+            if(Physics.Raycast(ray,out hit))
             {
                 // Only hits on the collider named "shaxiaopi_01" count, and only while canClick is
                 // true.
-                if( hit1.transform.name == "shaxiaopi_01" && canClick)
+                if( hit.transform.name == "shaxiaopi_01" && canClick)
                 {
                     // Checking 2 before 0 keeps one tap from both starting the story and sending
                     // Skill2, because index becomes 3.
