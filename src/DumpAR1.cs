@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 
 /// <summary>
-/// Drives the waste-sorting round in two counters. state1 steps through the intro: 1 waits for the
+/// Drives the waste-sorting round in two counters. introStep steps through the intro: 1 waits for the
 /// opening clip, 2 waits for the tap on garbage7, 3 plays the second intro clip, 4 starts phase 1.
 /// state is the sorting phase: 0 until the intro ends, then 1, 2 and 3 for the three bins, 4 for
 /// the closing clip and 5 once the round is over.
@@ -81,9 +81,9 @@ public class DumpAR1 : ARLogicBase {
         dumpAudioSource.playOnAwake = false;
 				dumpAudioSource.clip = dumpAR01;
 				dumpAudioSource.Play();
-        // Moves state1 from 0 to 1. PlayBegin then waits for this opening clip to finish before
+        // Moves introStep from 0 to 1. PlayBegin then waits for this opening clip to finish before
         // continuing the intro.
-        state1++;
+        introStep++;
 
         // Child 1 of each piece is the marker that shows it can be tapped. All markers start
         // hidden; the intro shows garbage7's first and the rest after it is tapped.
@@ -178,7 +178,7 @@ public class DumpAR1 : ARLogicBase {
 
 
     /// <summary>
-    /// Restarts the round from the start of the intro. state1 ends up at 1, as it does after Start,
+    /// Restarts the round from the start of the intro. introStep ends up at 1, as it does after Start,
     /// so PlayBegin again waits for the opening clip. state goes back to 0, so ClickGabage ignores
     /// taps until the intro is done.
     /// </summary>
@@ -190,13 +190,13 @@ public class DumpAR1 : ARLogicBase {
         dumpAudioSource.Play();
 
 
-        state1 = 0;
-        state1++;
+        introStep = 0;
+        introStep++;
         state = 0;
 
         time = 0;
         time1 = 0;
-        time2 = 0f;
+        timer = 0f;
         times = 0;
         // "ReGame" with false is sent to the UI screen on a reset; WaitPlay sends true when the
         // round ends.
@@ -216,8 +216,8 @@ public class DumpAR1 : ARLogicBase {
     void CreateImage()
     {
 
-        GameObject im = Resources.Load("dumpImageRight") as GameObject;
-        imageRight = GameObject.Instantiate(im);
+        GameObject goRight = Resources.Load("dumpImageRight") as GameObject;
+        imageRight = GameObject.Instantiate(goRight);
         imageRight.name = "dumpImageRight";
         imageRight.transform.SetParent(GameObject.Find("Canvas").transform);
         imageRight.transform.localPosition = new Vector3(0, -700, 0);
@@ -227,8 +227,8 @@ public class DumpAR1 : ARLogicBase {
         isRight.color = new Color(isRight.color.r, isRight.color.g, isRight.color.b, 0);
 
 
-        GameObject il = Resources.Load("dumpImageLeft") as GameObject;
-        imageLeft = GameObject.Instantiate(il);
+        GameObject goLeft = Resources.Load("dumpImageLeft") as GameObject;
+        imageLeft = GameObject.Instantiate(goLeft);
         imageLeft.name = "dumpImageLeft";
         imageLeft.transform.SetParent(GameObject.Find("Canvas").transform);
         imageLeft.transform.localPosition = new Vector3(0, 725, 0);
@@ -248,9 +248,9 @@ public class DumpAR1 : ARLogicBase {
     [HideInInspector]
     int state = 0;
     [HideInInspector]
-    int	state1 = 0;
+    int	introStep = 0;
 
-    private float time2 = 0f;
+    private float timer = 0f;
     private int times = 0;
 
     /// <summary>
@@ -281,7 +281,7 @@ public class DumpAR1 : ARLogicBase {
             else
             {
                 // Once garbage5 is gone, the highlight moves to garbagecan2, the same outline
-                // StartCoutine sets.
+                // NextPhase sets.
                 garbagecan1.GetComponent<MeshRenderer>().material.SetFloat("_Outline",0);
                 garbagecan3.GetComponent<MeshRenderer>().material.SetFloat("_Outline",0);
                 garbagecan2.GetComponent<MeshRenderer>().material.SetFloat("_Outline",0.15f);
@@ -308,10 +308,10 @@ public class DumpAR1 : ARLogicBase {
 	void NextDo()
     {
 
-        StartCoroutine("StartCoutine");
+        StartCoroutine("NextPhase");
 
     }
-    private IEnumerator StartCoutine()
+    private IEnumerator NextPhase()
     {
         
         if (IsOver(state))
@@ -687,22 +687,22 @@ public class DumpAR1 : ARLogicBase {
     /// </summary>
     public void PlayBegin()
     {
-        if (!dumpAudioSource.isPlaying && state1 == 1)
+        if (!dumpAudioSource.isPlaying && introStep == 1)
         {
 	            dumpAudioSource.clip = clickClip;
 	            dumpAudioSource.Play();
 	            FirstClick();
 
-	            state1++;
+	            introStep++;
         }
 
-        if ( state1 == 4 && !dumpAudioSource.isPlaying)
+        if ( introStep == 4 && !dumpAudioSource.isPlaying)
         {
 
             dumpAudioSource.clip = dumpClip1;
             dumpAudioSource.Play();
 
-            state1++;
+            introStep++;
             // Sorting starts here: phase 1 begins once the intro's last step has played dumpClip1.
             state = 1;
 
@@ -745,7 +745,7 @@ public class DumpAR1 : ARLogicBase {
 				// tap is handled only below.
 				ClickGabage ();
 
-                if (state1 == 2)
+                if (introStep == 2)
                 {
 
                     Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
@@ -778,19 +778,19 @@ public class DumpAR1 : ARLogicBase {
                             garbage8.transform.GetChild(1).gameObject.SetActive(true);
                             garbage9.transform.GetChild(1).gameObject.SetActive(true);
 
-                            // Moves state1 to 3; the block below then waits for the right clip
+                            // Moves introStep to 3; the block below then waits for the right clip
                             // before playing dumpAR02.
-                            state1++;
+                            introStep++;
                         }
                    	 }
          		}
 			}
 
-        if (state1 == 3 && !dumpAudioSource.isPlaying)
+        if (introStep == 3 && !dumpAudioSource.isPlaying)
         {
             dumpAudioSource.clip = dumpAR02;
             dumpAudioSource.Play();
-            state1++;
+            introStep++;
 
         }
 
@@ -798,10 +798,10 @@ public class DumpAR1 : ARLogicBase {
 			PlayByself ();
         // Counts 6-second intervals, up to 10. Each interval is about 6 s of frame time, and
         // FirstClick resets the count to zero.
-        time2 += Time.deltaTime;
-        if (time2 >= 6 && times < 10)
+        timer += Time.deltaTime;
+        if (timer >= 6 && times < 10)
         {
-            time2 = 0;
+            timer = 0;
             times++;
         }
 		}
