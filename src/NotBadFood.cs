@@ -34,13 +34,13 @@ public class NotBadFood : ARLogicBase {
 
     // Use this for initialization
     void Start () {
-        foreach (GameObject tem in colorFoods)
+        foreach (GameObject food in colorFoods)
         {
-            tem.SetActive(true);
+            food.SetActive(true);
         }
-        foreach (GameObject tem in newfoods)
+        foreach (GameObject food in newfoods)
         {
-            tem.SetActive(false);
+            food.SetActive(false);
         }
         // Start records each xijun animator's local position so ResetAll can put them back after
         // the end tween moves them on x.
@@ -53,9 +53,9 @@ public class NotBadFood : ARLogicBase {
         preLightPos = freshLight.transform.localPosition;
         freshLight.gameObject.SetActive(false);
         index = 1;
-        foreach (GameObject tem in rings)
+        foreach (GameObject ring in rings)
         {
-            tem.SetActive(false);
+            ring.SetActive(false);
         }
         // Only the first ring shows at start. Each later ring is turned on by the step that hands
         // over to it.
@@ -109,9 +109,9 @@ public class NotBadFood : ARLogicBase {
                 {
                     rings[0].SetActive(false);
                     sheepAnim.Play("naotou");
-                    foreach (Animator tem in xijunAnim)
+                    foreach (Animator xijun in xijunAnim)
                     {
-                        tem.transform.DOScale(0.5f, 1f);
+                        xijun.transform.DOScale(0.5f, 1f);
                     }
                     script.PlayAudioClip(clips[0],0,false);
                     index = 2;
@@ -150,11 +150,11 @@ public class NotBadFood : ARLogicBase {
         if (freshLight && freshLight.transform.localPosition.x > 0.5f && index == 5)
         {
             rings[2].SetActive(false);
-            foreach (Animator tem in xijunAnim)
+            foreach (Animator xijun in xijunAnim)
             {
-                tem.transform.DOScale(0,1f);
+                xijun.transform.DOScale(0,1f);
                 // The offset is random within plus or minus 0.1.
-                tem.transform.DOLocalMoveX(tem.transform.localPosition.x + Random.Range(-0.1f,0.1f),1f);
+                xijun.transform.DOLocalMoveX(xijun.transform.localPosition.x + Random.Range(-0.1f,0.1f),1f);
             }
             freshLight.isFinish = true;
             freshLight.canDrag = false;
@@ -165,13 +165,13 @@ public class NotBadFood : ARLogicBase {
         // the success clip and returns the light, so it never stays past the threshold.
         if(freshLight && freshLight.isFinish)
         {
-            foreach (GameObject tem in newfoods)
+            foreach (GameObject food in newfoods)
             {
-                tem.SetActive(true);
+                food.SetActive(true);
             }
-            foreach (GameObject tem in colorFoods)
+            foreach (GameObject food in colorFoods)
             {
-                tem.SetActive(false);
+                food.SetActive(false);
             }
             script.PlayAudioClip(clips[2],0,false);
             freshLight.isFinish = false;
@@ -207,9 +207,9 @@ public class NotBadFood : ARLogicBase {
         }
 
         index = 1;
-        foreach (GameObject tem in rings)
+        foreach (GameObject ring in rings)
         {
-            tem.SetActive(false);
+            ring.SetActive(false);
         }
         rings[0].SetActive(true);
         freshLight.transform.localPosition = preLightPos;
@@ -221,13 +221,13 @@ public class NotBadFood : ARLogicBase {
             xijunAnim[i].transform.localScale = new Vector3(0, 0, 0);
             xijunAnim[i].transform.localPosition = xijunPrePos[i];
         }
-        foreach (GameObject tem in newfoods)
+        foreach (GameObject food in newfoods)
         {
-            tem.SetActive(false);
+            food.SetActive(false);
         }
-        foreach (GameObject tem in colorFoods)
+        foreach (GameObject food in colorFoods)
         {
-            tem.SetActive(true);
+            food.SetActive(true);
         }
     }
 
