@@ -41,9 +41,7 @@ public class SoundPreloadMgr
     {  
         if(soundDic.ContainsKey (soundName.ToString ()))// 如果已经加载过了那么直接返回  
         {  
-            object  a = soundDic [soundName.ToString()];  
-            bool  b = true ;  
-            return a;  
+            return soundDic [soundName.ToString()];  
         }  
         else {//否则找到游戏对象保存，再返回  
 
