@@ -47,15 +47,15 @@ public class SoundPreloadMgr
 
             Debug.Log("audiosouce" +Path+sound+soundName);
             // Resource path is "mp3/<type>/<name>", for example "mp3/travel/travel1".
-            object go = Resources.Load(Path + "/" + sound + "/" + soundName);
+            object clip = Resources.Load(Path + "/" + sound + "/" + soundName);
             // A failed load is still cached as null, so later calls return null without retrying
             // or logging.
-            if (go == null)
+            if (clip == null)
             {
                 Debug.LogError("Path is Erroy!!");
             }
-            soundDic.Add(soundName.ToString(), go);//把配置文件保存到字典里缓存  
-            return go;
+            soundDic.Add(soundName.ToString(), clip);//把配置文件保存到字典里缓存  
+            return clip;
         }
     }
       
