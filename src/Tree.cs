@@ -24,9 +24,9 @@ public class Tree : MonoBehaviour
 			if (script != null && script.doTreeEffct)
 				DoRotateEffect ();
 		} else {
-			GameObject temp1 = GameObject.Find ("Earth");
-			EarthAR start2 = (EarthAR)temp1.GetComponent (typeof(EarthAR));
-			if(!start2.doTreeEffct)
+			GameObject earthObject = GameObject.Find ("Earth");
+			EarthAR earth = (EarthAR)earthObject.GetComponent (typeof(EarthAR));
+			if(!earth.doTreeEffct)
 				Reset();
 		}
 	}
