@@ -20,9 +20,9 @@ public class GetMovieData
                 for (int m = 0; m < json[moviename].Count; m++)
                 {
 
-                    string name1 = (string)json[moviename][m]["name"];
+                    string entryName = (string)json[moviename][m]["name"];
 
-                    if (name1 == name)
+                    if (entryName == name)
                     {
                         start = int.Parse((string)json[moviename][m]["start"]);
                         duration = int.Parse((string)json[moviename][m]["duration"]);
