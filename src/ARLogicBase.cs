@@ -145,8 +145,8 @@ public class ARLogicBase : MonoBehaviour
     /// </summary>
     void CreateFixTexture()
     {
-        CreateARTexture obj = (CreateARTexture)GameObject.Find("RealityPlane").GetComponent(typeof(CreateARTexture));
-        obj.CreateFixTexture();
+        CreateARTexture arTexture = (CreateARTexture)GameObject.Find("RealityPlane").GetComponent(typeof(CreateARTexture));
+        arTexture.CreateFixTexture();
     }
     /// <summary>
     /// 播放声音
