@@ -115,12 +115,6 @@ public class Coloring3D : MonoBehaviour
 
         cubeMat.mainTexture = tex;
 
-        // Cover-fit scale: the larger of the two ratios, so the camera image fills the screen.
-        // Example: a 1280x720 feed on a 1920x1440 screen gives max(1.5, 2) = 2.
-        float scale = Mathf.Max(Screen.width / texW, Screen.height / texH);
-        float texWScale = texW * scale;
-        float texHScale = texH * scale;
-
 
 
         //修正物体，忽略摄像头像素不一致问题
