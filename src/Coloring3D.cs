@@ -125,11 +125,11 @@ public class Coloring3D : MonoBehaviour
             // Offsets each corner by the target's world position; only rotation-free translation is
             // taken into account.
             Vector3 mark = marks[i] + imageTargetBehaviour.transform.position;
-            Vector4 worldPosition = AdjustUV(rendercamera.WorldToViewportPoint(mark));
+            Vector4 uv = AdjustUV(rendercamera.WorldToViewportPoint(mark));
             string posName = string.Format("p{0}", i);
-            cubeMat.SetVector(posName, worldPosition);
+            cubeMat.SetVector(posName, uv);
 
-            screenPos[i] = worldPosition;
+            screenPos[i] = uv;
         }
 
 
@@ -171,13 +171,13 @@ public class Coloring3D : MonoBehaviour
         for (int i = 0; i < marks.Length; i++)
         {
             Vector3 mark = marks[i] + imageTargetBehaviour.transform.position;
-            Vector4 worldPosition = AdjustUV(rendercamera.WorldToViewportPoint(mark));
+            Vector4 uv = AdjustUV(rendercamera.WorldToViewportPoint(mark));
             string posName = string.Format("p{0}", i);
-            cubeMat.SetVector(posName, worldPosition);
+            cubeMat.SetVector(posName, uv);
             // fixPos is only written while a capture is pending, so it keeps the corners of the
             // last snapshot.
             if (needCreate)
-                fixPos[i] = worldPosition;
+                fixPos[i] = uv;
         }
 
 
