@@ -330,10 +330,10 @@ public class AR02_03LovelyFeces : ARLogicBase
     public override void SetObjFix(bool fix)
     {
         base.SetObjFix(fix);
-        MoveModelToCamera obj = transform.parent.GetComponent<MoveModelToCamera>();
-        if (obj)
+        MoveModelToCamera move = transform.parent.GetComponent<MoveModelToCamera>();
+        if (move)
         {
-            obj.SetFix(fix);
+            move.SetFix(fix);
         }
     }
 }

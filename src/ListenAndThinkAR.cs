@@ -69,10 +69,10 @@ public class ListenAndThinkAR : ARLogicBase
     public override void SetObjFix(bool fix)
     {
         base.SetObjFix(fix);
-        MoveModelToCamera m = transform.parent.GetComponent<MoveModelToCamera>();
-        if (m)
+        MoveModelToCamera move = transform.parent.GetComponent<MoveModelToCamera>();
+        if (move)
         {
-            m.SetFix(fix);
+            move.SetFix(fix);
         }
     }
 
