@@ -41,23 +41,21 @@ public class SoundPreloadMgr
     {  
         if(soundDic.ContainsKey (soundName.ToString ()))// 如果已经加载过了那么直接返回  
         {  
-            object  a = soundDic [soundName.ToString()];  
-            bool  b = true ;  
-            return a;  
+            return soundDic [soundName.ToString()];  
         }  
         else {//否则找到游戏对象保存，再返回  
 
             Debug.Log("audiosouce" +Path+sound+soundName);
             // Resource path is "mp3/<type>/<name>", for example "mp3/travel/travel1".
-            object go = Resources.Load(Path + "/" + sound + "/" + soundName);
+            object clip = Resources.Load(Path + "/" + sound + "/" + soundName);
             // A failed load is still cached as null, so later calls return null without retrying
             // or logging.
-            if (go == null)
+            if (clip == null)
             {
                 Debug.LogError("Path is Erroy!!");
             }
-            soundDic.Add(soundName.ToString(), go);//把配置文件保存到字典里缓存  
-            return go;
+            soundDic.Add(soundName.ToString(), clip);//把配置文件保存到字典里缓存  
+            return clip;
         }
     }
       
