@@ -71,9 +71,9 @@ public class EarthQuakeAR : ARLogicBase {
 	public AudioClip againClip;
 
 	AudioSource audBg;
-	AudioSource auDiaog;
+	AudioSource audDialog;
 
-	AudioSource auiBtid;
+	AudioSource audEffect;
 
 	Animator aniOld1;
 	Animator aniOld2;
@@ -125,8 +125,8 @@ public class EarthQuakeAR : ARLogicBase {
 		// Three sources were just added, so indices 0 to 2 exist; background on 1, dialogue on 0,
 		// buttons and birds on 2.
 		audBg = ass[1];
-		auDiaog = ass[0];
-		auiBtid = ass [2];
+		audDialog = ass[0];
+		audEffect = ass [2];
 		audBg.clip = background;
 		audBg.Play ();
 		// Started by name, so it can only be stopped by that same string.
@@ -168,8 +168,8 @@ public class EarthQuakeAR : ARLogicBase {
 	}
 	IEnumerator TwoSecond(){
 		yield return new WaitForSeconds (2);
-		auDiaog.clip = clickClip;
-		auDiaog.Play ();
+		audDialog.clip = clickClip;
+		audDialog.Play ();
 		zhishi.SetActive (true);
 	}
 	/// <summary>
@@ -363,9 +363,9 @@ public class EarthQuakeAR : ARLogicBase {
 		{
 			ui.SendMessage("ReGame", true);
 		}
-		auiBtid.clip = againClip;
+		audEffect.clip = againClip;
 		audBg.Stop ();
-		auiBtid.Play ();
+		audEffect.Play ();
 	}
 	/// <summary>
 	/// Shakes for 2 s before the scene collapses.
@@ -409,10 +409,10 @@ public class EarthQuakeAR : ARLogicBase {
 					StartCoroutine (StartQuake ());
 					//关闭背景音乐
 					audBg.Stop();
-					auiBtid.clip = birdClip;
-					auiBtid.Play ();
-					auDiaog.clip = quakeClip;
-					auDiaog.Play();
+					audEffect.clip = birdClip;
+					audEffect.Play ();
+					audDialog.clip = quakeClip;
+					audDialog.Play();
 					// Stops a second tap from starting overlapping quakes until PlayAgain
 					// re-enables it.
 					hitInfo.collider.gameObject.GetComponent<Collider>().enabled = false;
