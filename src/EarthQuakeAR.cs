@@ -279,9 +279,9 @@ public class EarthQuakeAR : ARLogicBase {
 	/// <summary>
 	/// Hides a smoke object after a delay matching its house's sink time.
 	/// </summary>
-	IEnumerator DesSmoke(GameObject obj,float time){
+	IEnumerator DesSmoke(GameObject smoke,float time){
 		yield return new WaitForSeconds (time);
-		obj.SetActive (false);
+		smoke.SetActive (false);
 	}
 	private void SenceChange(){
 		// Each house sinks to local Y -2 over its own duration (4, 3, 5 s) and then swaps to ruins
