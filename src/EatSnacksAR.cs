@@ -56,7 +56,7 @@ public class EatSnacksAR : ARLogicBase
     /// </summary>
     private int times = 0;
     /// <summary>
-    /// The snack tapped most recently. TwoSecond brings it back and moves it out of the pig's
+    /// The snack tapped most recently. SpitLastFood brings it back and moves it out of the pig's
     /// mouth.
     /// </summary>
     private GameObject lastfood = null;
@@ -258,7 +258,7 @@ public class EatSnacksAR : ARLogicBase
         aniZhu.Play("idle_spit_01");
         // The snack starts to leave 0.8 s into the spit animation, and the replay prompt follows
         // 10 s after the spit.
-        StartCoroutine("TwoSecond");
+        StartCoroutine("SpitLastFood");
         StartCoroutine("WaitPlay",10.0f);
     }
     IEnumerator WaitPlay(float time)
@@ -272,7 +272,7 @@ public class EatSnacksAR : ARLogicBase
         audEat1.clip = againClip;
         audEat1.Play();
     }
-    IEnumerator TwoSecond()
+    IEnumerator SpitLastFood()
     {
         yield return new WaitForSeconds(0.8f);
         TweenCallback callback = null;
