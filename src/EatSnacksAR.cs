@@ -64,7 +64,7 @@ public class EatSnacksAR : ARLogicBase
     /// The snack currently on its way to the pig. It starts as the bowl so that the first snack tap
     /// has something to hide.
     /// </summary>
-    private GameObject tem;
+    private GameObject eatingSnack;
     
     void Start ()
     {
@@ -84,7 +84,7 @@ public class EatSnacksAR : ARLogicBase
         audEat1 = auds[1];
         // Init plays eatClip1, and Update uses that clip to drive the bowl's hint and collider.
         Init();
-        tem = snacks7.gameObject;
+        eatingSnack = snacks7.gameObject;
     }
     private void RecordPosition()
     {
@@ -156,8 +156,8 @@ public class EatSnacksAR : ARLogicBase
         // Snacks go back to their stored places before the counter is cleared and the intro clip
         // restarts.
         PlayAgain();
-        // tem is pointed back at the bowl, which matches its value after Start.
-        tem = snacks7.gameObject;
+        // eatingSnack is pointed back at the bowl, which matches its value after Start.
+        eatingSnack = snacks7.gameObject;
         times = 0;
         Init();
     }
@@ -292,13 +292,13 @@ public class EatSnacksAR : ARLogicBase
         }
     }
     /// <summary>
-    /// Hides whatever tem refers to one second after the call. If another snack is tapped within
+    /// Hides whatever eatingSnack refers to one second after the call. If another snack is tapped within
     /// that second, the newer snack is the one that gets hidden.
     /// </summary>
     IEnumerator Hidden()
     {
         yield return new WaitForSeconds(1f);
-        tem.SetActive(false);
+        eatingSnack.SetActive(false);
     }
     
 
@@ -329,19 +329,19 @@ public class EatSnacksAR : ARLogicBase
                 if (hit.collider.name == "snacks_09_01")
                 {
                     lastfood = hit.collider.gameObject;
-                    // On the first tap, tem is still the bowl, which may already be inactive.
-                    if (tem.activeSelf)
+                    // On the first tap, eatingSnack is still the bowl, which may already be inactive.
+                    if (eatingSnack.activeSelf)
                     {
-                        tem.SetActive(false);
+                        eatingSnack.SetActive(false);
                     }
-                    tem = hit.collider.gameObject;
+                    eatingSnack = hit.collider.gameObject;
                     hit.collider.gameObject.transform.GetChild(0).gameObject.SetActive(false);
                     // The collider is disabled so the same snack cannot be counted twice.
                     hit.collider.gameObject.GetComponent<Collider>().enabled = false;
                     // Each snack first rises to a height and then slides to a mouth position. The
                     // numbers are local offsets chosen per snack.
-                    tem.transform.DOLocalMoveY(0.6f, 0.5f).OnComplete(() => {
-                        tem.transform.DOLocalMove(new Vector3(0.0f, 0.7f, 0.05f),1.0f);
+                    eatingSnack.transform.DOLocalMoveY(0.6f, 0.5f).OnComplete(() => {
+                        eatingSnack.transform.DOLocalMove(new Vector3(0.0f, 0.7f, 0.05f),1.0f);
                     });
                     PlayAni();
                     StartCoroutine("Hidden");
@@ -352,12 +352,12 @@ public class EatSnacksAR : ARLogicBase
                 if(hit.collider.name == "snacks_09_02")
                 {
                     lastfood = hit.collider.gameObject;
-                    tem.SetActive(false);
-                    tem = hit.collider.gameObject;
+                    eatingSnack.SetActive(false);
+                    eatingSnack = hit.collider.gameObject;
                     hit.collider.gameObject.transform.GetChild(0).gameObject.SetActive(false);
                     hit.collider.gameObject.GetComponent<Collider>().enabled = false;
-                    tem.transform.DOLocalMoveY(0.7f, 0.5f).OnComplete(() => {
-                        tem.transform.DOLocalMove(new Vector3(0.0f, 0.655f, 0.083f), 0.5f);
+                    eatingSnack.transform.DOLocalMoveY(0.7f, 0.5f).OnComplete(() => {
+                        eatingSnack.transform.DOLocalMove(new Vector3(0.0f, 0.655f, 0.083f), 0.5f);
                     });
                     PlayAni();
                     times++;
@@ -368,12 +368,12 @@ public class EatSnacksAR : ARLogicBase
                 if (hit.collider.name == "snacks_09_03")
                 {
                     lastfood = hit.collider.gameObject;
-                    tem.SetActive(false);
-                    tem = hit.collider.gameObject;
+                    eatingSnack.SetActive(false);
+                    eatingSnack = hit.collider.gameObject;
                     hit.collider.gameObject.transform.GetChild(0).gameObject.SetActive(false);
                     hit.collider.gameObject.GetComponent<Collider>().enabled = false;
-                    tem.transform.DOLocalMoveY(0.75f, 0.5f).OnComplete(() => {
-                        tem.transform.DOLocalMove(new Vector3(-0.04f, 0.75f, -0.018f), 0.5f);
+                    eatingSnack.transform.DOLocalMoveY(0.75f, 0.5f).OnComplete(() => {
+                        eatingSnack.transform.DOLocalMove(new Vector3(-0.04f, 0.75f, -0.018f), 0.5f);
                     });
                     PlayAni();
                     StartCoroutine("Hidden");
@@ -384,12 +384,12 @@ public class EatSnacksAR : ARLogicBase
                 if (hit.collider.name == "snacks_09_04")
                 {
                     lastfood = hit.collider.gameObject;
-                    tem.SetActive(false);
-                    tem = hit.collider.gameObject;
+                    eatingSnack.SetActive(false);
+                    eatingSnack = hit.collider.gameObject;
                     hit.collider.gameObject.transform.GetChild(0).gameObject.SetActive(false);
                     hit.collider.gameObject.GetComponent<Collider>().enabled = false;
-                    tem.transform.DOLocalMoveY(0.65f, 0.5f).OnComplete(() => {
-                        tem.transform.DOLocalMove(new Vector3(0.079f, 0.65f, 0.063f), 0.5f);
+                    eatingSnack.transform.DOLocalMoveY(0.65f, 0.5f).OnComplete(() => {
+                        eatingSnack.transform.DOLocalMove(new Vector3(0.079f, 0.65f, 0.063f), 0.5f);
                     });
                     PlayAni();
                     StartCoroutine("Hidden");
@@ -400,17 +400,17 @@ public class EatSnacksAR : ARLogicBase
                 if (hit.collider.name == "snacks_09_05")
                 {
                     lastfood = hit.collider.gameObject;
-                    tem.SetActive(false);
-                    tem = hit.collider.gameObject;
+                    eatingSnack.SetActive(false);
+                    eatingSnack = hit.collider.gameObject;
                     hit.collider.gameObject.transform.GetChild(0).gameObject.SetActive(false);
                     hit.collider.gameObject.GetComponent<Collider>().enabled = false;
-                    tem.transform.DOLocalMoveY(1.00f, 0.5f).OnComplete(() => {
-                        tem.transform.DOLocalMove(new Vector3(0.0f, 0.84f, -0.109f), 0.5f);
+                    eatingSnack.transform.DOLocalMoveY(1.00f, 0.5f).OnComplete(() => {
+                        eatingSnack.transform.DOLocalMove(new Vector3(0.0f, 0.84f, -0.109f), 0.5f);
                     });
                     // This turns the chocolate to face the pig. PlayAgain restores the stored
                     // rotation.
                     Quaternion quaternion = Quaternion.Euler(new Vector3(270, 180, 0));
-                    tem.transform.DORotateQuaternion(quaternion, 0.1f);
+                    eatingSnack.transform.DORotateQuaternion(quaternion, 0.1f);
                     PlayAni();
                     times++;
                     StartCoroutine("Hidden");
@@ -420,12 +420,12 @@ public class EatSnacksAR : ARLogicBase
                 if (hit.collider.name == "snacks_09_06")
                 {
                     lastfood = hit.collider.gameObject;
-                    tem.SetActive(false);
-                    tem = hit.collider.gameObject;
+                    eatingSnack.SetActive(false);
+                    eatingSnack = hit.collider.gameObject;
                     hit.collider.gameObject.transform.GetChild(0).gameObject.SetActive(false);
                     hit.collider.gameObject.GetComponent<Collider>().enabled = false;
-                    tem.transform.DOLocalMoveY(0.65f, 0.5f).OnComplete(() => {
-                        tem.transform.DOLocalMove(new Vector3(0.087f, 0.65f, 0.020f), 0.1f);
+                    eatingSnack.transform.DOLocalMoveY(0.65f, 0.5f).OnComplete(() => {
+                        eatingSnack.transform.DOLocalMove(new Vector3(0.087f, 0.65f, 0.020f), 0.1f);
                     });
                     PlayAni();
                     StartCoroutine("Hidden");
