@@ -73,7 +73,6 @@ public class EatSnacksAR : ARLogicBase
         RecordPosition();
         snacks7.AddComponent<BoxCollider>();
         aniZhu = zhuxiaopang.GetComponent<Animator>();
-        GameObject ui = GameObject.Find("UIManager");
         aniZhu.Play("idle_smile_01");
         // Two sources are added so that eating sounds (audEat) and voice prompts (audEat1) can
         // play at the same time. The indices assume the object had no AudioSource before this.
@@ -275,7 +274,6 @@ public class EatSnacksAR : ARLogicBase
     IEnumerator SpitLastFood()
     {
         yield return new WaitForSeconds(0.8f);
-        TweenCallback callback = null;
         if (lastfood!=null)
         {
             // Hidden deactivated this snack one second after the tap, so it has to be shown again
@@ -283,7 +281,7 @@ public class EatSnacksAR : ARLogicBase
             lastfood.SetActive(true);
             // The crying sound and the tears start only once the snack has reached its spit
             // position.
-            lastfood.transform.DOLocalMove(new Vector3(0.009f, 0.7f, -0.2523f), 2.0f).OnComplete(callback = () => {
+            lastfood.transform.DOLocalMove(new Vector3(0.009f, 0.7f, -0.2523f), 2.0f).OnComplete(() => {
                 audEat.clip = eatClip3;
                 audEat.Play();
                 yanlei.SetActive(true);
@@ -409,8 +407,7 @@ public class EatSnacksAR : ARLogicBase
                     });
                     // This turns the chocolate to face the pig. PlayAgain restores the stored
                     // rotation.
-                    Quaternion quaternion = Quaternion.Euler(new Vector3(270, 180, 0));
-                    eatingSnack.transform.DORotateQuaternion(quaternion, 0.1f);
+                    eatingSnack.transform.DORotateQuaternion(Quaternion.Euler(new Vector3(270, 180, 0)), 0.1f);
                     PlayAni();
                     times++;
                     StartCoroutine("Hidden");
