@@ -164,10 +164,10 @@ public class EatSnacksAR : ARLogicBase
     {
         base.SetObjFix(fix);
         // The parent may have no MoveModelToCamera; in that case only the base fix state is set.
-        MoveModelToCamera script = transform.parent.GetComponent<MoveModelToCamera>();
-        if (script)
+        MoveModelToCamera moveModelToCamera = transform.parent.GetComponent<MoveModelToCamera>();
+        if (moveModelToCamera)
         {
-            script.SetFix(fix);
+            moveModelToCamera.SetFix(fix);
         }
     }
     #endregion

@@ -62,8 +62,8 @@ public class TriangleAR : ARLogicBase
     public override void SetObjFix(bool fix)
     {
         base.SetObjFix(fix);
-        MoveModelToCamera script=transform.parent.GetComponent<MoveModelToCamera>();
-        if(script)script.SetFix(fix);
+        MoveModelToCamera moveModelToCamera=transform.parent.GetComponent<MoveModelToCamera>();
+        if(moveModelToCamera)moveModelToCamera.SetFix(fix);
     }
     // Update is called once per frame
     void Update()
