@@ -55,7 +55,7 @@ public class DangerAR : ARLogicBase
         aniLang = daweilang.GetComponent<Animator>();
         aniTu = tumeimei.GetComponent<Animator>();
         // The hint child is hidden here and only shown 11 seconds after the walk ends, by
-        // PlaySound1.
+        // ShowWolfHint.
         daweilang.transform.FindChild("zhishi_01").gameObject.SetActive(false);
         daweilang.SetActive(false);
     }
@@ -114,7 +114,7 @@ public class DangerAR : ARLogicBase
         // These two run side by side: the pull comes after 2 seconds and the wolf hint after 11,
         // both timed from the end of the walk.
         StartCoroutine("WaitForScecond", 2f);
-        StartCoroutine("PlaySound1");
+        StartCoroutine("ShowWolfHint");
     }
     IEnumerator WaitForScecond(float time)
     {
@@ -125,7 +125,7 @@ public class DangerAR : ARLogicBase
         // Steps so far: 2 s pull, 0.5 s plank tip, 0.1 s, then a 0.2 s flour drop.
         StartCoroutine("OutFlouer", .5f);
     }
-    IEnumerator PlaySound1()
+    IEnumerator ShowWolfHint()
     {
         yield return new WaitForSeconds(11f);
         daweilang.transform.FindChild("zhishi_01").gameObject.SetActive(true);
