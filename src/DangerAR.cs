@@ -49,8 +49,7 @@ public class DangerAR : ARLogicBase
     {
         rings.SetActive(false);
         start.SetActive(false);
-        Quaternion quaternion = Quaternion.Euler(new Vector3(0, 90, 0));
-        this.gameObject.transform.localRotation = quaternion;
+        this.gameObject.transform.localRotation = Quaternion.Euler(new Vector3(0, 90, 0));
         daweilang.GetComponent<Collider>().enabled = false;
         aniLang = daweilang.GetComponent<Animator>();
         aniTu = tumeimei.GetComponent<Animator>();
