@@ -45,7 +45,6 @@ public class HealthAR1 : ARLogicBase
     // Use this for initialization
     void Start()
     {
-        GameObject go = GameObject.Find("UIManager");
         // Record the starting transforms before any tween moves them; ResetPosition depends on
         // these values for replay.
         RecordTranform();
@@ -156,8 +155,7 @@ public class HealthAR1 : ARLogicBase
         yield return new WaitForSeconds(5f);
         aniOldman1.SetBool("oldman1", true);
         // Turning to 170° on Y faces the men along their first leg toward (0.652, 0, -2).
-        Quaternion q2 = Quaternion.Euler(new Vector3(0, 170, 0));
-        oldman_05_01.transform.localRotation = q2;
+        oldman_05_01.transform.localRotation = Quaternion.Euler(new Vector3(0, 170, 0));
         StartCoroutine("OldMan1Home");
 
         aniOldman2.SetBool("oldman2_1", true);
