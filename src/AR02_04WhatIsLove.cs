@@ -136,11 +136,11 @@ public class AR02_04WhatIsLove : ARLogicBase
                     if (index == 0)
                     {
 
-                        GameObject script1 = GameObject.Find("UIScreen(Clone)");
+                        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
 
-                        if (script1)
+                        if (uiScreen)
                         {
-                            script1.SendMessage("Skill2", true);
+                            uiScreen.SendMessage("Skill2", true);
                         }
                         index = 1;
 
@@ -209,11 +209,11 @@ public class AR02_04WhatIsLove : ARLogicBase
         canClick = true;
         Anim.Play("fk02_give");
         Anim.PlayQueued("xunhuan");
-        GameObject script1 = GameObject.Find("UIScreen(Clone)");
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
 
-        if (script1)
+        if (uiScreen)
         {
-            script1.SendMessage("ProgressBar", true);
+            uiScreen.SendMessage("ProgressBar", true);
         }
 
         // Timeline after recording starts: hint at 30 s, warning at 54 s, forced end at 60 s.
@@ -226,22 +226,22 @@ public class AR02_04WhatIsLove : ARLogicBase
     public void NoVoice()
     {
         script.PlayAudioClip(clips[9], 0, false);
-        GameObject script1 = GameObject.Find("UIScreen(Clone)");
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
 
-        if (script1)
+        if (uiScreen)
         {
-            script1.SendMessage("Skill2", true);
+            uiScreen.SendMessage("Skill2", true);
         }
     }
 
     void EndRecord()
     {
-        GameObject script1 = GameObject.Find("UIScreen(Clone)");
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
 
-        if (script1)
+        if (uiScreen)
         {
-            script1.SendMessage("Skill2", false);
-            script1.SendMessage("ProgressBar", false);
+            uiScreen.SendMessage("Skill2", false);
+            uiScreen.SendMessage("ProgressBar", false);
         }
 
         canClick = false;
@@ -282,12 +282,12 @@ public class AR02_04WhatIsLove : ARLogicBase
     /// </summary>
     public override void Skill()
     {
-        GameObject script1 = GameObject.Find("UIScreen(Clone)");
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
 
-        if (script1)
+        if (uiScreen)
         {
-            script1.SendMessage("Skill2", false);
-            script1.SendMessage("ProgressBar", false);
+            uiScreen.SendMessage("Skill2", false);
+            uiScreen.SendMessage("ProgressBar", false);
         }
 
         canClick = false;
@@ -301,11 +301,11 @@ public class AR02_04WhatIsLove : ARLogicBase
     {
         CancelInvoke();
         StopAllCoroutines();
-        GameObject script1 = GameObject.Find("UIScreen(Clone)");
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
 
-        if (script1)
+        if (uiScreen)
         {
-            script1.SendMessage("ReGame", false);
+            uiScreen.SendMessage("ReGame", false);
         }
 
         Ring.SetActive(false);
