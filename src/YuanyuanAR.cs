@@ -131,10 +131,10 @@ public class YuanyuanAR : ARLogicBase {
     public override void SetObjFix(bool fix)
     {
         base.SetObjFix(fix);
-        MoveModelToCamera temp = this.transform.parent.GetComponent<MoveModelToCamera>();
-        if (temp)
+        MoveModelToCamera moveModelToCamera = this.transform.parent.GetComponent<MoveModelToCamera>();
+        if (moveModelToCamera)
         {
-            temp.SetFix(fix);
+            moveModelToCamera.SetFix(fix);
         }
     }
     /// <summary>
@@ -146,10 +146,10 @@ public class YuanyuanAR : ARLogicBase {
         if (state == 2&&!IsRecive)
         {
             script.PlayAudioClip(playVoice[1],0, false);
-            GameObject temp = GameObject.Find("UIScreen(Clone)");
-            if (temp)
+            GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+            if (uiScreen)
             {
-                temp.SendMessage("Skill2",true);
+                uiScreen.SendMessage("Skill2",true);
             }
         }
     }
@@ -184,11 +184,11 @@ public class YuanyuanAR : ARLogicBase {
     void EndRecord()
     {
         state = 3;
-        GameObject temp = GameObject.Find("UIScreen(Clone)");
-        if (temp)
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
         {
-            temp.SendMessage("Skill2", false);
-            temp.SendMessage("ProgressBar", false);
+            uiScreen.SendMessage("Skill2", false);
+            uiScreen.SendMessage("ProgressBar", false);
         }
         if (IsRecive)
         {
@@ -227,10 +227,10 @@ public class YuanyuanAR : ARLogicBase {
         FixedPostion.localPosition = new Vector3(0,0.7f,-1);
         FixedPostion.localEulerAngles=new Vector3(15,0,90);
         this.GetComponent<Animation>().Play("fk15_dihuatong");
-        GameObject temp = GameObject.Find("UIScreen(Clone)");
-        if (temp)
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
         {
-            temp.SendMessage("ProgressBar", true);
+            uiScreen.SendMessage("ProgressBar", true);
         }
        // Recording timeline from this point: no-voice prompt at 30 s, countdown clip at 54 s,
        // forced end at 60 s.
@@ -304,10 +304,10 @@ public class YuanyuanAR : ARLogicBase {
         CancelInvoke();
         StopAllCoroutines();
         script.PlayAudioClip(playVoice[9], 0, false);
-        GameObject temp = GameObject.Find("UIScreen(Clone)");
-        if (temp)
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
         {
-            temp.SendMessage("ReGame", true);
+            uiScreen.SendMessage("ReGame", true);
         }
     }
     /// <summary>
@@ -362,10 +362,10 @@ public class YuanyuanAR : ARLogicBase {
     public override void ResetAll()
     {
         
-        GameObject temp = GameObject.Find("UIScreen(Clone)");
-        if (temp)
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
         {
-            temp.SendMessage("ReGame", false);
+            uiScreen.SendMessage("ReGame", false);
         }
         Click.SetActive(false);
 
