@@ -44,14 +44,14 @@ public class MoveRight : MonoBehaviour
 			//创建左边的车
 			if(pos.x > -5.9F)
 			{
-				GameObject tmp = null;
+				GameObject carSource = null;
 				// rightNum counts right-moving spawns; the spawn made when it equals 3 uses
 				// car_03, all others car_01.
 				if(RoadAR.GetInstance.rightNum == 3)
-					tmp = (GameObject)Resources.Load("AR/car_03");
+					carSource = (GameObject)Resources.Load("AR/car_03");
 				else
-					tmp = (GameObject)Resources.Load("AR/car_01");
-				GameObject car = (GameObject)Instantiate(tmp);
+					carSource = (GameObject)Resources.Load("AR/car_01");
+				GameObject car = (GameObject)Instantiate(carSource);
 				pos.x = -6F;
 				car.transform.position = pos;					
 				GameObject colorObj = GameObject.Find("color mesh");
