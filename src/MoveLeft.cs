@@ -56,7 +56,7 @@ public class MoveLeft : MonoBehaviour
 			if(pos.x < 5.9)
 			{
 				GameObject carSource = (GameObject)Resources.Load("AR/car_02");
-				GameObject carClone = (GameObject)Instantiate(carSource);
+				GameObject carClone = Instantiate(carSource);
 				// Spawned at 6.5, just outside the wrap limit of 6.
 				pos.x = 6.5F;
 				carClone.transform.position = pos;					

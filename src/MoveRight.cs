@@ -51,7 +51,7 @@ public class MoveRight : MonoBehaviour
 					carSource = (GameObject)Resources.Load("AR/car_03");
 				else
 					carSource = (GameObject)Resources.Load("AR/car_01");
-				GameObject car = (GameObject)Instantiate(carSource);
+				GameObject car = Instantiate(carSource);
 				pos.x = -6F;
 				car.transform.position = pos;					
 				GameObject colorObj = GameObject.Find("color mesh");
