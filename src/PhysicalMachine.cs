@@ -84,9 +84,9 @@ public class PhysicalMachine : ARLogicBase
             // what the filler check polls.
             script.PlayAudioClip(clips[5], 1, true);
             canMove = true;
-            GameObject go = GameObject.Instantiate(leafPrefab) as GameObject;
-            go.transform.parent = transform;
-            go.transform.localPosition = new Vector3(UnityEngine.Random.Range(-5, 5), UnityEngine.Random.Range(3, 5), UnityEngine.Random.Range(-5, 5));
+            GameObject leaf = GameObject.Instantiate(leafPrefab);
+            leaf.transform.parent = transform;
+            leaf.transform.localPosition = new Vector3(UnityEngine.Random.Range(-5, 5), UnityEngine.Random.Range(3, 5), UnityEngine.Random.Range(-5, 5));
             script.PlayAudioClip(clips[0], 0, false);
             rings[0].SetActive(true);
             canFillerPlay = true;
@@ -118,9 +118,9 @@ public class PhysicalMachine : ARLogicBase
         // leaves would spawn every frame.
         if (hasMovie&&plane.isFinish)
         {
-            GameObject go = GameObject.Instantiate(leafPrefab) as GameObject;
-            go.transform.parent = transform;
-            go.transform.localPosition = new Vector3(UnityEngine.Random.Range(-3, 3), UnityEngine.Random.Range(5, 10), UnityEngine.Random.Range(-5, 5));
+            GameObject leaf = GameObject.Instantiate(leafPrefab);
+            leaf.transform.parent = transform;
+            leaf.transform.localPosition = new Vector3(UnityEngine.Random.Range(-3, 3), UnityEngine.Random.Range(5, 10), UnityEngine.Random.Range(-5, 5));
             script.PlayAudioClip(clips[0], 0, false);
             script.PlayAudioClip(clips[5], 1, true);
             canMove = true;
@@ -142,9 +142,9 @@ public class PhysicalMachine : ARLogicBase
                     canFillerPlay = false;
                     for (int i = 0; i < 3; i++)
                     {
-                        GameObject go = GameObject.Instantiate(leafPrefab) as GameObject;
-                        go.transform.parent = transform;
-                        go.transform.localPosition = new Vector3(UnityEngine.Random.Range(-3, 3), UnityEngine.Random.Range(5, 10), UnityEngine.Random.Range(-5, 5));
+                        GameObject leaf = GameObject.Instantiate(leafPrefab);
+                        leaf.transform.parent = transform;
+                        leaf.transform.localPosition = new Vector3(UnityEngine.Random.Range(-3, 3), UnityEngine.Random.Range(5, 10), UnityEngine.Random.Range(-5, 5));
                     }
                     windZone.windMain = 0.5f;
                      script.PlayAudioClip(clips[1],0,false );
@@ -260,9 +260,9 @@ public class PhysicalMachine : ARLogicBase
         {
             canFillerPlay = true;
             canMove = true;
-            GameObject go = GameObject.Instantiate(leafPrefab) as GameObject;
-            go.transform.parent = transform;
-            go.transform.localPosition = new Vector3(UnityEngine.Random.Range(-5, 5), UnityEngine.Random.Range(3, 5), UnityEngine.Random.Range(-5, 5));
+            GameObject leaf = GameObject.Instantiate(leafPrefab);
+            leaf.transform.parent = transform;
+            leaf.transform.localPosition = new Vector3(UnityEngine.Random.Range(-5, 5), UnityEngine.Random.Range(3, 5), UnityEngine.Random.Range(-5, 5));
             script.PlayAudioClip(clips[0], 0, false);
             script.PlayAudioClip(clips[5], 1, true);
             rings[0].SetActive(true);
