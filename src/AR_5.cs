@@ -267,10 +267,10 @@ public class AR_5 : ARLogicBase
             gameObject.transform.DOLocalRotate(new Vector3(-90, 0, 180), 0.1f);
             gameObject.transform.DOLocalMoveY(0f, 0.1f);
         }
-        MoveToTarget script = transform.parent.GetComponent<MoveToTarget>();
-        if (script)
+        MoveToTarget moveToTarget = transform.parent.GetComponent<MoveToTarget>();
+        if (moveToTarget)
         {
-            script.SetFix(fix);
+            moveToTarget.SetFix(fix);
         }
     }
 
@@ -310,13 +310,13 @@ public class AR_5 : ARLogicBase
         // match is skipped.
         foreach (KeyValuePair<string, Vector3> data in oldPos)
         {
-            GameObject obj2 = GameObject.Find(data.Key);
-            if (obj2 != null)
+            GameObject choice = GameObject.Find(data.Key);
+            if (choice != null)
             {
-                obj2.transform.DORewind();
-                obj2.transform.localPosition = data.Value;
-                if (obj2 != RightSel1 && obj2 != RightSel2)
-                    obj2.transform.GetChild(0).gameObject.SetActive(false);
+                choice.transform.DORewind();
+                choice.transform.localPosition = data.Value;
+                if (choice != RightSel1 && choice != RightSel2)
+                    choice.transform.GetChild(0).gameObject.SetActive(false);
             }
         }
         Wrong1.transform.parent.localPosition = WrongPrePos[0];
@@ -484,7 +484,7 @@ public class AR_5 : ARLogicBase
         State = 4;
         PlayVoice(clips[8]);
         // Waits 9 s for the clips[8] voice before the transformation animation starts.
-        Invoke("ShowObj1", 8 + 1);
+        Invoke("ShowObj1", 9);
     }
     void ShowObj1()
     {
