@@ -280,21 +280,16 @@ public class RoadAR : ARLogicBase {
 		
 		// Finding "building_01" by name assumes it is active in the scene; a missing object throws
 		// here.
-		GameObject go = GameObject.Find("building_01").gameObject;
-		go.GetComponent<BoxCollider>().enabled = true;
+		GameObject.Find("building_01").GetComponent<BoxCollider>().enabled = true;
 		
 		// Removes every spawned car below this object by the "(Clone)" name suffix.
 		DestroyClone();
 		
 		isDrive = true;	
-		MoveRight mr1 = car1.GetComponent<MoveRight>();
-		mr1.isStop = false;
-		MoveRight mr2 = car4.GetComponent<MoveRight>();
-		mr2.isStop = false;
-		MoveLeft ml1 = car2.GetComponent<MoveLeft>();
-		ml1.isStop = false;
-		MoveLeft ml2 = car3.GetComponent<MoveLeft>();
-		ml2.isStop = false;
+		car1.GetComponent<MoveRight>().isStop = false;
+		car4.GetComponent<MoveRight>().isStop = false;
+		car2.GetComponent<MoveLeft>().isStop = false;
+		car3.GetComponent<MoveLeft>().isStop = false;
 		state =0;
 		rightNum = 0;
 		car1.transform.localPosition = car1Position;
