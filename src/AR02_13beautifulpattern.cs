@@ -132,10 +132,10 @@ public class AR02_13BeautifulPattern : ARLogicBase
         if( Input.GetMouseButtonDown(0) || (Input.touchCount>0&&Input.GetTouch(0).phase==TouchPhase.Ended))
         {
             Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
-            RaycastHit hit1;
-            if(Physics.Raycast(ray,out hit1))
+            RaycastHit hit;
+            if(Physics.Raycast(ray,out hit))
             {
-                if( hit1.transform.name == "zhuxiaopang_01" && canClick)
+                if( hit.transform.name == "zhuxiaopang_01" && canClick)
                 {
                     // The index==2 check comes first, and it raises index to 3, so one tap
                     // advances at most one stage. 0 is during recording, 2 is after EndRecord, and
