@@ -82,10 +82,10 @@ public class WatermeionPeelAR : ARLogicBase {
     public override void SetObjFix(bool fix)
     {
         base.SetObjFix(fix);
-        MoveModelToCamera cc = transform.parent.GetComponent<MoveModelToCamera>();
-        if (cc)
+        MoveModelToCamera mtc = transform.parent.GetComponent<MoveModelToCamera>();
+        if (mtc)
         {
-            cc.SetFix(fix);
+            mtc.SetFix(fix);
         }
     }
 
