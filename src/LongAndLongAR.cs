@@ -143,10 +143,10 @@ public class LongAndLongAR : ARLogicBase {
         if (state == 2 && IsRecive == false)
         {
             script.PlayAudioClip(playVoice[1], 0);
-            GameObject button = GameObject.Find("UIScreen(Clone)");
-            if (button)
+            GameObject screen = GameObject.Find("UIScreen(Clone)");
+            if (screen)
             {
-                button.SendMessage("Skill2",true);
+                screen.SendMessage("Skill2",true);
             }
         }
     }
@@ -164,11 +164,11 @@ public class LongAndLongAR : ARLogicBase {
     void EndRecord()
     {
         state = 3;
-        GameObject button = GameObject.Find("UIScreen(Clone)");
-        if (button)
+        GameObject screen = GameObject.Find("UIScreen(Clone)");
+        if (screen)
         {
-            button.SendMessage("Skill2", false);
-            button.SendMessage("ProgressBar",false);
+            screen.SendMessage("Skill2", false);
+            screen.SendMessage("ProgressBar",false);
         }
         FixdedPosition.transform.localPosition = CameraPos;
         // When a voice was received, its reply clip plays first. The playVoice[3] call below then
@@ -205,10 +205,10 @@ public class LongAndLongAR : ARLogicBase {
         fangdajing.SetActive(false);
         HuaTong.SetActive(true);
         this.GetComponent<Animation>().Play("fk03_dihuatong");
-        GameObject button = GameObject.Find("UIScreen(Clone)");
-        if (button)
+        GameObject screen = GameObject.Find("UIScreen(Clone)");
+        if (screen)
         {
-            button.SendMessage("ProgressBar",true);
+            screen.SendMessage("ProgressBar",true);
         }
         Invoke("NoVoice", 30);
         Invoke("EndRecord", 60);
@@ -223,7 +223,7 @@ public class LongAndLongAR : ARLogicBase {
     
     /// <summary>
     /// Bath sequence: 1 s pause, then a 1 s grow-in and a 3 s wait. The bath clip plays, water
-    /// appears 1.5 s later and takes 2 s to move to pos2, and then lr runs.
+    /// appears 1.5 s later and takes 2 s to move to pos2, and then EndBath runs.
     /// </summary>
     IEnumerator ShowAnimation1()
     {
@@ -241,13 +241,13 @@ public class LongAndLongAR : ARLogicBase {
         yield return new WaitForSeconds(1.5f);
         script.PlayAudioClip(playVoice[14], 0);
         Water.SetActive(true);
-        Water.transform.DOMove(pos2.transform.position, 2).OnComplete(lr);
+        Water.transform.DOMove(pos2.transform.position, 2).OnComplete(EndBath);
     }
     /// <summary>
     /// Called when the water move completes. It hides the water and shrinks Toy_3 away over 1 s,
     /// and the star and the eating step follow.
     /// </summary>
-    void lr() {
+    void EndBath() {
     	Water.SetActive(false);
     
           Toy_3.transform.DOScale(new Vector3(0, 0, 0), 1.0f).OnComplete(() =>
@@ -313,10 +313,10 @@ public class LongAndLongAR : ARLogicBase {
         CancelInvoke();
         StopAllCoroutines();
         script.PlayAudioClip(playVoice[9], 0);
-        GameObject battle = GameObject.Find("UIScreen(Clone)");
-        if (battle)
+        GameObject screen = GameObject.Find("UIScreen(Clone)");
+        if (screen)
         {
-            battle.SendMessage("ReGame", true);
+            screen.SendMessage("ReGame", true);
         }
     }
     /// <summary>
@@ -333,10 +333,10 @@ public class LongAndLongAR : ARLogicBase {
     {
         CancelInvoke();
         StopAllCoroutines();
-        GameObject battle = GameObject.Find("UIScreen(Clone)");
-        if (battle)
+        GameObject screen = GameObject.Find("UIScreen(Clone)");
+        if (screen)
         {
-            battle.SendMessage("ReGame", false);
+            screen.SendMessage("ReGame", false);
         }
     
         fangdajing.SetActive(true);
