@@ -261,10 +261,10 @@ public class AR02_09TheBabyIsLost : ARLogicBase
 	public override void SetObjFix(bool fix)
 	{
 		base.SetObjFix(fix);
-		MoveModelToCamera m = transform.parent.GetComponent<MoveModelToCamera>();
-		if (m)
+		MoveModelToCamera follow = transform.parent.GetComponent<MoveModelToCamera>();
+		if (follow)
 		{
-			m.SetFix(fix);
+			follow.SetFix(fix);
 		}
 	}
 

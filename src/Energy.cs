@@ -333,10 +333,10 @@ public class Energy : ARLogicBase
     public override void SetObjFix(bool fix)
     {
         base.SetObjFix(fix);
-        MoveModelToCamera script = transform.parent.GetComponent<MoveModelToCamera>();
-        if (script)
+        MoveModelToCamera follow = transform.parent.GetComponent<MoveModelToCamera>();
+        if (follow)
         {
-            script.SetFix(fix);
+            follow.SetFix(fix);
         }
     }
 }

@@ -97,10 +97,10 @@ public class TravelAR : ARLogicBase
     public override void SetObjFix(bool fix)
     {
         base.SetObjFix(fix);
-        MoveModelToCamera mm = transform.parent.GetComponent<MoveModelToCamera>();
-        if (mm)
+        MoveModelToCamera follow = transform.parent.GetComponent<MoveModelToCamera>();
+        if (follow)
         {
-            mm.SetFix(fix);
+            follow.SetFix(fix);
         }
     }
 

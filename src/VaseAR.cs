@@ -74,10 +74,10 @@ public class VaseAR : ARLogicBase
     public override void SetObjFix(bool fix)
     {
         base.SetObjFix(fix);
-        MoveModelToCamera m=transform.parent.GetComponent<MoveModelToCamera>();
-        if(m)
+        MoveModelToCamera follow=transform.parent.GetComponent<MoveModelToCamera>();
+        if(follow)
         {
-            m.SetFix(fix);
+            follow.SetFix(fix);
         }
     }
     bool SpeakIsOver = false;
