@@ -172,9 +172,9 @@ public class TeethAR : ARLogicBase
     public IEnumerator WaitPlayVideoAgain()
     {
         plane.SetActive(true);
-        GameObject AU = GameObject.Find("UIScreen(Clone)");
-        if (AU)
-            AU.SendMessage("ReGame",false);
+        GameObject screen = GameObject.Find("UIScreen(Clone)");
+        if (screen)
+            screen.SendMessage("ReGame",false);
         SetAllLayer(tooth.transform,"Hide");
 
         // The plane must be active before Play, since it was deactivated after the last run.
@@ -210,9 +210,9 @@ public class TeethAR : ARLogicBase
     IEnumerator WaitTimePlay(float time)
     {
         yield return new WaitForSeconds(time);
-        GameObject AU = GameObject.Find("UIScreen(Clone)");
-        if (AU)
-            AU.SendMessage("ReGame",true);
+        GameObject screen = GameObject.Find("UIScreen(Clone)");
+        if (screen)
+            screen.SendMessage("ReGame",true);
         teethAudioSource.clip = teethClip4;
         teethAudioSource.Play();
     }
