@@ -69,7 +69,7 @@ public class TeethAR : ARLogicBase
     /// Returns true only when every germ in the list is inactive; an empty list also counts as
     /// clean.
     /// </summary>
-    bool IsFlase()
+    bool IsClean()
     {
         foreach (var item in bacteria)
         {
@@ -105,20 +105,14 @@ public class TeethAR : ARLogicBase
     //找到视频播放区域子物体下所有的者细菌
     void FindBacteriaChild()
     {
-        // Germs are looked up by name once; a missing name adds null to the list and IsFlase would
+        // Germs are looked up by name once; a missing name adds null to the list and IsClean would
         // then throw.
-        GameObject bacteria1 = GameObject.Find("bacteria_02_01");
-        bacteria.Add(bacteria1);
-        GameObject bacteria2 = GameObject.Find("bacteria_02_02");
-        bacteria.Add(bacteria2);
-        GameObject bacteria3 = GameObject.Find("bacteria_02_03");
-        bacteria.Add(bacteria3);
-        GameObject bacteria4 = GameObject.Find("bacteria_02_04");
-        bacteria.Add(bacteria4);
-        GameObject bacteria5 = GameObject.Find("bacteria_02_05");
-        bacteria.Add(bacteria5);
-        GameObject bacteria6 = GameObject.Find("bacteria_02_06");
-        bacteria.Add(bacteria6);
+        bacteria.Add(GameObject.Find("bacteria_02_01"));
+        bacteria.Add(GameObject.Find("bacteria_02_02"));
+        bacteria.Add(GameObject.Find("bacteria_02_03"));
+        bacteria.Add(GameObject.Find("bacteria_02_04"));
+        bacteria.Add(GameObject.Find("bacteria_02_05"));
+        bacteria.Add(GameObject.Find("bacteria_02_06"));
     }
     /// <summary>
     /// 播放已经被关闭的视频
@@ -221,7 +215,7 @@ public class TeethAR : ARLogicBase
     {
         // Both a hit count of at least six and all germs hidden are required, because the count
         // can rise by repeated hits.
-        if (TeethMove.count >= 6&& IsFlase())
+        if (TeethMove.count >= 6&& IsClean())
         {
             Transform trans = GameObject.Find("tooth1_02_01").transform;
             trans.gameObject.GetComponent<Renderer>().material.color = new Color(0.59f, 0.59f, 0.59f);
