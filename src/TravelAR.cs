@@ -28,7 +28,7 @@ public class TravelAR : ARLogicBase
     private List<Vector3> peopleSeaposition;
     private List<Vector3> peopleSeaRoate;
     private Color lightColor;
-    private Material m;
+    private Material maskMaterial;
 
     /// <summary>
     /// Positions and rotations are recorded before Init changes anything, so PlayAgain can restore
@@ -63,7 +63,7 @@ public class TravelAR : ARLogicBase
         SeaPeoPleIdle();
         HousePeopleDisappear();
         zhishiSea.SetActive(false);
-        m = NightMask.GetComponent<Renderer>().material;
+        maskMaterial = NightMask.GetComponent<Renderer>().material;
         // The sea hint appears after 11 seconds, giving the opening narration time to finish
         // before taps are accepted.
         StartCoroutine(WaitOverSound(11));
@@ -84,8 +84,7 @@ public class TravelAR : ARLogicBase
 
         // Directional light must exist by this name or Find returns null and this throws; the same
         // holds in SunDown and PlayAgain.
-        Light ll = GameObject.Find("Directional light").GetComponent<Light>();
-        lightColor = ll.color;
+        lightColor = GameObject.Find("Directional light").GetComponent<Light>().color;
     }
 
     private IEnumerator WaitOverSound(float time)
@@ -149,11 +148,11 @@ public class TravelAR : ARLogicBase
 
             // Started once per house person, so with several people several coroutines each
             // re-enable the house hint at about the same time.
-            StartCoroutine("PlaySound", 11f);
+            StartCoroutine("ShowHouseHint", 11f);
         }
     }
 
-    IEnumerator PlaySound(float time)
+    IEnumerator ShowHouseHint(float time)
     {
         yield return new WaitForSeconds(time);
         zhishiHouse.SetActive(true);
@@ -183,8 +182,8 @@ public class TravelAR : ARLogicBase
         yield return new WaitForSeconds(5);
         for (int j = 0; j < peopleSea.Length; j++)
         {
-            Animator ani2 = peopleSea[j].gameObject.GetComponent<Animator>();
-            ani2.Play("walk_01");
+            Animator ani = peopleSea[j].gameObject.GetComponent<Animator>();
+            ani.Play("walk_01");
             peopleSea[j].gameObject.GetComponent<PeopleMove>().GoHome(false);
         }
         // Houses begin inflating 6 seconds after the sea people start walking, 11 seconds after
@@ -210,10 +209,9 @@ public class TravelAR : ARLogicBase
         }
             );
 
-        Light ll = GameObject.Find("Directional light").GetComponent<Light>();
-        ll.DOColor(new Color(0,0,0), 6);
+        GameObject.Find("Directional light").GetComponent<Light>().DOColor(new Color(0,0,0), 6);
         // Raises the night mask alpha to 0.6 in step with the 6 second fade of the light to black.
-        m.DOFloat(0.6f, "_AlphaScale", 6);
+        maskMaterial.DOFloat(0.6f, "_AlphaScale", 6);
     }
 
     private IEnumerator PlayHouseAni()
@@ -277,9 +275,8 @@ public class TravelAR : ARLogicBase
         audTravel.Play();
         StartCoroutine(WaitOverSound(11));
 
-        Light ll = GameObject.Find("Directional light").GetComponent<Light>();
-        ll.color = lightColor;
-        m.SetFloat("_AlphaScale", 0);
+        GameObject.Find("Directional light").GetComponent<Light>().color = lightColor;
+        maskMaterial.SetFloat("_AlphaScale", 0);
 
         // New State returns each house animator to its default state so inflation can replay.
         house1.GetComponent<Animator>().Play("New State");
@@ -307,7 +304,7 @@ public class TravelAR : ARLogicBase
 	            }
 
                 // The house hint is checked before the hit name, so tapping house_16_01 does
-                // nothing until PlaySound has shown it.
+                // nothing until ShowHouseHint has shown it.
                 if (zhishiHouse.activeSelf)
                 {
                     if (hit.collider.gameObject.name == "house_16_01")
