@@ -32,7 +32,7 @@ public class PeopleMoveCtr : ARLogicBase {
 			return;
 		}
 		aud = transform.GetComponent<AudioSource>();
-		// Each Animator found here is expected to carry a PeoplePosition, since randomPosition
+		// Each Animator found here is expected to carry a PeoplePosition, since MoveBack
 		// calls BackMove through it.
 		aniAray = people.GetComponentsInChildren<Animator>();
 		Debug.Log(aniAray.Length);
@@ -73,7 +73,7 @@ public class PeopleMoveCtr : ARLogicBase {
 					{
 						isOnceHouse = false;
 						flashing2.SetActive(false);
-						StartCoroutine(randomPosition());
+						StartCoroutine(MoveBack());
 					}
 				}
 
@@ -82,7 +82,7 @@ public class PeopleMoveCtr : ARLogicBase {
 	}
 
 	bool isOnclikSea = false;
-	IEnumerator randomPosition()
+	IEnumerator MoveBack()
 	{
 		// The 5 second tweens return the group to its origin while each person walks back on its
 		// own timer, and the 9 second wait lets both settle before the shake.
