@@ -135,7 +135,7 @@ public class Secret : ARLogicBase
                     rings[1].SetActive(false);
                     script.PlayAudioClip(clips[2], 0, false);
                     index = 5;
-                    Invoke("ActiveRing1", 5);
+                    Invoke("ActiveBallRing", 5);
                 }
                 if (hit.collider.name == "ar06_qiu" && index == 6)
                 {
@@ -190,7 +190,7 @@ public class Secret : ARLogicBase
     /// <summary>
     /// Invoked 5 s after the hat tap; it shows the ball ring and unlocks step 6.
     /// </summary>
-    void ActiveRing1()
+    void ActiveBallRing()
     {
         rings[2].SetActive(true);
         index = 6;
