@@ -99,7 +99,6 @@ public class TeethMove : MonoBehaviour
             //3d射线
             Ray ray;
             RaycastHit hit;
-            bool israyhit = false;
 
             ray = toothPasteCamera.ScreenPointToRay(Input.mousePosition);
             if (Physics.Raycast(ray, out hit))
