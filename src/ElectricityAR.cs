@@ -75,7 +75,6 @@ public class ElectricityAR : ARLogicBase
         audElrct.Play();
         //启动协程
         StartCoroutine("WaitTimes",7f);
-        GameObject UI = GameObject.Find("UIManager");
         Car1Move();
     }
 
@@ -123,10 +122,10 @@ public class ElectricityAR : ARLogicBase
     /// </summary>
     public override void ResetAll()
     {
-        GameObject obj =GameObject.Find("UIScreen(Clone)");
-        if (obj)
+        GameObject uiScreen =GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
         {
-            obj.SendMessage("ReGame", false);
+            uiScreen.SendMessage("ReGame", false);
         }
         StopAllCoroutines();
         car.transform.DORewind();
@@ -237,12 +236,12 @@ public class ElectricityAR : ARLogicBase
     IEnumerator WaitPlay(float time)
     {
         yield return new WaitForSeconds(time);
-        GameObject obj = GameObject.Find("UIScreen(Clone)");
-        if (obj)
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
         {
             // true tells the UI screen to offer a replay, and ResetAll sends false when the scene
             // is restored.
-            obj.SendMessage("ReGame", true);
+            uiScreen.SendMessage("ReGame", true);
         }
         audElrct.clip = audClip[3];
         audElrct.loop = false;
@@ -296,8 +295,7 @@ public class ElectricityAR : ARLogicBase
         GameObject obj = GameObject.Find("Augmenter");
         // Tells whether the Augmenter already sits at the pose that Closercamera sets, within 0.01
         // units.
-        float Distance = Vector3.Distance(obj.transform.localPosition, new Vector3(1.31f, -162.09f, -7.08f));
-        if (Distance < 0.01f)
+        if (Vector3.Distance(obj.transform.localPosition, new Vector3(1.31f, -162.09f, -7.08f)) < 0.01f)
         {
             return true;
         }
@@ -313,8 +311,7 @@ public class ElectricityAR : ARLogicBase
         // Moves the Augmenter to a fixed close-up pose, then records that pose in recposition and
         // recration.
         obj.transform.localPosition = new Vector3(1.31f, -162.09f, -7.08f);
-        Quaternion rat = Quaternion.Euler(new Vector3(9.099459f, 355.7203f, 88.18872f));
-        obj.transform.localRotation = rat;
+        obj.transform.localRotation = Quaternion.Euler(new Vector3(9.099459f, 355.7203f, 88.18872f));
         recposition = obj.transform.localPosition;
         recration = obj.transform.localRotation;
       }
