@@ -158,7 +158,6 @@ public class DryEarthCtr : ARLogicBase
         // For example, (1,5,0) to (4,0,4) gives 5.
         Vector3 v1_ = new Vector3(v1.x, 0, v1.z);
         Vector3 v2_ = new Vector3(v2.x, 0, v2.z);
-        float distance = Vector3.Distance(v1_, v2_);
-        return distance;
+        return Vector3.Distance(v1_, v2_);
     }
 }
