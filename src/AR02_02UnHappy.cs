@@ -119,11 +119,11 @@ public class AR02_02UnHappy : ARLogicBase
                     if (index == 0)
                     {
 
-                        GameObject script1 = GameObject.Find("UIScreen(Clone)");
+                        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
 
-                        if (script1)
+                        if (uiScreen)
                         {
-                            script1.SendMessage("Skill2", true);
+                            uiScreen.SendMessage("Skill2", true);
                         }
                         index = 1;
 
@@ -195,11 +195,11 @@ public class AR02_02UnHappy : ARLogicBase
         canClick = true;
         Anim.Play("fk01_give");
         Anim.PlayQueued("xunhuan");
-        GameObject script1 = GameObject.Find("UIScreen(Clone)");
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
 
-        if (script1)
+        if (uiScreen)
         {
-            script1.SendMessage("ProgressBar", true);
+            uiScreen.SendMessage("ProgressBar", true);
         }
 
         // Timeline: hint at 30 s, warning at 54 s, forced end at 60 s; all cancelled once the
@@ -214,22 +214,22 @@ public class AR02_02UnHappy : ARLogicBase
     public void NoVoice()
     {
         script.PlayAudioClip(clips[9], 0, false);
-        GameObject script1 = GameObject.Find("UIScreen(Clone)");
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
 
-        if (script1)
+        if (uiScreen)
         {
-            script1.SendMessage("Skill2", true);
+            uiScreen.SendMessage("Skill2", true);
         }
     }
 
     void EndRecord()
     {
-        GameObject script1 = GameObject.Find("UIScreen(Clone)");
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
 
-        if (script1)
+        if (uiScreen)
         {
-            script1.SendMessage("Skill2", false);
-            script1.SendMessage("ProgressBar", false);
+            uiScreen.SendMessage("Skill2", false);
+            uiScreen.SendMessage("ProgressBar", false);
         }
 
         objs[0].SetActive(false);
@@ -257,10 +257,10 @@ public class AR02_02UnHappy : ARLogicBase
         script.PlayAudioClip(clips[6], 0, false);
 
 
-        GameObject Message = GameObject.Find("UIScreen(Clone)");
-        if (Message)
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
         {
-            Message.SendMessage("ReGame", true);
+            uiScreen.SendMessage("ReGame", true);
         }
 
     }
@@ -273,12 +273,12 @@ public class AR02_02UnHappy : ARLogicBase
     public override void Skill()
     {
         objs[0].SetActive(false);
-        GameObject script1 = GameObject.Find("UIScreen(Clone)");
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
 
-        if (script1)
+        if (uiScreen)
         {
-            script1.SendMessage("Skill2", false);
-            script1.SendMessage("ProgressBar", false);
+            uiScreen.SendMessage("Skill2", false);
+            uiScreen.SendMessage("ProgressBar", false);
         }
 
         canClick = false;
@@ -292,11 +292,11 @@ public class AR02_02UnHappy : ARLogicBase
 
     public override void ResetAll()
     {
-        GameObject script1 = GameObject.Find("UIScreen(Clone)");
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
 
-        if (script1)
+        if (uiScreen)
         {
-            script1.SendMessage("ReGame", false);
+            uiScreen.SendMessage("ReGame", false);
         }
 
         cake0.SetActive(false);
