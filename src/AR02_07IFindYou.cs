@@ -79,9 +79,9 @@ public class AR02_07IFindYou : ARLogicBase
     public void NoVoice()
     {
         script.PlayAudioClip(clips[9], 0, false);
-        GameObject go = GameObject.Find("UIScreen(Clone)");
-        if (go)
-            go.SendMessage("Skill2", true);
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
+            uiScreen.SendMessage("Skill2", true);
     }
 
     void StartRecord()
@@ -92,9 +92,9 @@ public class AR02_07IFindYou : ARLogicBase
         // The queued clip starts after the first microphone clip ends, so the two play as one
         // action.
         DaWeiLang.PlayQueued("fk12_dihuatong02");
-        GameObject go = GameObject.Find("UIScreen(Clone)");
-        if (go)
-            go.SendMessage("ProgressBar", true);
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
+            uiScreen.SendMessage("ProgressBar", true);
         Invoke("NoVoice", 30f);
         Invoke("EndRecord", 60f);
         Invoke("TimeDown", 54f);
@@ -127,9 +127,9 @@ public class AR02_07IFindYou : ARLogicBase
                 {
                     if(index == 0)
                     {
-                        GameObject go = GameObject.Find("UIScreen(Clone)");
-                        if (go)
-                            go.SendMessage("Skill2", true);
+                        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+                        if (uiScreen)
+                            uiScreen.SendMessage("Skill2", true);
                         index = 1;
                     }
 
@@ -207,19 +207,19 @@ public class AR02_07IFindYou : ARLogicBase
         CancelInvoke();
         StopAllCoroutines();
         script.PlayAudioClip(clips[6], 0, false);
-        GameObject go = GameObject.Find("UIScreen(Clone)");
-        if (go)
-            go.SendMessage("ReGame", true);
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
+            uiScreen.SendMessage("ReGame", true);
     }
 
     public override void Skill()
     {
         NewModel.GetComponent<Animator>().SetBool("toChanfu", false);
-        GameObject go = GameObject.Find("UIScreen(Clone)");
-        if (go)
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
         {
-            go.SendMessage("Skill2", false);
-            go.SendMessage("ProgressBar", false);
+            uiScreen.SendMessage("Skill2", false);
+            uiScreen.SendMessage("ProgressBar", false);
         }
         huaTong.SetActive(false);
         isSpeaking = true;
@@ -238,9 +238,9 @@ public class AR02_07IFindYou : ARLogicBase
     {
         CancelInvoke();
         StopAllCoroutines();
-        GameObject go = GameObject.Find("UIScreen(Clone)");
-        if (go)
-            go.SendMessage("ReGame", false);
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
+            uiScreen.SendMessage("ReGame", false);
         foreach (var item in toys)
         {
             item.SetActive(true);
@@ -269,10 +269,10 @@ public class AR02_07IFindYou : ARLogicBase
     public override void SetObjFix(bool fix)
     {
         base.SetObjFix(fix);
-        MoveModelToCamera p = transform.parent.GetComponent<MoveModelToCamera>();
-        if (p)
+        MoveModelToCamera moveModelToCamera = transform.parent.GetComponent<MoveModelToCamera>();
+        if (moveModelToCamera)
         {
-            p.SetFix(fix);
+            moveModelToCamera.SetFix(fix);
         }
     }
 }
