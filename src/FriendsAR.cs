@@ -157,10 +157,10 @@ public class FriendsAR : ARLogicBase
         base.SetObjFix(fix);
         // Fixing only reaches MoveModelToCamera when the parent has that component; without it
         // only the base fixing is applied.
-        MoveModelToCamera a = transform.parent.GetComponent<MoveModelToCamera>();
-        if (a)
+        MoveModelToCamera moveModelToCamera = transform.parent.GetComponent<MoveModelToCamera>();
+        if (moveModelToCamera)
         {
-            a.SetFix(fix);
+            moveModelToCamera.SetFix(fix);
         }
     }
 
@@ -253,10 +253,10 @@ public class FriendsAR : ARLogicBase
         if (state == 2 && !IsRecive)
         {
             script.PlayAudioClip(playVoice[1], 0, false);
-            GameObject temp = GameObject.Find("UIScreen(Clone)");
-            if (temp)
+            GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+            if (uiScreen)
             {
-                temp.SendMessage("Skill2", true);
+                uiScreen.SendMessage("Skill2", true);
             }
 
         }
@@ -283,11 +283,11 @@ public class FriendsAR : ARLogicBase
     void EndRecord()
     {
         state = 3;
-        GameObject temp = GameObject.Find("UIScreen(Clone)");
-        if (temp)
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
         {
-            temp.SendMessage("Skill2", false);
-            temp.SendMessage("ProgressBar", false);
+            uiScreen.SendMessage("Skill2", false);
+            uiScreen.SendMessage("ProgressBar", false);
         }
         // ReceiveVoice plays its own clip and talk animation, which the talk_01 and playVoice[3]
         // calls below then override.
@@ -353,10 +353,10 @@ public class FriendsAR : ARLogicBase
         // Moves the camera holder in close for recording; EndRecord and ResetAll put it back to
         // the CameraPos saved in Awake.
         FixdedPosition.transform.localPosition = new Vector3(0, 0.7f, -1);
-        GameObject temp = GameObject.Find("UIScreen(Clone)");
-        if (temp)
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
         {
-            temp.SendMessage("ProgressBar", true);
+            uiScreen.SendMessage("ProgressBar", true);
         }
         GetComponent<Animation>().Play("gave_01");
         // Both timers run from StartRecord: EndRecord fires at 60 s and the countdown voice at 54
@@ -471,10 +471,10 @@ public class FriendsAR : ARLogicBase
         CancelInvoke();
         StopAllCoroutines();
         script.PlayAudioClip(playVoice[9], 0, false);
-        GameObject temp = GameObject.Find("UIScreen(Clone)");
-        if (temp)
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
         {
-            temp.SendMessage("ReGame", true);
+            uiScreen.SendMessage("ReGame", true);
         }
     }
 
@@ -487,10 +487,10 @@ public class FriendsAR : ARLogicBase
         // cloud hidden during play, then restarts from state 0.
         CancelInvoke();
         StopAllCoroutines();
-        GameObject temp = GameObject.Find("UIScreen(Clone)");
-        if (temp)
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
         {
-            temp.SendMessage("ReGame", false);
+            uiScreen.SendMessage("ReGame", false);
         }
         FixdedPosition.transform.DORewind();
         FixdedPosition.transform.localPosition = CameraPos;
