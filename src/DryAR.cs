@@ -151,10 +151,10 @@ public class DryAR : ARLogicBase
     {
         base.SetObjFix(fix);
         //model has a Model script,it responds to SetObjFix
-        MoveModelToCamera m = transform.parent.GetComponent<MoveModelToCamera>();
-        if (m)
+        MoveModelToCamera moveModelToCamera = transform.parent.GetComponent<MoveModelToCamera>();
+        if (moveModelToCamera)
         {
-            m.SetFix(fix);
+            moveModelToCamera.SetFix(fix);
         }
 
     }
