@@ -12,7 +12,7 @@ public class CampAR :ARLogicBase
     /// <summary>
     /// True only when no clip is running; taps are ignored while it is false.
     /// </summary>
-    private bool isPlaying=true;
+    private bool canClick=true;
     public GameObject zhuxiaopang;
     public GameObject shaxiaopi;
     public GameObject tumeimei;
@@ -120,7 +120,7 @@ public class CampAR :ARLogicBase
             zhishiZhu.SetActive(false);
         }
 
-        isPlaying = false;
+        canClick = false;
         aniZhu.Play("talk_01");
         // Fills moviePosition and duration for this character's segment of the shared video;
         // duration is compared in milliseconds by Update.
@@ -136,7 +136,7 @@ public class CampAR :ARLogicBase
             zhishiShaPi.SetActive(false);
         }
 
-        isPlaying = false;
+        canClick = false;
         aniShapi.Play("talk_01");
         MovieData.GetData(GetMovieData.Jsoncontent, "BS0112MK2016BIKL.mp4", "shapi", out moviePosition, out duration);
         PlayMovieAtPos();
@@ -151,7 +151,7 @@ public class CampAR :ARLogicBase
             zhishiTu.SetActive(false);
         }
 
-        isPlaying = false;
+        canClick = false;
         aniTu.Play("talk_01");
         MovieData.GetData(GetMovieData.Jsoncontent, "BS0112MK2016BIKL.mp4", "tumeimei", out moviePosition, out duration);
         PlayMovieAtPos();
@@ -165,7 +165,7 @@ public class CampAR :ARLogicBase
         {
             zhishiMiao.SetActive(false);
         }
-        isPlaying = false;
+        canClick = false;
         aniMiao.Play("talk_01");
         MovieData.GetData(GetMovieData.Jsoncontent, "BS0112MK2016BIKL.mp4", "miaoxiaomei", out moviePosition, out duration);
         PlayMovieAtPos();
@@ -202,10 +202,10 @@ public class CampAR :ARLogicBase
     public override void SetObjFix(bool fix)
     {
         base.SetObjFix(fix);
-        MoveModelToCamera camera = transform.parent.GetComponent<MoveModelToCamera>();
-        if (camera)
+        MoveModelToCamera moveModelToCamera = transform.parent.GetComponent<MoveModelToCamera>();
+        if (moveModelToCamera)
         {
-            camera.SetFix(fix);
+            moveModelToCamera.SetFix(fix);
         }
     }
     
@@ -218,7 +218,7 @@ public class CampAR :ARLogicBase
     {
         time = 0;
 
-        isPlaying = true;
+        canClick = true;
         // Drops a pending WaitTime or replay prompt before WaitTime starts again.
         StopAllCoroutines();
         // A clip still opening or playing is stopped, so it does not count in the new round.
@@ -247,7 +247,7 @@ public class CampAR :ARLogicBase
         if(time==4)
         {
             // Blocks further taps until ResetAll runs PlayAgain.
-            isPlaying = false;
+            canClick = false;
            StartCoroutine(WaitPlay(4));
 
         }
@@ -257,7 +257,7 @@ public class CampAR :ARLogicBase
     {
         audBg.volume = 0.5f;
         CommonPlane.SetActive(false);
-        isPlaying = true;
+        canClick = true;
         CommonVideo.Stop();
         CommonVideo.Close();
         aniMiao.SetBool("Miao", true);
@@ -272,7 +272,7 @@ public class CampAR :ARLogicBase
         audBg.volume = 0.5f;
         CommonVideo.Stop();
         CommonVideo.Close();
-        isPlaying = true;
+        canClick = true;
         aniZhu.SetBool("Zhu", true);
         CommonPlane.SetActive(false);
         time++;
@@ -286,7 +286,7 @@ public class CampAR :ARLogicBase
         audBg.volume = 0.5f;
         CommonVideo.Stop();
         CommonVideo.Close();
-        isPlaying = true;
+        canClick = true;
         aniShapi.SetBool("Shapi", true);
         CommonPlane.SetActive(false);
         time++;
@@ -301,7 +301,7 @@ public class CampAR :ARLogicBase
         CommonPlane.SetActive(false);
         CommonVideo.Stop();
         CommonVideo.Close();
-        isPlaying = true;
+        canClick = true;
         aniTu.SetBool("Tu", true);
         time++;
         IsPlayAgain(time);
@@ -348,7 +348,7 @@ public class CampAR :ARLogicBase
         if (name == "MiaoExit")
         {
             CommonPlane.SetActive(false);
-            isPlaying = true;
+            canClick = true;
             CommonVideo.Stop();
             aniMiao.SetBool("Miao", true);
             Debug.Log("MiaoExit猫");
@@ -357,14 +357,14 @@ public class CampAR :ARLogicBase
         {
             CommonPlane.SetActive(false);
             CommonVideo.Stop();
-            isPlaying = true;
+            canClick = true;
             aniTu.SetBool("Tu", true);
             Debug.Log("TuExit兔");
         }
         else if (name == "ShaPiExit")
         {
             CommonVideo.Stop();
-            isPlaying = true;
+            canClick = true;
             aniShapi.SetBool("Shapi", true);
             CommonPlane.SetActive(false);
             Debug.Log("ShaPiExit沙皮");
@@ -372,7 +372,7 @@ public class CampAR :ARLogicBase
         else if (name == "ZhuExit")
         {
             CommonVideo.Stop();
-            isPlaying = true;
+            canClick = true;
             aniZhu.SetBool("Zhu", true);
             CommonPlane.SetActive(false);
             Debug.Log("ZhuExit猪");
@@ -426,7 +426,7 @@ public class CampAR :ARLogicBase
 				audBg.volume = 0.5f;
 				CommonVideo.Stop();
 				CommonVideo.Close();
-				isPlaying = true;
+				canClick = true;
 				// Every character is returned to idle, since the end of the clip does not show
 				// which one spoke.
 				aniTu.SetBool("Tu", true);
@@ -454,7 +454,7 @@ public class CampAR :ARLogicBase
                 if (hit.collider.name == "zhuxiaopang_01")
                 {
                     Debug.Log("zhuxiaopang_01" + zhu);
-                    if (isPlaying && zhu == false)
+                    if (canClick && zhu == false)
                     {
                         ClearEvent();
                         // Background music is ducked to 0.1 while a clip plays and put back to 0.5
@@ -478,7 +478,7 @@ public class CampAR :ARLogicBase
                 else if (hit.collider.name == "shaxiaopi_01")
                 {
                     Debug.Log("shaxiaopi01" + shapi);
-                    if (isPlaying && shapi == false)
+                    if (canClick && shapi == false)
                     {
                         ClearEvent();
 
@@ -497,7 +497,7 @@ public class CampAR :ARLogicBase
                 else if (hit.collider.name == "tumeimei_01")
                 {
                     Debug.Log("tumeimei_01" + tu);
-                    if (isPlaying && tu == false)
+                    if (canClick && tu == false)
                     {
                         ClearEvent();
 
@@ -518,7 +518,7 @@ public class CampAR :ARLogicBase
                 else if (hit.collider.name == "miaoxiaomei_01")
                 {
                     Debug.Log("miaoxiaomei_01" + miao);
-                    if (isPlaying && miao == false)
+                    if (canClick && miao == false)
                     {
                         ClearEvent();
 
