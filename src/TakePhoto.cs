@@ -35,9 +35,9 @@ public class TakePhoto : ARLogicBase {
         // Start saves the scene's local position so the zoom started by the first tap can return
         // to it.
         TransformPos = transform.localPosition;
-        foreach (GameObject tem in rings)
+        foreach (GameObject ring in rings)
         {
-            tem.SetActive(false);
+            ring.SetActive(false);
         }
         rings[0].SetActive(true);
 
@@ -55,9 +55,9 @@ public class TakePhoto : ARLogicBase {
         else
         {
             script.PlayAudioClip(clips[4], 1, true);
-            foreach (Animator tem in anims)
+            foreach (Animator anim in anims)
             {
-                tem.Play("laugh");
+                anim.Play("laugh");
             }
             index = 1;
         }
@@ -79,9 +79,9 @@ public class TakePhoto : ARLogicBase {
         {
             plane.isFinish = false;
             script.PlayAudioClip(clips[4], 1, true);
-            foreach (Animator tem in anims)
+            foreach (Animator anim in anims)
             {
-                tem.Play("laugh");
+                anim.Play("laugh");
             }
             index = 1;
         }
@@ -167,16 +167,16 @@ public class TakePhoto : ARLogicBase {
         else
         {
             script.PlayAudioClip(clips[4], 1, true);
-            foreach (Animator tem in anims)
+            foreach (Animator anim in anims)
             {
-                tem.Play("laugh");
+                anim.Play("laugh");
             }
             index = 1;
         }
 
-        foreach (GameObject tem in rings)
+        foreach (GameObject ring in rings)
         {
-            tem.SetActive(false);
+            ring.SetActive(false);
         }
         rings[0].SetActive(true);
         photo.SetActive(false);
