@@ -330,10 +330,10 @@ public class AR02_03LovelyFeces : ARLogicBase
     public override void SetObjFix(bool fix)
     {
         base.SetObjFix(fix);
-        MoveModelToCamera move = transform.parent.GetComponent<MoveModelToCamera>();
-        if (move)
+        MoveModelToCamera moveModelToCamera = transform.parent.GetComponent<MoveModelToCamera>();
+        if (moveModelToCamera)
         {
-            move.SetFix(fix);
+            moveModelToCamera.SetFix(fix);
         }
     }
 }

@@ -266,10 +266,10 @@ public class AR02_04WhatIsLove : ARLogicBase
         StopAllCoroutines();
         script.PlayAudioClip(clips[7], 0, false);
 
-        GameObject Message = GameObject.Find("UIScreen(Clone)");
-        if (Message)
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
         {
-            Message.SendMessage("ReGame", true);
+            uiScreen.SendMessage("ReGame", true);
         }
 
     }

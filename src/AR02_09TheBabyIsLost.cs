@@ -261,10 +261,10 @@ public class AR02_09TheBabyIsLost : ARLogicBase
 	public override void SetObjFix(bool fix)
 	{
 		base.SetObjFix(fix);
-		MoveModelToCamera follow = transform.parent.GetComponent<MoveModelToCamera>();
-		if (follow)
+		MoveModelToCamera moveModelToCamera = transform.parent.GetComponent<MoveModelToCamera>();
+		if (moveModelToCamera)
 		{
-			follow.SetFix(fix);
+			moveModelToCamera.SetFix(fix);
 		}
 	}
 

@@ -282,8 +282,8 @@ public class AR02_16MysteryWater : ARLogicBase
         base.SetObjFix(fix);
         // The parent's camera follower stops pulling the target to the first image when the object
         // is fixed.
-        MoveModelToCamera move = transform.parent.GetComponent<MoveModelToCamera>();
-        if(move)
-            move.SetFix(fix);
+        MoveModelToCamera moveModelToCamera = transform.parent.GetComponent<MoveModelToCamera>();
+        if(moveModelToCamera)
+            moveModelToCamera.SetFix(fix);
     }
 }

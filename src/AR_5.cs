@@ -484,7 +484,7 @@ public class AR_5 : ARLogicBase
         State = 4;
         PlayVoice(clips[8]);
         // Waits 9 s for the clips[8] voice before the transformation animation starts.
-        Invoke("ShowObj1", 9);
+        Invoke("ShowObj1", 8 + 1);
     }
     void ShowObj1()
     {

@@ -64,10 +64,10 @@ public class CloudAR : ARLogicBase
     public override void SetObjFix(bool fix)
     {
         base.SetObjFix(fix);
-        MoveModelToCamera moveModel = transform.parent.GetComponent<MoveModelToCamera>();
-        if (moveModel)
+        MoveModelToCamera moveModelToCamera = transform.parent.GetComponent<MoveModelToCamera>();
+        if (moveModelToCamera)
         {
-            moveModel.SetFix(fix);
+            moveModelToCamera.SetFix(fix);
         }
     }
 

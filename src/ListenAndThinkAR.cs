@@ -69,10 +69,10 @@ public class ListenAndThinkAR : ARLogicBase
     public override void SetObjFix(bool fix)
     {
         base.SetObjFix(fix);
-        MoveModelToCamera move = transform.parent.GetComponent<MoveModelToCamera>();
-        if (move)
+        MoveModelToCamera moveModelToCamera = transform.parent.GetComponent<MoveModelToCamera>();
+        if (moveModelToCamera)
         {
-            move.SetFix(fix);
+            moveModelToCamera.SetFix(fix);
         }
     }
 

@@ -143,10 +143,10 @@ public class LongAndLongAR : ARLogicBase {
         if (state == 2 && IsRecive == false)
         {
             script.PlayAudioClip(playVoice[1], 0);
-            GameObject screen = GameObject.Find("UIScreen(Clone)");
-            if (screen)
+            GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+            if (uiScreen)
             {
-                screen.SendMessage("Skill2",true);
+                uiScreen.SendMessage("Skill2",true);
             }
         }
     }
@@ -164,11 +164,11 @@ public class LongAndLongAR : ARLogicBase {
     void EndRecord()
     {
         state = 3;
-        GameObject screen = GameObject.Find("UIScreen(Clone)");
-        if (screen)
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
         {
-            screen.SendMessage("Skill2", false);
-            screen.SendMessage("ProgressBar",false);
+            uiScreen.SendMessage("Skill2", false);
+            uiScreen.SendMessage("ProgressBar",false);
         }
         FixdedPosition.transform.localPosition = CameraPos;
         // When a voice was received, its reply clip plays first. The playVoice[3] call below then
@@ -205,10 +205,10 @@ public class LongAndLongAR : ARLogicBase {
         fangdajing.SetActive(false);
         HuaTong.SetActive(true);
         this.GetComponent<Animation>().Play("fk03_dihuatong");
-        GameObject screen = GameObject.Find("UIScreen(Clone)");
-        if (screen)
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
         {
-            screen.SendMessage("ProgressBar",true);
+            uiScreen.SendMessage("ProgressBar",true);
         }
         Invoke("NoVoice", 30);
         Invoke("EndRecord", 60);
@@ -313,10 +313,10 @@ public class LongAndLongAR : ARLogicBase {
         CancelInvoke();
         StopAllCoroutines();
         script.PlayAudioClip(playVoice[9], 0);
-        GameObject screen = GameObject.Find("UIScreen(Clone)");
-        if (screen)
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
         {
-            screen.SendMessage("ReGame", true);
+            uiScreen.SendMessage("ReGame", true);
         }
     }
     /// <summary>
@@ -333,10 +333,10 @@ public class LongAndLongAR : ARLogicBase {
     {
         CancelInvoke();
         StopAllCoroutines();
-        GameObject screen = GameObject.Find("UIScreen(Clone)");
-        if (screen)
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
         {
-            screen.SendMessage("ReGame", false);
+            uiScreen.SendMessage("ReGame", false);
         }
     
         fangdajing.SetActive(true);

@@ -166,9 +166,9 @@ public class TeethAR : ARLogicBase
     public IEnumerator WaitPlayVideoAgain()
     {
         plane.SetActive(true);
-        GameObject screen = GameObject.Find("UIScreen(Clone)");
-        if (screen)
-            screen.SendMessage("ReGame",false);
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
+            uiScreen.SendMessage("ReGame",false);
         SetAllLayer(tooth.transform,"Hide");
 
         // The plane must be active before Play, since it was deactivated after the last run.
@@ -204,9 +204,9 @@ public class TeethAR : ARLogicBase
     IEnumerator WaitTimePlay(float time)
     {
         yield return new WaitForSeconds(time);
-        GameObject screen = GameObject.Find("UIScreen(Clone)");
-        if (screen)
-            screen.SendMessage("ReGame",true);
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
+            uiScreen.SendMessage("ReGame",true);
         teethAudioSource.clip = teethClip4;
         teethAudioSource.Play();
     }

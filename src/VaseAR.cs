@@ -74,10 +74,10 @@ public class VaseAR : ARLogicBase
     public override void SetObjFix(bool fix)
     {
         base.SetObjFix(fix);
-        MoveModelToCamera follow=transform.parent.GetComponent<MoveModelToCamera>();
-        if(follow)
+        MoveModelToCamera moveModelToCamera=transform.parent.GetComponent<MoveModelToCamera>();
+        if(moveModelToCamera)
         {
-            follow.SetFix(fix);
+            moveModelToCamera.SetFix(fix);
         }
     }
     bool SpeakIsOver = false;
@@ -191,9 +191,9 @@ public class VaseAR : ARLogicBase
         {
             script.PlayAudioClip(playVoice[1], 0, false);
 			//没有语音时 触发技能
-			GameObject screen = GameObject.Find ("UIScreen(Clone)");
-			if (screen) {
-				screen.SendMessage ("Skill2", true);
+			GameObject uiScreen = GameObject.Find ("UIScreen(Clone)");
+			if (uiScreen) {
+				uiScreen.SendMessage ("Skill2", true);
 			}
         }
     }
@@ -230,10 +230,10 @@ public class VaseAR : ARLogicBase
 		PlayParticle (StarEffect);
         HuaTong.SetActive(false);
 
-		GameObject screen= GameObject.Find ("UIScreen(Clone)");
-		if (screen) {
-			screen.SendMessage ("Skill2", false);
-			screen.SendMessage ("ProgressBar", false);
+		GameObject uiScreen= GameObject.Find ("UIScreen(Clone)");
+		if (uiScreen) {
+			uiScreen.SendMessage ("Skill2", false);
+			uiScreen.SendMessage ("ProgressBar", false);
 		}
 		// IsRecive is set only inside ReceiveVoice, so this branch is taken only if ReceiveVoice
 		// already ran, and then the answer clip and animation play again.
@@ -272,10 +272,10 @@ public class VaseAR : ARLogicBase
         GetComponent<Animation>().Play("fk11_give01");
 
 
-		GameObject screen= GameObject.Find ("UIScreen(Clone)");
+		GameObject uiScreen= GameObject.Find ("UIScreen(Clone)");
 
-		if (screen) {
-			screen.SendMessage ("ProgressBar", true);
+		if (uiScreen) {
+			uiScreen.SendMessage ("ProgressBar", true);
 		}
         // Listening timeline after StartRecord: the no-answer reply at 30 s, the countdown clip at
         // 54 s and the forced end at 60 s. Skill ends early and cancels the rest.
@@ -373,10 +373,10 @@ public class VaseAR : ARLogicBase
         Rain.SetActive(false);
         script.PlayAudioClip(playVoice[9], 0, false);
 
-        GameObject screen = GameObject.Find("UIScreen(Clone)");
-        if (screen)
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
         {
-            screen.SendMessage("ReGame", true);
+            uiScreen.SendMessage("ReGame", true);
         }
 
     }
@@ -394,10 +394,10 @@ public class VaseAR : ARLogicBase
     {
         // Replay goes back to the question step after 2.1 s, as in Start, but without the intro
         // tweens.
-        GameObject screen = GameObject.Find("UIScreen(Clone)");
-        if (screen)
+        GameObject uiScreen = GameObject.Find("UIScreen(Clone)");
+        if (uiScreen)
         {
-            screen.SendMessage("ReGame", false);
+            uiScreen.SendMessage("ReGame", false);
         }
         Click.SetActive(false);
         StarEffect.SetActive(false);

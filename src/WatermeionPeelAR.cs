@@ -82,10 +82,10 @@ public class WatermeionPeelAR : ARLogicBase {
     public override void SetObjFix(bool fix)
     {
         base.SetObjFix(fix);
-        MoveModelToCamera mtc = transform.parent.GetComponent<MoveModelToCamera>();
-        if (mtc)
+        MoveModelToCamera moveModelToCamera = transform.parent.GetComponent<MoveModelToCamera>();
+        if (moveModelToCamera)
         {
-            mtc.SetFix(fix);
+            moveModelToCamera.SetFix(fix);
         }
     }
 

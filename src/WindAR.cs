@@ -71,8 +71,8 @@ public class WindAR : ARLogicBase
     public override void SetObjFix(bool fix)
     {
         base.SetObjFix(fix);
-        MoveModelToCamera follow=transform.parent.GetComponent<MoveModelToCamera>();
-        if(follow)follow.SetFix(fix);
+        MoveModelToCamera moveModelToCamera=transform.parent.GetComponent<MoveModelToCamera>();
+        if(moveModelToCamera)moveModelToCamera.SetFix(fix);
     }
     // Update is called once per frame
     void Update()
