@@ -114,13 +114,20 @@ public class TapCardTestsA
 		Assert.Equal(Color.white, story.planeMat[0].color);
 	}
 
+	static ElevatorSecurity Elevator(out GameObject door)
+	{
+		GameObject card = HostScene.Card("ElevatorSecurity");
+		door = HostScene.Tappable(card.transform, "door", Vector3.zero);
+		ElevatorSecurity story = CardKit.Fill(card.AddComponent<ElevatorSecurity>(), 4);
+		card.SetActive(true);
+		return story;
+	}
+
 	[Fact]
 	public void ElevatorSecurityRaisesShakesAndDropsTheLift()
 	{
-		GameObject card = HostScene.Card("ElevatorSecurity");
-		GameObject door = HostScene.Tappable(card.transform, "door", Vector3.zero);
-		ElevatorSecurity story = CardKit.Fill(card.AddComponent<ElevatorSecurity>(), 4);
-		card.SetActive(true);
+		GameObject door;
+		ElevatorSecurity story = Elevator(out door);
 
 		Tap(door);
 		Wait(() => story.rings.activeSelf);
@@ -135,10 +142,8 @@ public class TapCardTestsA
 	[Fact]
 	public void ElevatorSecurityReplayedDuringTheRiseWaitsForTheDoorAgain()
 	{
-		GameObject card = HostScene.Card("ElevatorSecurity");
-		GameObject door = HostScene.Tappable(card.transform, "door", Vector3.zero);
-		ElevatorSecurity story = CardKit.Fill(card.AddComponent<ElevatorSecurity>(), 4);
-		card.SetActive(true);
+		GameObject door;
+		ElevatorSecurity story = Elevator(out door);
 
 		Tap(door);
 		Engine.Run(1);
